@@ -1,0 +1,99 @@
+using UnityEngine;
+using System.Collections;
+
+public class OvertakingManager : SimMinigameManager{
+	public Transform raceGfx;
+	public GameObject starter;
+	public GameObject countDown3;
+	public GameObject countDown2;
+	public GameObject countDown1;
+	public GameObject go;
+	public GameObject crashSet;
+
+	void Start(){
+		starter.SetActive(false);
+		countDown3.SetActive(false);
+		countDown2.SetActive(false);
+		countDown1.SetActive(false);
+		go.SetActive(false);
+	}
+	
+	public override void StartMinigame(SimulatorManager ininitGameMan, int initDifficulty){
+		base.StartMinigame(ininitGameMan, initDifficulty);
+		SoundManager.playFX(soundFX.introMinigame,false,false,false);
+		starter.SetActive(true);
+		userCar.GetComponent<OvertakeVehicle>().StartRunning(this, opponentCar, difficulty);
+		opponentCar.GetComponent<OvertakeVehicle>().StartRunning(this, opponentCar, difficulty);
+		// Assumes that gameMan here is always an OvertakingSimulator, otherwise the cast throws.
+		gameMan.barrierCar.Prepare(((OvertakingSimulator)gameMan).prepareDistance);
+	}
+
+	public void OnStartingGatePassed(){
+		StartCountdown();
+	}
+	/// <summary>
+	/// This is a chain of Invoke calls a second apart: 3, 2, 1, GO, then the race graphics are
+	/// hidden.
+	/// </summary>
+	public void StartCountdown(){
+		countDown3.SetActive(true);
+		Invoke("OnCountDown3", 1f);
+	}
+	void OnCountDown3(){
+		countDown2.SetActive(true);
+		Invoke("OnCountDown2", 1f);
+	}
+	void OnCountDown2(){
+		countDown1.SetActive(true);
+		Invoke("OnCountDown1", 1f);
+	}
+	void OnCountDown1(){
+		go.SetActive(true);
+		Invoke("OnGo", 1f);
+	}
+	void OnGo(){
+		SoundManager.playFX(soundFX.goMinigame,false,false,true);	
+		SoundManager.playFX(soundFX.carEngineStart,false,false,true);	
+		
+		raceGfx.gameObject.SetActive(false);
+	}
+
+	public void RaceEnded(bool hasWon, OvertakeVehicle whoCrashed){
+		won = hasWon;
+		// Only a user crash stops the user's car. Every other ending stops the opponent instead.
+		if(!won && whoCrashed == userCar.GetComponent<OvertakeVehicle>()){
+			StartCoroutine(MinigameFinished(true,false));
+		}else{
+			StartCoroutine(MinigameFinished(false, true));
+		}
+	}
+	
+	IEnumerator MinigameFinished(bool userCrashed, bool otherCarIsBraking){
+		if(userCrashed)	userCar.GetComponent<OvertakeVehicle>().StopRunning();
+		if(otherCarIsBraking)	opponentCar.GetComponent<OvertakeVehicle>().StopRunning();
+		yield return new WaitForSeconds(3);
+		gameMan.OnMinigameEnd(won);
+	}
+	
+	public void GenerateCrashParticles(Vector3 position){
+		crashSet.transform.position = position;
+		foreach(ParticleSystem ps in crashSet.GetComponentsInChildren<ParticleSystem>()){
+			ps.Play();	
+		}
+	}
+	
+	/// <summary>
+	/// base.Reset is not called here.
+	/// </summary>
+	public override void Reset(){
+		userCar.GetComponent<OvertakeVehicle>().Reset();
+		opponentCar.GetComponent<OvertakeVehicle>().Reset();
+		starter.SetActive(false);
+		countDown3.SetActive(false);
+		countDown2.SetActive(false);
+		countDown1.SetActive(false);
+		go.SetActive(false);
+		crashSet.SetActive(false);
+		raceGfx.gameObject.SetActive(true);
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PlayAgainButton : MonoBehaviour {
+	
+	void OnClick()
+    {
+        SoundManager.playFX(soundFX.buttonStandard);
+		// Race type 0 returns to quick race; any other type goes to duel selection.
+		if(AlreRoRaceManager.getInstance().currentRace.TypeInt == 0)
+			MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.quick_race);
+		else
+			MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.duel_levelSelection);
+	}
+}

@@ -1,0 +1,20 @@
+using RaldeNo.LordaRio.REST;
+using UnityEngine;
+using LitJson;
+using RaldeNo.LordaRio.Test;
+
+namespace common.model {
+	/// <summary>
+	/// A league's number and its score range bounds.
+	/// </summary>
+	public class League {
+		[JsonMapper.Include()]
+		public int num;
+
+		[JsonMapper.Include()]
+		public int min;
+		
+		[JsonMapper.Include()]
+		public int max;		
+	}
+}
