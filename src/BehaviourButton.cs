@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using common.model;
-using I2.Loc;
 
 /// <summary>
 /// Radio-style driving style selector; all live buttons share a static list so exactly one is

@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using common.controller;
 using common.model;
-using SmartLocalization;
-using I2.Loc;
 
 /// <summary>
 /// Leaving for HQ always asks for confirmation first.

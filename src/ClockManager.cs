@@ -8,8 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using common;
 using common.model;
-using common.service;
-using common.service.request;
 
 /// <summary>
 /// Runs per-second callbacks, and after a long pause logs in again and refreshes the menus.

@@ -1,5 +1,4 @@
 using common.model;
-using common.dto;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,9 +73,8 @@ public class ConfirmRepairComponentButton : MonoBehaviour
       SoundManager.playFX(soundFX.buttonStandard, false, false);
         CustomButton button = base.gameObject.GetComponent<CustomButton>();
       bool flag = ChiefMechanic.getInstance().getMechanicByType(this.type).isUpgrading();
-      // Repair is blocked only when all three hold: an upgrade is running, the button is disabled,
-      // and the type is not Driver.
-      if (flag && button.disabled && (this.type != MQRComponent.CompType.Driver))
+      // Repair is blocked only when both hold: an upgrade is running and the button is disabled.
+      if (flag && button.disabled)
       {
             Debug.Log("minimodal: non puoi riparare mentre \"upgradi\"! skippa l'upgrade!");
       }

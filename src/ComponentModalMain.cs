@@ -126,7 +126,7 @@ public class ComponentModalMain : ModalContentBase
 	public ComponentModalMain refresh() {
 		// NONE means no tab has been opened yet, and refreshing it would look up a component that
 		// does not exist.
-		if (currentType != MQRComponent.CompType.NONE)
+		if (currentType != MQRComponent.CompType.none)
 			refreshComponentTab (currentType);
 		return this;
 	}
@@ -462,7 +462,7 @@ public class ComponentModalMain : ModalContentBase
 	}
 
 	public static ComponentModalMain StartUpgradingComponent(MQRComponent.CompType componentType, bool inModal = true){
-		if (componentType != MQRComponent.CompType.NONE) {
+		if (componentType != MQRComponent.CompType.none) {
 			MQRComponent current  = ChiefMechanic.getInstance().getComponentByType(componentType);
 			MQRComponent possible = ChiefMechanic.getInstance().getPossibleComponentByType(componentType);
 			if (possible.getUpgradeCost (current) > MUser.getInstance ().Money){
@@ -540,7 +540,7 @@ public class ComponentModalMain : ModalContentBase
 	}
 
 	public static ComponentModalMain SkipUpgradeComponent(MQRComponent.CompType componentType, bool inModal = true){
-		if (componentType != MQRComponent.CompType.NONE) {
+		if (componentType != MQRComponent.CompType.none) {
 			MQRComponent selectedPossibleComponent = ChiefMechanic.getInstance().getPossibleCar().getComponentByType(componentType);
 			if (selectedPossibleComponent.getUpgradeSkipCost() > MUser.getInstance ().Credits) {
 				ModalManager.showBuyModal (true, Translate.l ("market.title.credits"));
@@ -712,7 +712,7 @@ public class ComponentModalMain : ModalContentBase
 	}
 
 	private ComponentModalMain refreshProgressBar(string skillName, string skillContainer) {
-		if (currentType != MQRComponent.CompType.NONE) {
+		if (currentType != MQRComponent.CompType.none) {
 			
 			MSkill currentSkill 	= selectedComponent.getSkillByName (skillName);
 			MSkill possibleSkill 	= selectedPossibleComponent.getSkillByName (skillName);

@@ -61,7 +61,7 @@ public class CurvesVehicle : MonoBehaviour {
 	
 	public void Update(){
 		float accX = Input.acceleration.x * 30;
-		if (accX > 10){
+		if (Mathf.Abs(accX) > 10){
 			v3.StartTyreMarks();
 		} else {
 			v3.StopTyreMarks();	

@@ -121,8 +121,10 @@ public class DragRaceVehicle : MonoBehaviour{
 
 	public void ShutDownEngine(){
 		hasBraked=true;
-		gearButton.isEnabled = false;
-		bar.fillAmount = 0;
+		if (!isCPU){
+			gearButton.isEnabled = false;
+			bar.fillAmount = 0;
+		}
 		rigidbody.drag = 2;
 	}
 	public void Brake(){

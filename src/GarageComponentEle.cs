@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using common.model;
-using I2.Loc;
 
 /// <summary>
 /// One garage slot per car component type; the mechanic assigned to compType is its worker, so

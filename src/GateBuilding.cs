@@ -1,10 +1,6 @@
 using UnityEngine;
 using common.model;
 using System.Collections.Generic;
-using Facebook.MiniJSON;
-using SmartLocalization;
-using common.controller;
-using I2.Loc;
 
 /// <summary>
 /// The race gate has no worker and no upgrade or details actions; all the overrides are empty on

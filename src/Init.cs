@@ -15,7 +15,7 @@ public class Init : FinderBaseClass {
 	
 	private static Callback qr;
 	private static Callback qs;
-    public bool proceedToMenu = true;
+    public bool proceedToMenu = false;
     private static Init instance = null;
     public static Init getInstance() {
         return instance;
@@ -53,10 +53,9 @@ public class Init : FinderBaseClass {
 		Application.runInBackground = false;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-        // Starts the expansion download if needed, then checks that the file exists. If it still
-        // does not, the second check shows an alert that quits the app.
+        // Starts the expansion download if needed; Update checks that the file exists before the
+        // menu opens, once the download had its time.
         this.androidDownloadAdditionalFiles();
-        this.androidCheckExpansionFile();
 
         FacebookAndroid.init(false);
 

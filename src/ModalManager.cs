@@ -146,13 +146,9 @@ public class ModalManager : MonoBehaviour
 	public void unregisterModal (string id)
 	{
 		modalWindows.Remove (id);
-		// The first test always holds, so this pops the top id whatever id was passed; callers are
-		// expected to unregister only the topmost modal.
-		if (modalOrderId.Count >= modalOrderId.Count && modalOrderId.Count > 0) {
-			modalOrderId.RemoveAt (modalOrderId.Count - 1);
-		}
-		// After popping, the new top is revealed; if the stack is empty, the background fade is
-		// undone and scene input restored.
+		modalOrderId.Remove (id);
+		// The top left is revealed; if the stack is empty, the background fade is undone and scene
+		// input restored.
 		if (modalOrderId.Count > 0) {
 			string l = (string)modalOrderId [modalOrderId.Count - 1];
 			if (modalWindows.ContainsKey (l)) {

@@ -83,11 +83,11 @@ public class NotificationManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The time argument is ignored; the text is always red and lasts 1 second.
+	/// The text is always red.
 	/// </summary>
 	public GameObject addHUDTextStandard(string id, Transform target, string txt, float time = 1)
 	{
-		return this.addHUDText(id, target, txt, Color.red, 1f);
+		return this.addHUDText(id, target, txt, Color.red, time);
 	}
 
 	public GameObject addHUDText(string id, Transform target, string txt, Color c, float time)

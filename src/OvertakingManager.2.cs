@@ -5,23 +5,10 @@ using System.Collections;
 /// Overtaking minigame: both cars race each other, and whichever car reports the end first decides
 /// the result for the run.
 /// </summary>
-public class OvertakingManager : SimMinigameManager {
+public partial class OvertakingManager : SimMinigameManager {
 	public GameObject finishLine;
 	public GameObject crashParticles;
 	
-	override public void StartMinigame(SimulatorManager initGameMan, int initDifficulty) {
-		base.StartMinigame(initGameMan, initDifficulty);
-
-		finishLine.SetActive(true);
-
-		userCar.GetComponent<OvertakeVehicle>().StartRunning(this,opponentCar, initDifficulty);
-		opponentCar.GetComponent<OvertakeVehicle>().StartRunning(this,userCar, initDifficulty);
-	}
-
-	public void GenerateCrashParticles(Vector3 worldPosition) {
-		Instantiate(crashParticles, worldPosition, Quaternion.identity);
-	}
-
 	public void RaceEnded(bool result, OvertakeVehicle whoCalledIt) {
 		// Stops the reporting car first, then the other one, so neither can call RaceEnded again
 		// once the outcome is fixed.
@@ -41,15 +28,5 @@ public class OvertakingManager : SimMinigameManager {
 	IEnumerator EndMinigame(int wait) {
 		yield return new WaitForSeconds(wait);
 		gameMan.OnMinigameEnd(won);
-	}
-
-	override public void Reset() {
-		base.Reset();
-
-		// Hidden on reset so it only shows while a run is active.
-		finishLine.SetActive(false);
-
-		userCar.GetComponent<OvertakeVehicle>().Reset();
-		opponentCar.GetComponent<OvertakeVehicle>().Reset();
 	}
 }

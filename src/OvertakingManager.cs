@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class OvertakingManager : SimMinigameManager{
+public partial class OvertakingManager : SimMinigameManager{
 	public Transform raceGfx;
 	public GameObject starter;
 	public GameObject countDown3;
@@ -20,10 +20,11 @@ public class OvertakingManager : SimMinigameManager{
 	
 	public override void StartMinigame(SimulatorManager ininitGameMan, int initDifficulty){
 		base.StartMinigame(ininitGameMan, initDifficulty);
-		SoundManager.playFX(soundFX.introMinigame,false,false,false);
+		SoundManager.playFX(soundFX.introMinigame,false,false);
 		starter.SetActive(true);
+		finishLine.SetActive(true);
 		userCar.GetComponent<OvertakeVehicle>().StartRunning(this, opponentCar, difficulty);
-		opponentCar.GetComponent<OvertakeVehicle>().StartRunning(this, opponentCar, difficulty);
+		opponentCar.GetComponent<OvertakeVehicle>().StartRunning(this, userCar, difficulty);
 		// Assumes that gameMan here is always an OvertakingSimulator, otherwise the cast throws.
 		gameMan.barrierCar.Prepare(((OvertakingSimulator)gameMan).prepareDistance);
 	}
@@ -52,40 +53,23 @@ public class OvertakingManager : SimMinigameManager{
 		Invoke("OnGo", 1f);
 	}
 	void OnGo(){
-		SoundManager.playFX(soundFX.goMinigame,false,false,true);	
-		SoundManager.playFX(soundFX.carEngineStart,false,false,true);	
+		SoundManager.playFX(soundFX.goMinigame,false,false);	
+		SoundManager.playFX(soundFX.carEngineStart,false,false);	
 		
 		raceGfx.gameObject.SetActive(false);
 	}
 
-	public void RaceEnded(bool hasWon, OvertakeVehicle whoCrashed){
-		won = hasWon;
-		// Only a user crash stops the user's car. Every other ending stops the opponent instead.
-		if(!won && whoCrashed == userCar.GetComponent<OvertakeVehicle>()){
-			StartCoroutine(MinigameFinished(true,false));
-		}else{
-			StartCoroutine(MinigameFinished(false, true));
-		}
-	}
-	
-	IEnumerator MinigameFinished(bool userCrashed, bool otherCarIsBraking){
-		if(userCrashed)	userCar.GetComponent<OvertakeVehicle>().StopRunning();
-		if(otherCarIsBraking)	opponentCar.GetComponent<OvertakeVehicle>().StopRunning();
-		yield return new WaitForSeconds(3);
-		gameMan.OnMinigameEnd(won);
-	}
-	
 	public void GenerateCrashParticles(Vector3 position){
+		crashSet.SetActive(true);
 		crashSet.transform.position = position;
 		foreach(ParticleSystem ps in crashSet.GetComponentsInChildren<ParticleSystem>()){
 			ps.Play();	
 		}
 	}
 	
-	/// <summary>
-	/// base.Reset is not called here.
-	/// </summary>
 	public override void Reset(){
+		base.Reset();
+		finishLine.SetActive(false);
 		userCar.GetComponent<OvertakeVehicle>().Reset();
 		opponentCar.GetComponent<OvertakeVehicle>().Reset();
 		starter.SetActive(false);

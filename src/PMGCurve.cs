@@ -144,4 +144,14 @@ public override void copyFrom (aPMGStep from)
 				duration=vFrom.duration;
 				path = vFrom.path;
 		}
+
+		public override float getMaxScore ()
+		{
+				return maxScore;
+		}
+
+		public override float getScore ()
+		{
+				return score;
+		}
 }

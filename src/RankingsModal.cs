@@ -82,9 +82,9 @@ public class RankingsModal : FinderBaseClass {
 
 					PopulateRows(obj.list); // push the new obtained list
 					startTutorial();
-				},
-				null
-			)
+				}
+			),
+			null
 			);
 		} else {
 			StartCoroutine(DisplayNewLeague((int)leagueId));

@@ -1,5 +1,4 @@
 using common;
-using common.controller;
 using common.model;
 using System;
 using System.Collections;

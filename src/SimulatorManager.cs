@@ -12,6 +12,7 @@ public class SimulatorManager : MonoBehaviour {
 	GameObject introCamera;
 	SimMinigameManager currentMinigameManager;
 	public AudioSource[] audioSources;
+	public BarrierCar barrierCar;
 
 	bool comingFromIntro = false;
 

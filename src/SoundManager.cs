@@ -2,37 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public enum soundFX{
-    buttonStandard,
-    buttonBack,
-    buttonSpecial,
-    buttonError,
-    behaviourWheelEffect,
-    enteringQualification,
-    enteringRace,
-    enteringRaceRoom,
-    trafficLight,
-    radioComunication,
-    buttonMinigame,
-    earnExperience,
-    earnMoney,
-    cameraZooming,
-    completeNotificationClick,
-    completeNotificationPopup,
-    fans,
-    fansClapping,
-    carEngineBackground,
-    carEngineStart,
-    minigameMiss,
-    minigameBad,
-    minigameNice,
-    minigameGreat,
-    minigamePerfect,
-    enteringRegulation,
-    trafficLightFinal,
-    trafficLightSingle
-}
-
 /// <summary>
 /// Singleton that survives scene loads; the first instance wins and later copies destroy
 /// themselves.
@@ -86,6 +55,8 @@ public class SoundManager : FinderBaseClass {
 		{soundFX.minigamePerfect, "minigame-perfect"},
 		{soundFX.trafficLightSingle, "trafficLightSingle"},
 		{soundFX.trafficLightFinal, "trafficLightFinal"},
+		{soundFX.introMinigame, "introMinigame"},
+		{soundFX.goMinigame, "goMinigame"},
 	};
 	
 	//properties (get / set)

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using common.model;
-using common.controller;
-using I2.Loc;
 
 /// <summary>
 /// The scout office has two workers: the building upgrade and the talent scout's own work.

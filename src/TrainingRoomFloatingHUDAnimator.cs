@@ -14,7 +14,8 @@ public class TrainingRoomFloatingHUDAnimator : MonoBehaviour {
 		return instance;
 	}
 
-	private Transform startingPosition;
+	private Vector3 startingRight;
+	private Vector3 startingForward;
 
 	// Use this for initialization
 	void Awake () {
@@ -23,7 +24,8 @@ public class TrainingRoomFloatingHUDAnimator : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		startingPosition = this.gameObject.transform;
+		startingRight = this.gameObject.transform.right;
+		startingForward = this.gameObject.transform.forward;
 		StartAnimation(true);
 	}
 	
@@ -34,7 +36,7 @@ public class TrainingRoomFloatingHUDAnimator : MonoBehaviour {
 	public void StartAnimation(bool enable) {
 		panel.alpha = enable?0:1;
 		TweenAlpha.Begin(panel.gameObject,1,enable?1:0);
-		this.gameObject.transform.forward = (enable?-startingPosition.right:startingPosition.forward);
+		this.gameObject.transform.forward = (enable?-startingRight:startingForward);
 		iTween.RotateTo(this.gameObject, iTween.Hash("time", 3.5f, "rotation", new Vector3(0,(enable?189:90),0)));
 	}
 	

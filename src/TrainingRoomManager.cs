@@ -56,7 +56,7 @@ public class TrainingRoomManager : MonoBehaviour {
 			if (!common.model.MTalentScout.getInstance().getDriver().isTrainingBuildingLevelEnough()) {
 				ModalManager.showMiniModal("genericAlert.title",
 			                           Translate.l("alert.training.mustUpgradeBuilding",
-				            new System.Collections.Generic.Dictionary<string, string>(){{"buildingLevel",(MasterBuilder.getInstance().GymDriver.Level+1).ToString()}}, true),
+				            new System.Collections.Generic.Dictionary<string, string>(){{"buildingLevel",(common.model.MasterBuilder.getInstance().GymDriver.Level+1).ToString()}}, true),
 				                           "alert.training.mustUpgradeBuilding.button", MiniModal.MiniModalButtonType.simple ,new Callback (() => {
 					ModalManager.getInstance().closeLast();
 				}));

@@ -65,9 +65,7 @@ public class TrainingRoomTvScreen : MonoBehaviour {
 			if (!changingScene && this.sessionsToDo != 0) {
 				changingScene = true;
 				common.model.MTalentScout.getInstance().CurrentDriver.CurrentSelectedMiniGame = this.trainingType;
-				if (this.trainingType != common.model.MTrainingSession.SessionType.endurance) {
-					TrainingCameraManager.goToTrainingTrack(this.transform);
-				}
+				TrainingCameraManager.goToTrainingTrack(this.transform);
 			}
 		}
 	}

@@ -155,14 +155,13 @@ public class Utils
     }
 
     /// <summary>
-    /// The part after the colon is tenths of a second, not minutes. Example: 3.47 gives "03:04",
-    /// where 4 tenths is padded by pad2.
+    /// The part after the colon is tenths of a second, not minutes. Example: 3.47 gives "03:4".
     /// </summary>
     public static string formatCountDownSeconds(float time)
     {
         int sec = (int)time;
         int ms = (int)((time - sec) * 10);
-        return (sec != 0 ? pad2(sec) + ":" : "00:" ) + pad2(ms) + string.Empty;
+        return (sec != 0 ? pad2(sec) + ":" : "00:" ) + ms + string.Empty;
     }
 
 	/// <summary>
@@ -722,8 +721,8 @@ public class Utils
 
     public static string hash(string input)
     {
-        // string.GetHashCode is not guaranteed to be the same across runtimes or processes, so
-        // this value is meant for use within one run only.
-        return input.GetHashCode().ToString();
+        // Used for PlayerPrefs keys, so it must be the same in every run: string.GetHashCode is
+        // not on .NET.
+        return md5(input);
     }
 }

@@ -31,5 +31,7 @@ public enum soundFX
 	minigamePerfect,
 	minigameGreat,
 	trafficLightFinal,
-	trafficLightSingle
+	trafficLightSingle,
+	introMinigame,
+	goMinigame
 }

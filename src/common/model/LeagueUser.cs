@@ -1,7 +1,5 @@
-using RaldeNo.LordaRio.REST;
 using UnityEngine;
 using LitJson;
-using RaldeNo.LordaRio.Test;
 
 namespace common.model {
 	/// <summary>

@@ -485,10 +485,6 @@ namespace common.model
             // Condition is read from the other driver's regen state and stored fresh here, which
             // resets this driver's regen baseline to now.
             this.Condition = d.Condition;
-            // Overwrites the baseline just set, while lastEnergyCheck keeps the
-            // already-regenerated value, so regen since that time is counted twice until the next
-            // set.
-            this.LastTimeEnergyCheck = d.LastTimeEnergyCheck;
             this.NumRaces = d.NumRaces;
             this.Nation = d.Nation;
 

@@ -1,8 +1,4 @@
-using RaldeNo.LordaRio.Utility;
-using RaldeNo.LordaRio.REST;
-using RaldeNo.LordaRio.Test;
 using UnityEngine;
-using RaldeNo.LordaRio;
 
 namespace common.model {
 	/// <summary>

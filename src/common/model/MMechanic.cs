@@ -1,9 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using RaldeNo.LordaRio.Utility;
-using common.utility;
-using RaldeNo.LordaRio.Test;
 
 namespace common.model {
 	/// <summary>

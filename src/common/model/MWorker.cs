@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using RaldeNo.LordaRio.Utility;
 using System.Collections.Generic;
 
 namespace common.model {
@@ -37,10 +36,8 @@ namespace common.model {
 		}
 		
 		public MWorker Clone() {
-			// The alerts list is shared by MemberwiseClone, so clearing nm.Alerts clears this list
-			// too before the copy loop.
 			MWorker nm=((MWorker)this.MemberwiseClone());
-			nm.Alerts.Clear();
+			nm.Alerts=new List<string>();
 			foreach (string al in this.Alerts) {
 				nm.Alerts.Add(al);
 			}
@@ -114,8 +111,7 @@ namespace common.model {
 			
 
 			if(isWorking()) {				
-				// Subscribes with no guard, so each call while working adds another per-second
-				// listener.
+				ClockManager.getInstance().SecondListener-=working;
 				ClockManager.getInstance().SecondListener+=working;
 			}
 			
