@@ -18,7 +18,7 @@ public static class Program
 		while (clock.Elapsed.TotalSeconds < limit && !EngineLoop.QuitRequested) {
 			EngineLoop.Frame(1f / 30f);
 			Init init = Init.getInstance();
-			if (init != null && init.statusLabel.text != lastLabel) {
+			if (init != null && !string.IsNullOrEmpty(init.statusLabel.text) && init.statusLabel.text != lastLabel) {
 				lastLabel = init.statusLabel.text;
 				Console.WriteLine("[splash] " + lastLabel + " (" + (int)(init.progbar.value * 100) + "%)");
 			}

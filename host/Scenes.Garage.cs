@@ -44,7 +44,6 @@ public static partial class Scenes
 			GameObject ui = new GameObject("UI Root");
 			ui.layer = 11;
 			ui.AddComponent<UIRoot>();
-			ui.transform.localScale = Vector3.one / 360f;
 			GameObject uiCamGo = Child(ui, "Camera");
 			uiCamGo.layer = 11;
 			Camera uiCamera = uiCamGo.AddComponent<Camera>();
@@ -97,6 +96,8 @@ public static partial class Scenes
 			BuildComponentSlot(MQRComponent.CompType.Chassis, bottom, new Vector3(-2f, 0f, 2f));
 			BuildComponentSlot(MQRComponent.CompType.Engine, bottom, new Vector3(0f, 0f, 3f));
 			BuildComponentSlot(MQRComponent.CompType.Tyres, bottom, new Vector3(2f, 0f, 2f));
+			// UI units (set last: parenting keeps world scale, so children made after would undo it).
+			ui.transform.localScale = Vector3.one / 360f;
 		}
 
 		/// <summary>The bottom bar the selected building fills: details, upgrade and skip buttons, and its label.</summary>
@@ -342,6 +343,8 @@ public static partial class Scenes
 			tab.bottomSprite = Add<UISprite>(go, "Bottom").gameObject;
 			tab.iconSelectedSprite = Add<UISprite>(go, "IconSelected").gameObject;
 			tab.iconNoSelectedSprite = Add<UISprite>(go, "IconNoSelected").gameObject;
+			tab.bottomSprite.SetActive(false);
+			tab.iconSelectedSprite.SetActive(false);
 		}
 
 		/// <summary>A double bar: the current value's foreground and the planned value's behind it.</summary>

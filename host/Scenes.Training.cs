@@ -207,9 +207,9 @@ public static partial class Scenes
 
 		/// <summary>
 		/// The simulator: its manager (an OvertakingSimulator, as the overtaking game casts it), the
-		/// intro camera, the GUI (intro, help pages, the three games' panels, results) and the three
-		/// games' worlds (100 units apart), each with its manager on an active object and its cars and
-		/// props hidden.
+		/// intro camera, the modal stack (for its hard-error alert), the GUI (intro, help pages, the
+		/// three games' panels, results) and the three games' worlds (100 units apart), each with its
+		/// manager on an active object and its cars and props hidden.
 		/// </summary>
 		public static void BuildTrainingTrack()
 		{
@@ -219,6 +219,7 @@ public static partial class Scenes
 			GameObject intro = new GameObject("IntroCamera");
 			intro.AddComponent<Camera>();
 			intro.AddComponent<Animation>();
+			BuildModalManager();
 
 			sim.guiMan = BuildSimulatorGui(sim.gameObject);
 			BuildCurves(sim.guiMan);

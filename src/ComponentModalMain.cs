@@ -377,8 +377,8 @@ public class ComponentModalMain : ModalContentBase
 
 	public void ConfirmRepairComponent(){
 		// Here the money check only chooses between the buy screen and the repair confirmation;
-		// the charge itself happens in StartRepairCar.
-		if (selectedComponent.getRepairCost() > MUser.getInstance ().Money)
+		// the charge itself (the whole car's cost) happens in StartRepairCar.
+		if (currentCar.getRepairCost() > MUser.getInstance ().Money)
 			ModalManager.showBuyModal (false, Translate.l ("market.title.money"));
 		else
 			ModalManager.showCarRepairModal (true);

@@ -206,7 +206,7 @@ public class GarageComponentEle : Building {
 	}
 
 	public override void skipWorking () {
-		ComponentModalMain.SkipUpgradeComponent(compType);
+		ComponentModalMain.SkipUpgradeComponent(compType, false);
 	}
 
 }

@@ -357,7 +357,11 @@ public class LiveryManager : MonoBehaviour {
             equippedLivery = currentFirstId + 2;
         }
         else {
+            // A colour tried on the equipped livery was written into that same object: the saved one
+            // is put back, on the car too.
+            currentCar.CurrentLivery.selectedColorIndex = PlayerPrefs.GetInt(CurrentUserParameters.ppUserLiveryColor, -1);
             equippedColorSlot = currentCar.CurrentLivery.selectedColorIndex;
+            car.ChangeColor(currentCar.CurrentLivery.GetSelectedColorHex());
         }
 
         int selectedPos = Utils.WrapIdAround(equippedLivery, 0, liveries.Length);
@@ -487,8 +491,9 @@ public class LiveryManager : MonoBehaviour {
 
     private void OnUnregisterBuyModalHandler(string id) {
         ModalManager.getInstance().OnUnregisterModal -= OnUnregisterBuyModalHandler;
-        this.OnEnter();
+        // Shown first: OnEnter starts the camera's coroutine, which an inactive object cannot run.
         this.gameObject.SetActive(true);
+        this.OnEnter();
     }
 
     private void EquipColor(GameObject pressedButton) {

@@ -55,14 +55,15 @@ public class ProgressNotification : FinderBaseClass
 		{
 			show = true;
 			credits = CompDriverParameters.getDriverHiringSkipPrice();
-			// Each skip callback also closes the mini modal it was opened from.
-			callback = () => { TalentScoutManager.SkipSearchingDriver(); ModalManager.getInstance().closeLast(); };
+			// Each skip callback first closes the mini modal it was opened from, so the store that
+			// a skip opens when credits are short stays on top.
+			callback = () => { ModalManager.getInstance().closeLast(); TalentScoutManager.SkipSearchingDriver(); };
 		}
 		else if( firstWorker is MHandyMan )
 		{
 			show = true;
 			credits = (( MHandyMan ) firstWorker).CurrentCar().getRepairSkipCost();
-			callback = () => { ComponentModalMain.SkipRepairCar(false); ModalManager.getInstance().closeLast(); };
+			callback = () => { ModalManager.getInstance().closeLast(); ComponentModalMain.SkipRepairCar(false); };
 		}
 		else if( firstWorker is MMechanic )
 		{
@@ -70,13 +71,13 @@ public class ProgressNotification : FinderBaseClass
 			credits = (( MMechanic ) firstWorker).CurrentComponent().getUpgradeSkipCost();
 			// The lambda reads firstWorker when it runs, not when the modal opens, so if the first
 			// worker changes in between, the skip applies to the new one.
-			callback = () => { ComponentModalMain.SkipUpgradeComponent(( ( MMechanic )firstWorker).CompType, false); ModalManager.getInstance().closeLast(); };
+			callback = () => { ModalManager.getInstance().closeLast(); ComponentModalMain.SkipUpgradeComponent(( ( MMechanic )firstWorker).CompType, false); };
 		}
 		else if( firstWorker is MBuilding )
 		{
 			show = true;
 			credits = (( MBuilding ) firstWorker).getUpgradeSkipCost();
-			callback = () => { (( MBuilding ) firstWorker).SkipUpgrade(); ModalManager.getInstance().closeLast(); };
+			callback = () => { ModalManager.getInstance().closeLast(); (( MBuilding ) firstWorker).SkipUpgrade(); };
 		}
 
 		if( show )

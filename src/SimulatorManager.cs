@@ -145,8 +145,8 @@ public class SimulatorManager : MonoBehaviour {
 				} else {
 					Debug.LogError("ERRORE "+json);
 					ModalManager.showMiniModal("genericAlert.title", "genericAlert.message.hardError","genericAlert.button.Ok", MiniModal.MiniModalButtonType.simple, delegate() {
-						MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
 						ModalManager.getInstance().closeLast();
+						MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
 					}, false);
 				}
 			}));

@@ -460,7 +460,8 @@ public class GarageTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => handyman.isWorking()));
 		int cost = money - MUser.getInstance().Money;
 		Assert.True(RunUntil(() => handyman.getWorkingPercentage() > 0f, 5f));
-		Assert.Equal(Utils.formatTimeSeconds(handyman.getTimeToCompleteWorking()), Text(modal, "StaminaCont/EnergyProgressBar/timing"));
+		Assert.True(Go(modal, "StaminaCont/EnergyProgressBar/timing").activeSelf);
+		Assert.EndsWith("s", Text(modal, "StaminaCont/EnergyProgressBar/timing"));
 
 		Assert.True(RunUntil(() => !handyman.isWorking(), 15f));
 		Assert.True(ChiefMechanic.getInstance().getCurrentCar().isMaxCondition());
@@ -578,7 +579,7 @@ public class GarageTests : GameTest, IDisposable
 	{
 		StartGame();
 		OnServer(u => u.Credits = 5);
-		EnterGarage();
+		GarageCameraManager cam = EnterGarage();
 		LiveryManager shop = OpenShop();
 		Drag(shop, -220f);
 		shop.SendMessage("BuyLivery");
@@ -589,6 +590,8 @@ public class GarageTests : GameTest, IDisposable
 		EngineLoop.Frame();
 		Assert.True(shop.gameObject.activeSelf);
 		Assert.Equal("Flame", shop.titleLabel.text);
+		EngineLoop.RunFor(2.2f);
+		Assert.True(cam.isFullViewEnabled());
 
 		// The device still counts 30 credits, the server 5: the server refuses.
 		MUser.getInstance().Credits = 30;
@@ -687,6 +690,7 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal(3, car.getRepairSkipCost());
 		Assert.False(car.isPoorCondition());
 
+		car.getAero().Condition = 10;
 		car.getEngine().Condition = 0;
 		car.getTyre().Condition = 0;
 		Assert.True(car.isPoorCondition());

@@ -26,15 +26,6 @@ public class MainMenuTests : GameTest
 		NotificationPlugin.numOfMessageUnread = 0;
 		AndroidJavaClass.calls.Clear();
 		AmazonInsights.recordedEvents.Clear();
-		// DEV-ONLY until the splash's SoundManager has its players (Scenes.cs, the lead's).
-		EngineLoop.RegisterScene("splash", () => {
-			Scenes.BuildSplash();
-			GameObject sm = GameObject.Find("SoundManager");
-			if (sm != null && sm.transform.FindChild("SFXPlayer") == null) {
-				Scenes.Add<AudioSource>(sm, "MusicPlayer");
-				Scenes.Add<AudioSource>(sm, "SFXPlayer");
-			}
-		});
 	}
 
 	// ---------------------------------------------------------------- set-up and steps
@@ -754,9 +745,6 @@ public class MainMenuTests : GameTest
 		Resync();
 		Resync();
 		EngineLoop.RunFor(1.1f);
-		var f = typeof(ClockManager).GetField("secondClock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		var list = (System.Collections.IList)f.GetValue(ClockManager.getInstance());
-		foreach (Delegate d in list) Console.WriteLine("DBG " + d.Target + " " + d.Method.Name + " " + ReferenceEquals(d.Target, g));
 		int ticks = 0;
 		g.onWorkingEvent += w => ticks++;
 		EngineLoop.RunFor(3f);

@@ -32,6 +32,7 @@ public class RaceTests : GameTest
 
 	void OnLogged(string line)
 	{
+		System.IO.File.AppendAllText("/tmp/racelog.txt", line + "\n");
 		if (line.StartsWith("Exception: ") || line.StartsWith("Error: ")) lock (problems) problems.Add(line);
 	}
 
@@ -67,8 +68,9 @@ public class RaceTests : GameTest
 		MUser.getInstance().CurrentRaceId = id;
 		MUser.getInstance().CurrentRaceType = type;
 		bool confirmed = false;
-		ServerRequest.getInstance().sendConfSubscribeUser((d, r, j) => confirmed = r.isResultOp());
-		Assert.True(RunUntil(() => confirmed), "race not confirmed");
+		string reply = null;
+		ServerRequest.getInstance().sendConfSubscribeUser((d, r, j) => { confirmed = r.isResultOp(); reply = j; });
+		Assert.True(RunUntil(() => confirmed), "race not confirmed: " + reply);
 		MenuScenesManager.getInstance().changingSceneTo(race.getTrack().getTrackScene());
 		Assert.True(RunUntil(() => AlreRoRaceManager.getInstance() != null), "race scene not loaded");
 		return race;

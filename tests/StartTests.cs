@@ -134,6 +134,20 @@ public class StartTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
+	[Fact] // job 104
+	public void LongPauseLogsInAgainAndRefreshesTheMenu()
+	{
+		Assert.True(Boot());
+		lock (ServerStandIn.Game) ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id).Money = 1234;
+		EngineLoop.Pause(true);
+		typeof(ClockManager).GetField("pauseTimestamp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(ClockManager.getInstance(), Utils.getTimestamp() - ClockManager.refreshSeconds - 1);
+		EngineLoop.Pause(false);
+		Assert.Equal("alert.gui.synchronization", ModalManager.getInstance().getModal("miniModal").GetComponent<MiniModal>().text);
+		Assert.True(RunUntil(() => MUser.getInstance().Money == 1234, 5f), "no login after the pause");
+		Assert.True(RunUntil(() => ModalManager.getInstance().getLast() == null, 5f), "sync modal not closed");
+	}
+
 	[Fact] // job 105
 	public void PendingQualityIsAppliedOnceAtStartAndAtQuit()
 	{

@@ -201,6 +201,25 @@ public class TrainingTests : GameTest
 		NoErrors();
 	}
 
+	// JOBS 34: short of money the hire button opens the store: nothing is paid, no search starts.
+	[Fact]
+	public void HiringShortOfMoneyOpensTheStore()
+	{
+		Start();
+		TutorialsSeen();
+		GoTo(MenuScenesManager.Scene.talentScoutRoom);
+		EngineLoop.Frame();
+		MUser.getInstance().Money = 100;
+		int money = ServerUser().Money;
+		Click(Ui("RightWrapper/UpgradeContent/StartUpgradeButton"));
+		Assert.NotNull(Modal("buyModal"));
+		Assert.Null(Modal("confirmHiring"));
+		EngineLoop.RunFor(1f);
+		Assert.False(MTalentScout.getInstance().isWorking());
+		Assert.Equal(money, ServerUser().Money);
+		NoErrors();
+	}
+
 	// ---------------------------------------------------------------- training room
 
 	// JOBS 38: the room shows the driver's panel and the first-visit tutorial; the floating HUD
@@ -356,6 +375,24 @@ public class TrainingTests : GameTest
 		Click(Gui("Help/CloseButton"));
 		Assert.False(Gui("Help/CenterLeftAnchor/ill_curveability/2").activeSelf);
 		Assert.True(Gui("Intro").activeSelf);
+		NoErrors();
+	}
+
+	// JOBS 41: a start the server refuses (its driver too tired) ends in the hard-error alert,
+	// whose button goes back to the main menu; the game does not start.
+	[Fact]
+	public void SessionRefusedByTheServerGoesBackToTheMainMenu()
+	{
+		EnterSimulator(MTrainingSession.SessionType.straightAbility);
+		Click(Gui("Help/CloseButton"));
+		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		ServerUser().Driver.SetCondition(15, GameServer.Clock.Now());
+		StartFromIntro();
+		Assert.True(RunUntil(() => Modal("miniModal") != null, 5f));
+		Assert.Equal(Translate.l("genericAlert.message.hardError"), MiniModalText());
+		Assert.False(m.startButton.isEnabled);
+		ClickMiniModal("SimpleButton");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu", 3f));
 		NoErrors();
 	}
 

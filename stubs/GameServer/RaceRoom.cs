@@ -24,8 +24,8 @@ namespace GameServer
 	/// </summary>
 	public sealed class RaceRoom : IDisposable
 	{
-		/// <summary>Seconds from a race's first subscriber to its start.</summary>
-		public const int StartDelay = 30;
+		/// <summary>Seconds from a race's first subscriber to its start (tests shorten it).</summary>
+		public static int StartDelay = 30;
 		public const int MaxUsers = 5;
 		/// <summary>Seconds for the regulations after the start (the race's deltaAssembly), and slack for the request's trip.</summary>
 		public const int Assembly = 30, AssemblySlack = 15;

@@ -316,13 +316,14 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- messages by reflection
 
-        static readonly Dictionary<(Type, string, bool), MethodInfo> s_Methods = new Dictionary<(Type, string, bool), MethodInfo>();
+        static readonly Dictionary<(Type, string, bool, Type), MethodInfo> s_Methods = new Dictionary<(Type, string, bool, Type), MethodInfo>();
 
         // The most-derived method of that name (any access, base classes included) taking no argument,
-        // or, when an argument is given, one parameter (preferred) or none.
-        static MethodInfo FindMethod(Type type, string name, bool withArg)
+        // or, when an argument is given, one parameter (preferred: the overload whose parameter takes the
+        // argument's type) or none.
+        static MethodInfo FindMethod(Type type, string name, bool withArg, Type argType = null)
         {
-            var key = (type, name, withArg);
+            var key = (type, name, withArg, argType);
             MethodInfo found;
             if (s_Methods.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
@@ -331,9 +332,10 @@ namespace UnityEngine
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (m.Name != name || m.IsGenericMethodDefinition) continue;
-                    int n = m.GetParameters().Length;
-                    if (n == 0 && none == null) none = m;
-                    else if (n == 1 && one == null) one = m;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length == 0 && none == null) none = m;
+                    else if (ps.Length == 1 && (one == null || (argType != null && !one.GetParameters()[0].ParameterType.IsAssignableFrom(argType)
+                        && ps[0].ParameterType.IsAssignableFrom(argType)))) one = m;
                 }
                 found = withArg ? (one ?? none) : none;
             }
@@ -345,7 +347,7 @@ namespace UnityEngine
         // returns IEnumerator runs as a coroutine. Returns whether a method was found.
         static bool CallMessage(MonoBehaviour mb, string name, object arg, bool hasArg)
         {
-            MethodInfo m = FindMethod(mb.GetType(), name, hasArg);
+            MethodInfo m = FindMethod(mb.GetType(), name, hasArg, arg == null ? null : arg.GetType());
             if (m == null) return false;
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
             object result;

@@ -213,11 +213,9 @@ namespace common.model
 				writer.WritePropertyName( "tyres_id" );
 				writer.Write( tyre.Id );
 				writer.WritePropertyName( "livery_id" );
-				// Reads the field, not the property, so it throws if CurrentLivery was never read
-				// or set.
-				writer.Write( currentLivery.id );
+				writer.Write( CurrentLivery.id );
 				writer.WritePropertyName( "color_id" );
-				writer.Write( currentLivery.GetSelectedColorIndex() );
+				writer.Write( CurrentLivery.GetSelectedColorIndex() );
 				writer.WritePropertyName( "driver_id" );
 				writer.Write( MTalentScout.getInstance().getDriver().Id );
 			writer.WriteObjectEnd();
