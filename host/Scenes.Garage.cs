@@ -32,24 +32,12 @@ public static partial class Scenes
 			view.transform.LookAt(Vector3.zero);
 			hq.transform.LookAt(Vector3.zero);
 
-			GameObject camGo = new GameObject("Main Camera");
-			camGo.tag = "MainCamera";
-			Camera gameCamera = camGo.AddComponent<Camera>();
-			gameCamera.cullingMask = ~(1 << 11);
-			camGo.AddComponent<UICamera>();
-			GarageCameraManager camMan = camGo.AddComponent<GarageCameraManager>();
+			GarageCameraManager camMan = BuildMainCamera<GarageCameraManager>();
 			camMan.StartTransform = hq.transform;
 			camMan.StartTargetTransform = view.transform;
 
-			GameObject ui = new GameObject("UI Root");
-			ui.layer = 11;
-			ui.AddComponent<UIRoot>();
-			GameObject uiCamGo = Child(ui, "Camera");
-			uiCamGo.layer = 11;
-			Camera uiCamera = uiCamGo.AddComponent<Camera>();
-			uiCamera.cullingMask = 1 << 11;
-			uiCamera.orthographic = true;
-			uiCamGo.AddComponent<UICamera>();
+			GameObject uiCamGo = BuildUiRoot();
+			GameObject ui = uiCamGo.transform.parent.gameObject;
 			Child(ui, "HUDRoot").AddComponent<MyGPTHUDRoot>();
 			camMan.bgSprite = Add<UISprite>(ui, "Background");
 			// The back button stays shown in the full car view (only the buttons panel fades out).
@@ -64,17 +52,8 @@ public static partial class Scenes
 
 			GameObject notifications = Child(ui, "NotificationPanel");
 			camMan.notificationPanel = notifications.AddComponent<UIPanel>();
-			NotificationManager nm = notifications.AddComponent<NotificationManager>();
-			nm.GameCamera = gameCamera;
-			nm.uiCamera = uiCamera;
-			GameObject templates = Child(ui, "Prefabs");
-			templates.SetActive(false);
-			nm.ProgressNotificationPrefab = BuildProgressNotification(templates);
-			nm.CompleteNotificationPrefab = BuildCompleteNotification(templates);
-			nm.HUDprefab = Child(templates, "HUDText");
-			nm.HUDprefab.AddComponent<HUDText>();
-
-			BuildGarageHud(ui);
+			BuildNotifications(notifications, ui, camMan.GetComponent<Camera>(), uiCamGo.GetComponent<Camera>());
+			BuildStatusHud(Child(ui, "HUD"));
 
 			GameObject car = BuildCar();
 			camMan.target = car.transform;
@@ -98,85 +77,6 @@ public static partial class Scenes
 			BuildComponentSlot(MQRComponent.CompType.Tyres, bottom, new Vector3(2f, 0f, 2f));
 			// UI units (set last: parenting keeps world scale, so children made after would undo it).
 			ui.transform.localScale = Vector3.one / 360f;
-		}
-
-		/// <summary>The bottom bar the selected building fills: details, upgrade and skip buttons, and its label.</summary>
-		static GameObject BuildBottomButtons(GameObject panel)
-		{
-			GameObject bottom = Child(panel, "BottomButtonWrapper");
-			bottom.AddComponent<FinderBaseClass>();
-			bottom.AddComponent<UILinearLayout>();
-			GameObject details = Child(bottom, "1BuildingDetailsButton");
-			Add<UISprite>(details, "Background");
-			Add<UISprite>(details, "Image");
-			Add<UILabel>(details, "Label");
-			details.AddComponent<UILinearLayoutElement>();
-			details.AddComponent<BuildingDetailsScript>();
-			GameObject upgrade = Child(bottom, "2BuildingUpgradeButton");
-			Add<UISprite>(upgrade, "Background");
-			Add<UISprite>(upgrade, "Image");
-			Add<UISprite>(upgrade, "DecoSprite");
-			Add<UILabel>(upgrade, "Label");
-			Add<UILabel>(upgrade, "Money/Amount");
-			Add<UISprite>(upgrade, "Money/Sprite");
-			upgrade.AddComponent<UILinearLayoutElement>();
-			upgrade.AddComponent<BuildingUpgradeScript>();
-			GameObject skip = Child(bottom, "3BuildingSkipButton");
-			Add<UISprite>(skip, "Background");
-			Add<UISprite>(skip, "Image");
-			Add<UILabel>(skip, "Label");
-			Add<UILabel>(skip, "Money");
-			skip.AddComponent<UILinearLayoutElement>();
-			skip.AddComponent<BuildingSkipScript>();
-			Add<UILabel>(bottom, "BuildingLabel");
-			return bottom;
-		}
-
-		/// <summary>The progress badge over a working building: icon, time label and progress bar.</summary>
-		static GameObject BuildProgressNotification(GameObject templates)
-		{
-			GameObject go = Child(templates, "ProgressNotification");
-			Add<UISprite>(go, "Background");
-			Add<UISprite>(go, "SpriteDeco");
-			Add<UISprite>(go, "Sprite");
-			Add<UILabel>(go, "Label");
-			Add<UISprite>(go, "Border");
-			UISlider bar = Add<UISlider>(go, "Progress Bar");
-			bar.foregroundWidget = Add<UISprite>(go, "Progress Bar/Foreground");
-			go.AddComponent<UIFollowTarget>();
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<ProgressNotification>();
-			return go;
-		}
-
-		/// <summary>The counter of finished work over a building.</summary>
-		static GameObject BuildCompleteNotification(GameObject templates)
-		{
-			GameObject go = Child(templates, "CompleteNotification");
-			Add<UILabel>(go, "Label");
-			go.AddComponent<UIFollowTarget>();
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<CompleteNotification>();
-			return go;
-		}
-
-		/// <summary>The top bars: user, driver and car status, with the car's repair and skip buttons.</summary>
-		static void BuildGarageHud(GameObject ui)
-		{
-			GameObject hud = Child(ui, "HUD");
-			hud.AddComponent<GUIDataManager>();
-			Add<UILabel>(hud, "TopCenterButtonWrapper/UserStatusWrapper/NameLabel");
-			Add<UILabel>(hud, "TopCenterButtonWrapper/UserStatusWrapper/LevelLabel");
-			Add<UISlider>(hud, "TopCenterButtonWrapper/UserStatusWrapper/LevelProgBar");
-			Child(hud, "TopRightButtonWrapper/_1DriverStatusWrapper/repairButton").AddComponent<GUIButton>().type = GUIButton.Type.driver;
-			Add<UILabel>(hud, "TopRightButtonWrapper/_1DriverStatusWrapper/StatusLabel");
-			Add<UISlider>(hud, "TopRightButtonWrapper/_1DriverStatusWrapper/LevelProgBar");
-			Child(hud, "TopRightButtonWrapper/_2CarStatusWrapper/repairButton").AddComponent<GUIButton>().type = GUIButton.Type.car;
-			GUIButton skip = Child(hud, "TopRightButtonWrapper/_2CarStatusWrapper/skipButton").AddComponent<GUIButton>();
-			skip.type = GUIButton.Type.car;
-			skip.skip = true;
-			Add<UILabel>(hud, "TopRightButtonWrapper/_2CarStatusWrapper/StatusLabel");
-			Add<UISlider>(hud, "TopRightButtonWrapper/_2CarStatusWrapper/LevelProgBar");
 		}
 
 		/// <summary>

@@ -44,12 +44,7 @@ public static partial class Scenes
 		{
 			if (ClockManager.getInstance() == null) BuildPersistent();
 
-			GameObject camGo = new GameObject("Main Camera");
-			camGo.tag = "MainCamera";
-			Camera gameCamera = camGo.AddComponent<Camera>();
-			gameCamera.cullingMask = ~(1 << 11);
-			camGo.AddComponent<UICamera>();
-			MainMenuCameraManager cm = camGo.AddComponent<MainMenuCameraManager>();
+			MainMenuCameraManager cm = BuildMainCamera<MainMenuCameraManager>();
 			GameObject views = new GameObject("CameraViews");
 			cm.StartTransform = Point(views, "Start", new Vector3(0f, 40f, -90f));
 			cm.StartTargetTransform = Point(views, "HQ", new Vector3(0f, 18f, -45f));
@@ -58,16 +53,8 @@ public static partial class Scenes
 			cm.TalentTargetTransform = Point(views, "TalentScoutView", new Vector3(0f, 4f, 12f));
 			cm.GateTargetTransform = Point(views, "GateView", new Vector3(0f, 3f, -20f));
 
-			GameObject ui = new GameObject("UI Root");
-			ui.layer = 11;
-			ui.AddComponent<UIRoot>();
-			ui.transform.localScale = Vector3.one / 360f;
-			GameObject uiCamGo = Child(ui, "Camera");
-			uiCamGo.layer = 11;
-			Camera uiCamera = uiCamGo.AddComponent<Camera>();
-			uiCamera.cullingMask = 1 << 11;
-			uiCamera.orthographic = true;
-			uiCamGo.AddComponent<UICamera>();
+			GameObject uiCamGo = BuildUiRoot();
+			uiCamGo.transform.parent.localScale = Vector3.one / 360f;
 			GameObject anchor = Child(uiCamGo, "Anchor");
 
 			GameObject backdrop = Child(anchor, "BackgroundPanel");
@@ -76,29 +63,29 @@ public static partial class Scenes
 
 			GameObject buttons = Child(anchor, "ButtonsPanel");
 			buttons.AddComponent<UIPanel>();
-			BuildHud(buttons);
+			BuildStatusHud(buttons);
+			GameObject money = Child(buttons, "TopLeftButtonWrapper");
+			money.AddComponent<TDCWrapper>();
+			HudButton(money, "CoinsWrapper", GUIButton.Type.money, false);
+			Add<UILabel>(money, "CoinsWrapper/Label");
+			HudButton(money, "CreditsWrapper", GUIButton.Type.credits, false);
+			Add<UILabel>(money, "CreditsWrapper/Label");
 			GameObject bottom = BuildBottomButtons(buttons);
 
 			GameObject notifications = Child(anchor, "NotificationsPanel");
 			notifications.AddComponent<UIPanel>();
 			notifications.AddComponent<GOState>();
-			NotificationManager nm = notifications.AddComponent<NotificationManager>();
-			nm.GameCamera = gameCamera;
-			nm.uiCamera = uiCamera;
-			GameObject templates = Child(anchor, "Prefabs");
-			templates.SetActive(false);
-			nm.ProgressNotificationPrefab = BuildProgressBadge(templates);
-			nm.CompleteNotificationPrefab = BuildCompleteBadge(templates);
-			nm.HUDprefab = Child(templates, "HUDText");
-			nm.HUDprefab.AddComponent<HUDText>();
+			BuildNotifications(notifications, anchor, cm.GetComponent<Camera>(), uiCamGo.GetComponent<Camera>());
 			Child(anchor, "HUDTextRoot").AddComponent<MyGPTHUDRoot>();
 
 			GameObject modals = Child(anchor, "ModalsPanel");
 			ModalManager mm = modals.AddComponent<ModalManager>();
 			mm.NotificationsPanel = notifications;
 			Child(modals, "ModalContentWrapper");
+			ModalsParts.BuildMenuButtons(buttons, modals);
 
-			new GameObject("NotificationPlugin").AddComponent<NotificationPlugin>();
+			NotificationPlugin push = new GameObject("NotificationPlugin").AddComponent<NotificationPlugin>();
+			push.not = buttons.transform.FindChild("ChallengeHistoryButton/notification").gameObject;
 
 			GameObject hq = new GameObject("Buildings");
 			GarageBuilding garage = Add<GarageBuilding>(hq, "Garage");
@@ -175,108 +162,6 @@ public static partial class Scenes
 		{
 			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			go.AddComponent<Renderer>();
-			return go;
-		}
-
-		/// <summary>
-		/// The top HUD (GUIDataManager): user (opens the profile), driver energy (its button offers
-		/// the credits skip) and car (repair, or skip while repairing); money and credits
-		/// (TDCWrapper), each opening the store.
-		/// </summary>
-		static void BuildHud(GameObject hud)
-		{
-			hud.AddComponent<GUIDataManager>();
-			string user = "TopCenterButtonWrapper/UserStatusWrapper";
-			HudButton(hud, user, GUIButton.Type.user, false);
-			Add<UILabel>(hud, user + "/NameLabel");
-			Add<UILabel>(hud, user + "/LevelLabel");
-			Add<UISlider>(hud, user + "/LevelProgBar");
-			string driver = "TopRightButtonWrapper/_1DriverStatusWrapper/";
-			HudButton(hud, driver + "repairButton", GUIButton.Type.driver, false);
-			Add<UILabel>(hud, driver + "StatusLabel");
-			Add<UISlider>(hud, driver + "LevelProgBar");
-			string car = "TopRightButtonWrapper/_2CarStatusWrapper/";
-			HudButton(hud, car + "repairButton", GUIButton.Type.car, false);
-			HudButton(hud, car + "skipButton", GUIButton.Type.car, true);
-			Add<UILabel>(hud, car + "StatusLabel");
-			Add<UISlider>(hud, car + "LevelProgBar");
-			GameObject money = Child(hud, "TopLeftButtonWrapper");
-			money.AddComponent<TDCWrapper>();
-			HudButton(money, "CoinsWrapper", GUIButton.Type.money, false);
-			Add<UILabel>(money, "CoinsWrapper/Label");
-			HudButton(money, "CreditsWrapper", GUIButton.Type.credits, false);
-			Add<UILabel>(money, "CreditsWrapper/Label");
-		}
-
-		static void HudButton(GameObject parent, string path, GUIButton.Type type, bool skip)
-		{
-			GameObject go = Child(parent, path);
-			go.AddComponent<BoxCollider>();
-			GUIButton b = go.AddComponent<GUIButton>();
-			b.type = type;
-			b.skip = skip;
-		}
-
-		/// <summary>
-		/// The bottom bar the selected building fills: details, upgrade and skip buttons, and its
-		/// label. It starts shown (the buttons find their parts in Awake); unselecting hides it.
-		/// </summary>
-		static GameObject BuildBottomButtons(GameObject panel)
-		{
-			GameObject bottom = Child(panel, "BottomButtonWrapper");
-			bottom.AddComponent<FinderBaseClass>();
-			bottom.AddComponent<UILinearLayout>();
-			GameObject details = Child(bottom, "1BuildingDetailsButton");
-			details.AddComponent<BoxCollider>();
-			Add<UISprite>(details, "Background");
-			Add<UISprite>(details, "Image");
-			Add<UILabel>(details, "Label");
-			details.AddComponent<BuildingDetailsScript>();
-			GameObject upgrade = Child(bottom, "2BuildingUpgradeButton");
-			upgrade.AddComponent<BoxCollider>();
-			Add<UISprite>(upgrade, "Background");
-			Add<UISprite>(upgrade, "Image");
-			Add<UISprite>(upgrade, "DecoSprite");
-			Add<UILabel>(upgrade, "Label");
-			Add<UILabel>(upgrade, "Money/Amount");
-			Add<UISprite>(upgrade, "Money/Sprite");
-			upgrade.AddComponent<BuildingUpgradeScript>();
-			GameObject skip = Child(bottom, "3BuildingSkipButton");
-			skip.AddComponent<BoxCollider>();
-			Add<UISprite>(skip, "Background");
-			Add<UISprite>(skip, "Image");
-			Add<UILabel>(skip, "Label");
-			Add<UILabel>(skip, "Money");
-			skip.AddComponent<BuildingSkipScript>();
-			Add<UILabel>(bottom, "BuildingLabel");
-			return bottom;
-		}
-
-		/// <summary>The badge over a building at work: icon, time left and progress bar.</summary>
-		static GameObject BuildProgressBadge(GameObject templates)
-		{
-			GameObject go = Child(templates, "ProgressNotification");
-			Add<UISprite>(go, "Background");
-			Add<UISprite>(go, "SpriteDeco");
-			Add<UISprite>(go, "Sprite");
-			Add<UILabel>(go, "Label");
-			Add<UISprite>(go, "Border");
-			UISlider bar = Add<UISlider>(go, "Progress Bar");
-			bar.foregroundWidget = Add<UISprite>(go, "Progress Bar/Foreground");
-			go.AddComponent<UIFollowTarget>();
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<ProgressNotification>();
-			return go;
-		}
-
-		/// <summary>The counter of finished work over a building.</summary>
-		static GameObject BuildCompleteBadge(GameObject templates)
-		{
-			GameObject go = Child(templates, "CompleteNotification");
-			Add<UILabel>(go, "Label");
-			go.AddComponent<UIFollowTarget>();
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<CompleteNotification>();
 			return go;
 		}
 
@@ -364,6 +249,10 @@ public static partial class Scenes
 			Add<UILabel>(go, "usernameLabel");
 			Add<UIInput>(go, "usernameTextEdit");
 			Add<UISprite>(go, "EditButton/editSprite");
+			UIButtonMessage edit = Add<UIButtonMessage>(go, "EditButton");
+			edit.gameObject.AddComponent<BoxCollider>();
+			edit.target = go;
+			edit.functionName = "OnEditUsernameButtonClick";
 			Add<UILabel>(go, "realnameLabel");
 			Add<UILabel>(go, "LevelCont/levelLabel");
 			Add<UISlider>(go, "LevelCont/levelProgBar");

@@ -39,50 +39,22 @@ public static partial class Scenes
 
 		/// <summary>
 		/// A menu scene's cameras: the main camera (with the scene's camera manager, its start and
-		/// target transforms and the backdrop it fades) and the layer-11 UI camera; the modal stack.
-		/// Returns the UI camera's object, under which the scene's UI goes.
+		/// target transforms and the backdrop it fades) and the UI camera with the HUD; the modal
+		/// stack. Returns the UI camera's object, under which the scene's UI goes.
 		/// </summary>
-		static GameObject MenuCameras(MenuCameraManager cm)
+		static GameObject MenuCameras<T>(out T cm) where T : MenuCameraManager
 		{
-			cm.gameObject.name = "Main Camera";
-			cm.gameObject.tag = "MainCamera";
-			cm.gameObject.AddComponent<Camera>();
-			cm.gameObject.AddComponent<UICamera>();
+			cm = BuildMainCamera<T>();
 			cm.StartTransform = new GameObject("CameraStart").transform;
 			cm.StartTransform.position = new Vector3(0f, 6f, -30f);
 			cm.StartTargetTransform = new GameObject("CameraTarget").transform;
 			cm.StartTargetTransform.position = new Vector3(0f, 2f, -8f);
 
-			GameObject ui = new GameObject("UI Root");
-			ui.layer = 11;
-			GameObject uiCam = Child(ui, "Camera");
-			uiCam.layer = 11;
-			uiCam.AddComponent<Camera>().cullingMask = 1 << 11;
-			uiCam.AddComponent<UICamera>();
+			GameObject uiCam = BuildUiRoot();
 			cm.bgSprite = Add<UISprite>(uiCam, "Background");
 			BuildModalManager();
-			BuildHud(uiCam);
+			BuildStatusHud(Child(uiCam, "HUD"));
 			return uiCam;
-		}
-
-		/// <summary>The top HUD (GUIDataManager): user, driver energy (its button offers the credits skip) and car.</summary>
-		static void BuildHud(GameObject parent)
-		{
-			GameObject hud = Child(parent, "HUD");
-			hud.AddComponent<GUIDataManager>();
-			string user = "TopCenterButtonWrapper/UserStatusWrapper/";
-			Add<UILabel>(hud, user + "NameLabel");
-			Add<UILabel>(hud, user + "LevelLabel");
-			Add<UISlider>(hud, user + "LevelProgBar");
-			string driver = "TopRightButtonWrapper/_1DriverStatusWrapper/";
-			Button(hud, driver + "repairButton", null, null).AddComponent<GUIButton>().type = GUIButton.Type.driver;
-			Add<UILabel>(hud, driver + "StatusLabel");
-			Add<UISlider>(hud, driver + "LevelProgBar");
-			string car = "TopRightButtonWrapper/_2CarStatusWrapper/";
-			Child(hud, car + "repairButton");
-			Child(hud, car + "skipButton");
-			Add<UILabel>(hud, car + "StatusLabel");
-			Add<UISlider>(hud, car + "LevelProgBar");
 		}
 
 		/// <summary>A driver panel (Utils.refreshDriverSkills / refreshCompareDriverSkill / refreshDriverData paths).</summary>
@@ -125,8 +97,8 @@ public static partial class Scenes
 		/// </summary>
 		public static void BuildTalentScoutRoom()
 		{
-			TalentScoutCameraManager cm = new GameObject().AddComponent<TalentScoutCameraManager>();
-			GameObject ui = MenuCameras(cm);
+			TalentScoutCameraManager cm;
+			GameObject ui = MenuCameras(out cm);
 			Button(ui, "BackButton", cm.gameObject, "GoToMainMenu");
 
 			GameObject go = new GameObject("TalentScoutManager");
@@ -163,8 +135,8 @@ public static partial class Scenes
 		/// </summary>
 		public static void BuildTrainingRoom()
 		{
-			TrainingCameraManager cm = new GameObject().AddComponent<TrainingCameraManager>();
-			GameObject ui = MenuCameras(cm);
+			TrainingCameraManager cm;
+			GameObject ui = MenuCameras(out cm);
 			cm.TrainingTrackTransform = new GameObject("SimulatorView").transform;
 			cm.TrainingTrackTransform.position = new Vector3(8f, 2f, -4f);
 			cm.TrainingTrackTargetTransform = new GameObject("TrainingTrackView").transform;

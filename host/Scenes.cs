@@ -48,7 +48,7 @@ public static partial class Scenes
 		new GameObject("ClockManager").AddComponent<ClockManager>();
 		GameObject sound = new GameObject("SoundManager");
 		sound.AddComponent<SoundManager>();
-		Add<AudioSource>(sound, "MusicPlayer");
+		Add<AudioSource>(sound, "MusicPlayer").clip = (AudioClip)Resources.Load("Music/theme", typeof(AudioClip));
 		Add<AudioSource>(sound, "SFXPlayer");
 	}
 
@@ -88,11 +88,139 @@ public static partial class Scenes
 		w.title = Add<UILabel>(go, "title");
 		go.AddComponent<MiniModal>();
 		Add<UILabel>(go, "text");
-		Child(go, "CloseButton");
+		w.CloseButton = Add<UISprite>(go, "CloseButton");
 		Add<UILabel>(go, "Buttons/SimpleButton/Label");
 		Add<UILabel>(go, "Buttons/CurrencyButton/Label");
 		Add<UILabel>(go, "Buttons/CurrencyButton/price");
 		Add<UISprite>(go, "Buttons/CurrencyButton/currencySprite");
 		return go;
+	}
+
+	// ---------------------------------------------------------------- parts of the menu scenes (HQ, garage, rooms)
+
+	/// <summary>A menu scene's main camera (tagged; the UI layer 11 left to the UI camera) with its camera manager.</summary>
+	static T BuildMainCamera<T>() where T : MenuCameraManager
+	{
+		GameObject go = new GameObject("Main Camera");
+		go.tag = "MainCamera";
+		go.AddComponent<Camera>().cullingMask = ~(1 << 11);
+		go.AddComponent<UICamera>();
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>The UI root on layer 11 and its orthographic UI camera; returns the camera's object.</summary>
+	static GameObject BuildUiRoot()
+	{
+		GameObject ui = new GameObject("UI Root");
+		ui.layer = 11;
+		ui.AddComponent<UIRoot>();
+		GameObject cam = Child(ui, "Camera");
+		cam.layer = 11;
+		Camera c = cam.AddComponent<Camera>();
+		c.cullingMask = 1 << 11;
+		c.orthographic = true;
+		cam.AddComponent<UICamera>();
+		return cam;
+	}
+
+	/// <summary>
+	/// The top HUD (GUIDataManager) on hud: user (opens the profile), driver energy (its button offers
+	/// the credits skip) and car (repair, or skip while repairing).
+	/// </summary>
+	static void BuildStatusHud(GameObject hud)
+	{
+		hud.AddComponent<GUIDataManager>();
+		string user = "TopCenterButtonWrapper/UserStatusWrapper";
+		HudButton(hud, user, GUIButton.Type.user, false);
+		Add<UILabel>(hud, user + "/NameLabel");
+		Add<UILabel>(hud, user + "/LevelLabel");
+		Add<UISlider>(hud, user + "/LevelProgBar");
+		string driver = "TopRightButtonWrapper/_1DriverStatusWrapper/";
+		HudButton(hud, driver + "repairButton", GUIButton.Type.driver, false);
+		Add<UILabel>(hud, driver + "StatusLabel");
+		Add<UISlider>(hud, driver + "LevelProgBar");
+		string car = "TopRightButtonWrapper/_2CarStatusWrapper/";
+		HudButton(hud, car + "repairButton", GUIButton.Type.car, false);
+		HudButton(hud, car + "skipButton", GUIButton.Type.car, true);
+		Add<UILabel>(hud, car + "StatusLabel");
+		Add<UISlider>(hud, car + "LevelProgBar");
+	}
+
+	static void HudButton(GameObject parent, string path, GUIButton.Type type, bool skip)
+	{
+		GameObject go = Child(parent, path);
+		go.AddComponent<BoxCollider>();
+		GUIButton b = go.AddComponent<GUIButton>();
+		b.type = type;
+		b.skip = skip;
+	}
+
+	/// <summary>
+	/// The bottom bar the selected building (or garage slot) fills: details, upgrade and skip
+	/// buttons, and its label. It starts shown (the buttons find their parts in Awake).
+	/// </summary>
+	static GameObject BuildBottomButtons(GameObject panel)
+	{
+		GameObject bottom = Child(panel, "BottomButtonWrapper");
+		bottom.AddComponent<FinderBaseClass>();
+		bottom.AddComponent<UILinearLayout>();
+		GameObject details = BottomButton(bottom, "1BuildingDetailsButton");
+		Add<UILabel>(details, "Label");
+		details.AddComponent<BuildingDetailsScript>();
+		GameObject upgrade = BottomButton(bottom, "2BuildingUpgradeButton");
+		Add<UISprite>(upgrade, "DecoSprite");
+		Add<UILabel>(upgrade, "Label");
+		Add<UILabel>(upgrade, "Money/Amount");
+		Add<UISprite>(upgrade, "Money/Sprite");
+		upgrade.AddComponent<BuildingUpgradeScript>();
+		GameObject skip = BottomButton(bottom, "3BuildingSkipButton");
+		Add<UILabel>(skip, "Label");
+		Add<UILabel>(skip, "Money");
+		skip.AddComponent<BuildingSkipScript>();
+		Add<UILabel>(bottom, "BuildingLabel");
+		return bottom;
+	}
+
+	static GameObject BottomButton(GameObject bottom, string name)
+	{
+		GameObject go = Child(bottom, name);
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UILinearLayoutElement>();
+		Add<UISprite>(go, "Background");
+		Add<UISprite>(go, "Image");
+		return go;
+	}
+
+	/// <summary>
+	/// The work badges' manager on panel, its templates (hidden, under templatesParent): the
+	/// progress badge (icon, time left, progress bar), the counter of finished work, the HUD text.
+	/// </summary>
+	static NotificationManager BuildNotifications(GameObject panel, GameObject templatesParent, Camera gameCamera, Camera uiCamera)
+	{
+		NotificationManager nm = panel.AddComponent<NotificationManager>();
+		nm.GameCamera = gameCamera;
+		nm.uiCamera = uiCamera;
+		GameObject templates = Child(templatesParent, "Prefabs");
+		templates.SetActive(false);
+		GameObject progress = Child(templates, "ProgressNotification");
+		Add<UISprite>(progress, "Background");
+		Add<UISprite>(progress, "SpriteDeco");
+		Add<UISprite>(progress, "Sprite");
+		Add<UILabel>(progress, "Label");
+		Add<UISprite>(progress, "Border");
+		Add<UISlider>(progress, "Progress Bar").foregroundWidget = Add<UISprite>(progress, "Progress Bar/Foreground");
+		progress.AddComponent<UIFollowTarget>();
+		progress.AddComponent<BoxCollider>();
+		progress.AddComponent<ProgressNotification>();
+		nm.ProgressNotificationPrefab = progress;
+		GameObject done = Child(templates, "CompleteNotification");
+		Add<UILabel>(done, "Label");
+		done.AddComponent<UIFollowTarget>();
+		done.AddComponent<BoxCollider>();
+		done.AddComponent<CompleteNotification>();
+		nm.CompleteNotificationPrefab = done;
+		nm.HUDprefab = Child(templates, "HUDText");
+		nm.HUDprefab.AddComponent<HUDText>();
+		return nm;
 	}
 }

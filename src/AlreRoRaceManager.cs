@@ -29,16 +29,11 @@ public class AlreRoRaceManager : MonoBehaviour {
 	int score;
     public int getScore()
     {
-        // Returns the stored value scaled back by 100/23; integer division truncates both ways, so
-        // a round trip through setScore can lose up to a few points (setScore(50) stores 11,
-        // getScore then returns 47).
-        return score * 100 / 23;
+        return score / 23;
     }
     public void setScore(int myValue)
     {
-        // Stores the value scaled by 23/100 with integer truncation, so any input below 5 is
-        // stored as 0.
-        this.score = myValue * 23 / 100;
+        this.score = myValue * 23;
     }
 
     Color _accuracyColor;
@@ -199,10 +194,8 @@ public class AlreRoRaceManager : MonoBehaviour {
 			this.currentUserId = this.fakeUserId;
 
 			this.currentRace = new MRace ();
-			this.currentRace.setTrack (Tracks.getTrackById(7));
-			// loadFakeLaps replaces currentRace with a new MRace, so the track set just above is
-			// overwritten by an empty MTrack.
 			loadFakeLaps ();
+			this.currentRace.setTrack (Tracks.getTrackById(7));
 			// Vehicles are placed on startGridPoints, which initCircuit already sized with
 			// vehicleNum; loadFakeVehicle must use the same count.
 			loadFakeVehicle ();
@@ -613,8 +606,8 @@ public class AlreRoRaceManager : MonoBehaviour {
         foreach (GameObject v in this.vehicles)
         {
             vComp = v.GetComponent<AlreRoVehicle>();
-            // Lap 0 means the car has not crossed the line yet and has no lap to time.
-            if (vComp.currentLapNum > 0)
+            // Lap 0 means the car has not crossed the line yet, and past the last lap it has finished: no lap to time.
+            if (vComp.currentLapNum > 0 && vComp.currentLapNum <= this.currentRace.getTotalLaps())
             {
                 vComp.CurrentLapTimeSeconds = this.getTimeForVehicleAndLap(vComp.userId, vComp.currentLapNum);
             }

@@ -275,9 +275,6 @@ public class CurveMiniGame : IMiniGame {
 		if (this.pathLineRenderer!=null) {
 			this.pathLineRenderer.SetVertexCount(0);
 		}
-		if (this.scoreLineRenderer!=null) {
-			this.scoreLineRenderer.SetVertexCount(0);
-		}
 		if (this.inputLineRenderer!=null) {
 			this.inputLineRenderer.SetVertexCount(0);
 		}

@@ -93,8 +93,7 @@ public class InifiniteScrollView : MonoBehaviour
                 {
                     prevMod = mod;
                     prevCurrentAngle = currentAngle;
-                    // C# % keeps the sign of currentAngle, so mod is negative for negative angles.
-                    mod = currentAngle % angleStep;
+                    mod = ((currentAngle % angleStep) + angleStep) % angleStep;
                     if (mod != 0)
                     {
                         if (mod > angleStep / 2)

@@ -393,7 +393,7 @@ public class LevelSelectionManager : FinderBaseClass
                 lastTimeCheck = Time.time;
                 // This is checked before countDown is recomputed, so it uses the value from the
                 // previous tick after its decrement.
-                if (countDown == countDownTimeout) {
+                if (countDown <= countDownTimeout) {
                     socket.getInstance().closingSocket();
                     ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, delegate()
                     {

@@ -3,7 +3,7 @@ using UnityEngine;
 public class OpenUserModalButton : MonoBehaviour {
 	
 	void OnClick(){
-		if(LevelSelectionManager.getInstance() != null)
+		if(MenuScenesManager.getInstance().getCurrentScene() == MenuScenesManager.Scene.duel_levelSelection)
 			((DuelLevelSelectionManager)LevelSelectionManager.getInstance()).friendsContainerCamera.gameObject.SetActive(false);
 
 		// In the duel scene the duel manager is told when the user modal is unregistered.

@@ -264,7 +264,7 @@ public class RaceResultHUDWrapper : FinderBaseClass
 				this.refreshPrices = false;
 				common.model.MUser.getInstance().copyFrom(this.nextUser, true);
 				CurrentUserParameters.getInstance().saveCurrentUser();
-				common.model.MTalentScout.getInstance().getDriver().NumRaces++;
+				if (this.onlyFirstTime) common.model.MTalentScout.getInstance().getDriver().NumRaces++;
 				CurrentUserParameters.getInstance().saveCurrentTalentScout();
 				this.finishPreviewsAnimation = true;
 			}

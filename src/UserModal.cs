@@ -92,6 +92,22 @@ public class UserModal : ModalContentBase
 		UserModal.instance = null;
 	}
 
+	// The login button opens the Facebook session; once it is open the profile is fetched.
+	private void OnEnable()
+	{
+		FacebookManager.sessionOpenedEvent += this.onSessionOpened;
+	}
+
+	private void OnDisable()
+	{
+		FacebookManager.sessionOpenedEvent -= this.onSessionOpened;
+	}
+
+	private void onSessionOpened()
+	{
+		this.loggedIn();
+	}
+
 	public void refreshContent()
 	{
 		this.settedFBProfileImg = false;
@@ -154,20 +170,20 @@ public class UserModal : ModalContentBase
 				// Whitespace-only names are ignored, but the untrimmed value is the one stored.
 				if (!string.IsNullOrEmpty(newNick.Trim()) && newNick.Trim().Length >= 1)
 				{
-					// The nick is changed locally before the server replies; on a network error
-					// only the label is put back, not MUser.Nick.
+					// The nick is sent from MUser.Nick, so it is set first and put back if the server refuses it.
 					this.lastUsername = MUser.getInstance().Nick;
 					MUser.getInstance().Nick = newNick;
 					this.getLabel("usernameLabel").text = MUser.getInstance().Nick + " (ID: " + MUser.getInstance().Id + ")";
 					this.getGO("LoadingCont").SetActive(true);
 					Action<string, ServerPacket<string>, string> callBack = delegate(string resp, ServerPacket<string> response, string json)
 					{
-						// On a failed result the loading overlay stays visible.
-						if (response.isResultOp())
+						if (!response.isResultOp())
 						{
-							this.getGO("LoadingCont").SetActive(false);
-							GUIDataManager.getInstance().refreshUserData();
+							MUser.getInstance().Nick = this.lastUsername;
+							this.getLabel("usernameLabel").text = this.lastUsername + " (ID: " + MUser.getInstance().Id + ")";
 						}
+						this.getGO("LoadingCont").SetActive(false);
+						GUIDataManager.getInstance().refreshUserData();
 					};
 					NetworkCallback<string> callback = new NetworkCallback<string>(callBack);
 					Action<WWW> callBack2 = delegate(WWW www)

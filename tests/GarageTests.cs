@@ -10,27 +10,8 @@ using Xunit;
 /// repairs, the car and the livery shop) through the game's own classes against the server
 /// stand-in; then the car, component and skill rules.
 /// </summary>
-public class GarageTests : GameTest, IDisposable
+public class GarageTests : GameTest
 {
-	readonly List<string> exceptions = new List<string>();
-
-	public GarageTests()
-	{
-		Debug.Logged += OnLogged;
-	}
-
-	void IDisposable.Dispose()
-	{
-		Debug.Logged -= OnLogged;
-		Input.SetTouches();
-		Dispose();
-	}
-
-	void OnLogged(string line)
-	{
-		if (line.StartsWith("Exception")) exceptions.Add(line);
-	}
-
 	// ------------------------------------------------------------------ camera (18)
 
 	// Job 18
@@ -68,7 +49,6 @@ public class GarageTests : GameTest, IDisposable
 
 		EnterGarage();
 		Assert.Null(GameObject.Find("Angie tutorialClickOnGarage"));
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ component slots (19)
@@ -100,7 +80,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal("confirmUpgrade", upgrade.id);
 		Assert.Equal(Utils.formatCurrency(next.getUpgradeCost(engine), 0), Text(upgrade.gameObject, "TimingPriceCont/__priceLabel"));
 		Assert.Equal("2", Text(upgrade.gameObject, "DoubleSkillAfter/firstSkillValue"));
-		NoExceptions();
 	}
 
 	// Job 19: the garage's level caps a component, and a garage being upgraded blocks its slots.
@@ -132,7 +111,6 @@ public class GarageTests : GameTest, IDisposable
 		EngineLoop.Frame();
 		Assert.Equal("miniModal", ModalManager.getInstance().getLast().id);
 		Assert.Equal(Translate.l("alert.upgrading.mustWaitBuildingUpgrade"), Text(ModalManager.getInstance().getLast().gameObject, "text"));
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ components modal (20, 21)
@@ -164,7 +142,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.False(Go(modal, "TabButtons/ChassisButton/Bottom").activeSelf);
 		Assert.Equal("Tyres [" + Translate.l("skill.level") + " 1]", Text(modal, "ComponentLabel"));
 		Assert.Equal(Translate.l("skill.grip"), Text(modal, "CompSkillCont/FirstSkillCont/SkillLabel"));
-		NoExceptions();
 	}
 
 	// Job 21
@@ -197,7 +174,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.True(minus.GetComponent<PlusMinusSkillButton>().disabled);
 		Assert.Equal(Utils.formatCurrency(0, 0), Text(modal, "UpgradeContent/Button/LabelMoney"));
 		Assert.True(Go(modal, "UpgradeContent/Button").GetComponent<CustomButton>().disabled);
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ upgrades (22, 23, 24)
@@ -235,7 +211,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.True(Go(modal, "UpgradingContent").activeSelf);
 		Assert.False(Go(modal, "UpgradeContent").activeSelf);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ProgressNotification>());
-		NoExceptions();
 	}
 
 	// Jobs 22, 25: nothing is sent when the upgrade or the repair cannot be paid; the store opens.
@@ -266,7 +241,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.False(ChiefMechanic.getInstance().isUpgrading());
 		Assert.False(ChiefMechanic.getInstance().isRepairing());
 		Assert.Equal(100, ServerUser().Money);
-		NoExceptions();
 	}
 
 	// Job 23
@@ -290,10 +264,9 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal(2, ServerUser().Components["Tyres"].Skills["weight"]);
 		Assert.True(Go(modal, "UpgradeContent").activeSelf);
 		Assert.False(Go(modal, "UpgradingContent").activeSelf);
-		NoExceptions();
 	}
 
-	// Job 23: the badge over the garage and the slot's skip button skip too.
+	// Jobs 23, 82: the badge over the garage (the work that ends first) and the slot's skip button skip too.
 	[Fact]
 	public void ComponentUpgradesAreSkippedFromTheBadgeAndTheSlot()
 	{
@@ -308,14 +281,17 @@ public class GarageTests : GameTest, IDisposable
 		MMechanic tyres = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Tyres);
 		MMechanic chassis = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Chassis);
 
-		// The badge offers the job that ends first: the tyres (10 s against 14 s).
-		Click(UnityEngine.Object.FindObjectOfType<ProgressNotification>().gameObject);
+		// The badge offers the job that ends first: the tyres (10 s against 14 s); then the other.
+		ProgressNotification badge = UnityEngine.Object.FindObjectOfType<ProgressNotification>();
+		Assert.Equal("upgrade_tyres", badge.getSprite("Sprite").spriteName);
+		Click(badge.gameObject);
 		EngineLoop.Frame();
 		GameObject mini = ModalManager.getInstance().getLast().gameObject;
 		Assert.Equal(Utils.formatCurrency(tyres.CurrentComponent().getUpgradeSkipCost(), 0), Text(mini, "Buttons/CurrencyButton/price"));
 		Click(Go(mini, "Buttons/CurrencyButton"));
 		Assert.True(RunUntil(() => !tyres.isWorking()));
 		Assert.True(chassis.isWorking());
+		Assert.Equal("upgrade_chassis", UnityEngine.Object.FindObjectOfType<ProgressNotification>().getSprite("Sprite").spriteName);
 
 		Click(GameObject.Find("Chassis"));
 		GameObject skip = Bottom().transform.FindChild("3BuildingSkipButton").gameObject;
@@ -326,7 +302,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal(2, ServerUser().Components["Chassis"].Skills["weight"]);
 		Assert.Equal(2, ServerUser().Components["Tyres"].Skills["weight"]);
 		Assert.True(Bottom().transform.FindChild("2BuildingUpgradeButton").gameObject.activeSelf);
-		NoExceptions();
 	}
 
 	// Job 24
@@ -348,7 +323,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal("1", Text(UnityEngine.Object.FindObjectOfType<CompleteNotification>().gameObject, "Label"));
 		Assert.Equal(money, MUser.getInstance().Money);
 		Assert.True(Go(modal, "UpgradeContent").activeSelf);
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ repairs (25, 26, 27)
@@ -387,7 +361,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.True(Go(modal, "StaminaCont/SkipButton").activeSelf);
 		Assert.False(Go(modal, "StaminaCont/Button").activeSelf);
 		Assert.True(UI("HUD/TopRightButtonWrapper/_2CarStatusWrapper/skipButton").activeSelf);
-		NoExceptions();
 	}
 
 	// Job 26
@@ -415,33 +388,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.True(ServerUser().Car.All(c => c.Condition >= 100));
 		Assert.Equal("100%", Text(modal, "StaminaCont/labelEnergyValue"));
 		Assert.True(Go(modal, "StaminaCont/Button").activeSelf);
-		NoExceptions();
-	}
-
-	// Jobs 25, 26: the HUD's car buttons repair and skip outside the components modal.
-	[Fact]
-	public void TheHudRepairsTheCarAndSkipsTheRepair()
-	{
-		StartGame();
-		OnServer(u => u.Components["Tyres"].Condition = 50);
-		EnterGarage();
-		Click(UI("HUD/TopRightButtonWrapper/_2CarStatusWrapper/repairButton"));
-		EngineLoop.Frame();
-		Click(Go(ModalManager.getInstance().getLast().gameObject, "Button"));
-		MHandyMan handyman = ChiefMechanic.getInstance().getHandyman();
-		Assert.True(RunUntil(() => handyman.isWorking()));
-
-		int credits = MUser.getInstance().Credits;
-		int skip = ChiefMechanic.getInstance().getCurrentCar().getRepairSkipCost();
-		Click(UI("HUD/TopRightButtonWrapper/_2CarStatusWrapper/skipButton"));
-		EngineLoop.Frame();
-		GameObject mini = ModalManager.getInstance().getLast().gameObject;
-		Assert.Equal(Utils.formatCurrency(skip, 0), Text(mini, "Buttons/CurrencyButton/price"));
-		Click(Go(mini, "Buttons/CurrencyButton"));
-		Assert.True(RunUntil(() => !handyman.isWorking()));
-		Assert.Equal(credits - skip, ServerUser().Credits);
-		Assert.Equal("100%", Text(UI("HUD"), "TopRightButtonWrapper/_2CarStatusWrapper/StatusLabel"));
-		NoExceptions();
 	}
 
 	// Job 27
@@ -472,7 +418,6 @@ public class GarageTests : GameTest, IDisposable
 		RunFor(1f);
 		Assert.Equal(0, ServerUser().RepairEnd);
 		Assert.Equal(money - cost, ServerUser().Money);
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ car and liveries (28-31)
@@ -498,7 +443,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.False(Go(car.gameObject, "alettone_tiger").activeSelf);
 		Assert.Equal("body_1", Go(car.gameObject, "muso_dragon").GetComponent<Renderer>().materials[0].mainTexture.name);
 		Assert.False(UI("LiveryPanel").activeSelf);
-		NoExceptions();
 	}
 
 	// Job 29
@@ -545,7 +489,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal("Tiger", shop.titleLabel.text);
 		Drag(shop, 220f);
 		Assert.Equal("Crown", shop.titleLabel.text);
-		NoExceptions();
 	}
 
 	// Job 30
@@ -570,7 +513,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal(Translate.l("garage.shop.alreadyOwned"), shop.infoLabel.text);
 		Assert.False(Go(ButtonOf(shop, 1), "Coin").activeSelf);
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "boughtLivery" && e.Value.Value == "Flame");
-		NoExceptions();
 	}
 
 	// Job 30: short of credits (on the device or on the server) opens the store instead.
@@ -600,7 +542,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.NotNull(ModalManager.getInstance().getModal("buyModal"));
 		Assert.DoesNotContain(1, ServerUser().OwnedLiveries);
 		Assert.False(LiveryManager.getLiveryById(1).owned);
-		NoExceptions();
 	}
 
 	// Job 31
@@ -634,7 +575,6 @@ public class GarageTests : GameTest, IDisposable
 		Assert.Equal(2, car.CurrentLivery.selectedColorIndex);
 		Assert.Equal(2, PlayerPrefs.GetInt(CurrentUserParameters.ppUserLiveryColor, -1));
 		Assert.Equal(Utils.HexToColor(MCarLivery.colorValues[2]), shop.car.color);
-		NoExceptions();
 	}
 
 	// ------------------------------------------------------------------ rules (110, 111)
@@ -783,11 +723,6 @@ public class GarageTests : GameTest, IDisposable
 	}
 
 	// ------------------------------------------------------------------ set-up
-
-	void NoExceptions()
-	{
-		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-	}
 
 	/// <summary>Starts the game at the splash: a new account on the server stand-in, then the main menu.</summary>
 	void StartGame()

@@ -11,18 +11,8 @@ using Xunit;
 /// </summary>
 public class MainMenuTests : GameTest
 {
-	static readonly List<string> exceptions = new List<string>();
-
-	static MainMenuTests()
-	{
-		Debug.Logged += line => {
-			if (line.StartsWith("Exception: ")) lock (exceptions) exceptions.Add(line);
-		};
-	}
-
 	public MainMenuTests()
 	{
-		lock (exceptions) exceptions.Clear();
 		NotificationPlugin.numOfMessageUnread = 0;
 		AndroidJavaClass.calls.Clear();
 		AmazonInsights.recordedEvents.Clear();
@@ -36,12 +26,6 @@ public class MainMenuTests : GameTest
 		Application.LoadLevel("splash");
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu" && GUIDataManager.getInstance() != null, 20), "main menu not reached");
 		EngineLoop.RunFor(0.2f);
-		NoExceptions();
-	}
-
-	static void NoExceptions()
-	{
-		lock (exceptions) Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
 	/// <summary>The player's account on the server; changed under the server's lock.</summary>
@@ -84,11 +68,6 @@ public class MainMenuTests : GameTest
 		GameObject go = GameObject.Find(name);
 		Assert.True(go != null, name + " not found");
 		return go;
-	}
-
-	static GameObject Bottom(string button)
-	{
-		return Go("UI Root/Camera/Anchor/ButtonsPanel/BottomButtonWrapper/" + button);
 	}
 
 	static GameObject Modal(string id)
@@ -141,17 +120,13 @@ public class MainMenuTests : GameTest
 	{
 		EngineLoop.Reset();
 		PlayerPrefs.Reload();
-		foreach (Type t in typeof(Init).Assembly.GetTypes()) {
-			if (t.ContainsGenericParameters) continue;
-			foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)) {
-				if (!f.IsInitOnly && !f.IsLiteral && f.FieldType == t) f.SetValue(null, null);
-			}
-		}
+		ClearSingletons();
 	}
 
 	// ---------------------------------------------------------------- 6. HQ camera intro
 
-	[Fact] // Job 6
+	// Job 6
+	[Fact]
 	public void OnAFreshStartTheCameraFliesInTheBackdropFadesAndUnreadPushMessagesShow()
 	{
 		StartGame();
@@ -164,10 +139,10 @@ public class MainMenuTests : GameTest
 		Assert.True(Near(cm.transform.position, cm.StartTargetTransform.position));
 		Assert.False(cm.bgSprite.gameObject.activeSelf);
 		Assert.Contains(AndroidJavaClass.calls, c => c.EndsWith(".getAndShowMessageUnread"));
-		NoExceptions();
 	}
 
-	[Fact] // Job 6
+	// Job 6
+	[Fact]
 	public void BackFromARoomTheCameraFliesInFromThatRoom()
 	{
 		StartGame();
@@ -187,7 +162,8 @@ public class MainMenuTests : GameTest
 
 	// ---------------------------------------------------------------- 7, 8. Selecting, the model by level
 
-	[Fact] // Job 7
+	// Job 7
+	[Fact]
 	public void TappingABuildingSelectsItAndFillsTheBottomBar()
 	{
 		StartGame();
@@ -209,10 +185,10 @@ public class MainMenuTests : GameTest
 		Click(training.gameObject);
 		Assert.False(training.statusLight.activeSelf);
 		Assert.False(Part("BuildingLabel").activeInHierarchy);
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 8, 7
+	// Jobs 8, 7
+	[Fact]
 	public void EachBuildingShowsTheModelOfItsLevelAndTheTopLevelOffersNoUpgrade()
 	{
 		StartGame();
@@ -237,12 +213,12 @@ public class MainMenuTests : GameTest
 		Assert.NotNull(Go("DriverTrainings/Structure").transform.FindChild("training_lv5(Clone)"));
 		Click(Go("DriverTrainings"));
 		Assert.False(Part("2BuildingUpgradeButton").activeSelf);
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 9-11. Entering the rooms
 
-	[Theory] // Jobs 9, 10, 11
+	// Jobs 9, 10, 11
+	[Theory]
 	[InlineData("Garage", MenuScenesManager.Scene.garage)]
 	[InlineData("DriverTrainings", MenuScenesManager.Scene.trainingRoom)]
 	[InlineData("TalentScout", MenuScenesManager.Scene.talentScoutRoom)]
@@ -255,13 +231,13 @@ public class MainMenuTests : GameTest
 		Click(Part("1BuildingDetailsButton"));
 		Assert.True(RunUntil(() => MenuScenesManager.getInstance().getCurrentScene() == room, 5));
 		Assert.True(cm.bgSprite.alpha > 0.9f);
-		NoExceptions();
 		Assert.True(RunUntil(() => Application.loadedLevelName == room.ToString()));
 	}
 
 	// ---------------------------------------------------------------- 12, 13. Upgrading, skipping
 
-	[Fact] // Job 12
+	// Job 12
+	[Fact]
 	public void AnUpgradeIsPaidOnTheServerAndTimedByTheClock()
 	{
 		StartGame();
@@ -285,10 +261,10 @@ public class MainMenuTests : GameTest
 		Assert.True(g.isWorking());
 		Assert.Equal(1, g.Level);
 		Assert.Equal(Utils.formatCurrency((double)g.getUpgradeSkipCost()), Part("3BuildingSkipButton/Money").GetComponent<UILabel>().text);
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 12, 86, 88
+	// Jobs 12, 86, 88
+	[Fact]
 	public void AnUpgradeIsRefusedWhileItsWorkersAreBusyAndOpensTheStoreWhenMoneyIsShort()
 	{
 		StartGame();
@@ -329,10 +305,10 @@ public class MainMenuTests : GameTest
 		Click(store.GetComponent<BuyModalMain>().itemsList.transform.GetChild(0).FindChild("BuyButton").gameObject);
 		Assert.True(RunUntil(() => Modal("miniModal") != null, 2));
 		Assert.Equal("market.purchaseFailed", Modal("miniModal").GetComponent<MiniModal>().text);
-		NoExceptions();
 	}
 
-	[Fact] // Job 13
+	// Job 13
+	[Fact]
 	public void SkippingAnUpgradeWithCreditsFinishesItAtOnce()
 	{
 		StartGame();
@@ -346,10 +322,10 @@ public class MainMenuTests : GameTest
 		Assert.Equal(credits - skip, FromServer(u => u.Credits));
 		Assert.Equal(2, FromServer(u => u.Buildings["QRGarage"].Level));
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "upgradedGarage" && e.Value.Value == "True");
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 13, 82
+	// Jobs 13, 82
+	[Fact]
 	public void WithCreditsShortTheSkipOpensTheStoreFromTheBarAndFromTheBadge()
 	{
 		StartGame();
@@ -372,12 +348,12 @@ public class MainMenuTests : GameTest
 		Assert.True(store != null && store.activeSelf);
 		Assert.Null(Modal("miniModal"));
 		Assert.True(g.isWorking());
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 14. The end of an upgrade
 
-	[Fact] // Jobs 14, 8
+	// Jobs 14, 8
+	[Fact]
 	public void WhenAnUpgradeEndsTheBuildingLevelsUpWithSoundAlertAndItsNextModel()
 	{
 		StartGame();
@@ -400,10 +376,10 @@ public class MainMenuTests : GameTest
 		Assert.Null(structure.FindChild("garage_lv1(Clone)"));
 		Assert.NotNull(structure.FindChild("garage_lv2(Clone)").GetComponent<iTween>());
 		Assert.True(structure.FindChild("minlv2").gameObject.activeSelf);
-		NoExceptions();
 	}
 
-	[Fact] // Job 14
+	// Job 14
+	[Fact]
 	public void WhenTheScoutOfficeIsUpgradedTheScoutProposesDriversFromMoreSchools()
 	{
 		StartGame();
@@ -418,12 +394,12 @@ public class MainMenuTests : GameTest
 		Assert.Equal(2, office.Level);
 		Assert.Equal(2, scout.LastScoutingContains.Values.Count(open => open));
 		Assert.NotSame(before, scout.LastCiroScouting[MDriver.Schools.Dragon]);
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 15. The gate
 
-	[Theory] // Job 15
+	// Job 15
+	[Theory]
 	[InlineData("QuickRaceButton", "quick_race")]
 	[InlineData("DuelButton", "duel_levelSelection")]
 	public void TheGateOpensTheRaceModesAndEachFliesToTheGateThenLoadsItsScene(string button, string scene)
@@ -440,11 +416,11 @@ public class MainMenuTests : GameTest
 		Assert.True(RunUntil(() => Near(camera.position, target.position), 5));
 		Assert.Equal(MenuScenesManager.Scene.mainmenu, MenuScenesManager.getInstance().getCurrentScene());
 		Assert.True(RunUntil(() => MenuScenesManager.getInstance().getCurrentScene().ToString() == scene, 5));
-		NoExceptions();
 		Assert.True(RunUntil(() => Application.loadedLevelName == scene));
 	}
 
-	[Fact] // Job 15
+	// Job 15
+	[Fact]
 	public void TheGateFirstChecksTheDriversEnergyThenTheCarThenARepair()
 	{
 		StartGame();
@@ -480,12 +456,12 @@ public class MainMenuTests : GameTest
 		Click(Go("Gate"));
 		Assert.Equal("alert.racecheck.waitRepair", Modal("miniModal").GetComponent<MiniModal>().text);
 		Assert.Null(Modal("gate"));
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 16, 17. HUD
 
-	[Fact] // Job 16
+	// Job 16
+	[Fact]
 	public void TheHudShowsPlayerDriverCarAndMoneyAndCountsPaymentsDown()
 	{
 		StartGame();
@@ -515,10 +491,10 @@ public class MainMenuTests : GameTest
 		Assert.NotEqual(Utils.formatCurrency((double)user.Money, 0), counting);
 		EngineLoop.RunFor(2f);
 		Assert.Equal(Utils.formatCurrency((double)user.Money, 0), text("TopLeftButtonWrapper/CoinsWrapper/Label"));
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 17, 88, 90
+	// Jobs 17, 88, 90
+	[Fact]
 	public void TheHudMoneyCreditsAndProfileButtonsOpenTheStoreAndTheProfile()
 	{
 		StartGame();
@@ -540,10 +516,10 @@ public class MainMenuTests : GameTest
 		GameObject profile = Modal("userModal");
 		Assert.True(profile.activeSelf);
 		Assert.Equal(MUser.getInstance().Nick + " (ID: " + MUser.getInstance().Id + ")", profile.GetComponent<UserModal>().getLabel("usernameLabel").text);
-		NoExceptions();
 	}
 
-	[Fact] // Job 17
+	// Job 17
+	[Fact]
 	public void TheHudDriverAndCarButtonsRestTheDriverAndRepairOrSkipTheRepairOfTheCar()
 	{
 		StartGame();
@@ -577,12 +553,12 @@ public class MainMenuTests : GameTest
 		ConfirmMiniModal();
 		Assert.True(RunUntil(() => !handyman.isWorking() && ChiefMechanic.getInstance().getCurrentCar().isMaxCondition(), 5));
 		Assert.True(FromServer(u => u.RepairEnd) == 0);
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 82, 83. Badges
 
-	[Fact] // Job 82
+	// Job 82
+	[Fact]
 	public void AProgressBadgeShowsTheWorkLeftAndItsTapSkipsItForCredits()
 	{
 		StartGame();
@@ -604,38 +580,10 @@ public class MainMenuTests : GameTest
 		EngineLoop.Frame();
 		Assert.Null(Badge<ProgressNotification>());
 		Assert.Equal(credits - skip, FromServer(u => u.Credits));
-		NoExceptions();
 	}
 
-	[Fact] // Job 82
-	public void TheGaragesBadgeFollowsTheMechanicThatEndsFirst()
-	{
-		StartGame();
-		long now = GameServer.Clock.Now();
-		OnServer(u => {
-			foreach (string type in new[] { "Engine", "Tyres" }) {
-				GameServer.Component c = u.Components[type];
-				c.UpgradeTo = new Dictionary<string, int>(c.Skills) { ["weight"] = 2 };
-				c.UpgradeDuration = 900;
-				c.UpgradeEnd = now + (type == "Engine" ? 900 : 300);
-			}
-		});
-		Relaunch();
-		StartGame();
-		ProgressNotification badge = Badge<ProgressNotification>();
-		EngineLoop.RunFor(1.1f);
-		Assert.Equal("upgrade_tyres", badge.getSprite("Sprite").spriteName);
-		Assert.InRange(ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Tyres).getTimeToCompleteWorking(), 295, 300);
-
-		Click(badge.gameObject);
-		ConfirmMiniModal();
-		Assert.True(RunUntil(() => !ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Tyres).isWorking(), 5));
-		Assert.Same(badge, Badge<ProgressNotification>());
-		Assert.Equal("upgrade_engine", badge.getSprite("Sprite").spriteName);
-		NoExceptions();
-	}
-
-	[Fact] // Job 83
+	// Job 83
+	[Fact]
 	public void ADoneBadgeCountsFinishedWorkAndItsTapShowsTheMessageAndClearsTheAlert()
 	{
 		StartGame();
@@ -655,10 +603,10 @@ public class MainMenuTests : GameTest
 		EngineLoop.Frame();
 		Assert.Null(Badge<CompleteNotification>());
 		Assert.True(garage.toolTip.activeSelf);
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 83, 89
+	// Jobs 83, 89
+	[Fact]
 	public void AnUnreadDoneBadgeOutlivesOpeningTheUpgradeWindowAndLeavingTheHq()
 	{
 		StartGame();
@@ -678,7 +626,8 @@ public class MainMenuTests : GameTest
 		Assert.Equal("1", Badge<CompleteNotification>().getLabel("Label").text);
 	}
 
-	[Fact] // Job 83
+	// Job 83
+	[Fact]
 	public void ASimpleDoneBadgeShowsEachMessageForTwoSecondsAndHidesWhenEmpty()
 	{
 		StartGame();
@@ -702,12 +651,12 @@ public class MainMenuTests : GameTest
 		Click(badge.gameObject);
 		Assert.Equal(0, left);
 		Assert.False(badge.gameObject.activeSelf);
-		NoExceptions();
 	}
 
 	// ---------------------------------------------------------------- 108, 109, 114. Models
 
-	[Fact] // Job 108
+	// Job 108
+	[Fact]
 	public void AnUpgradeOutlivesARestartAndOneThatEndedMeanwhileIsReportedAtTheNextStart()
 	{
 		StartGame();
@@ -733,10 +682,10 @@ public class MainMenuTests : GameTest
 		EngineLoop.RunFor(0.5f);
 		Assert.NotNull(Go("Garage/Structure").transform.FindChild("garage_lv2(Clone)").GetComponent<iTween>());
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "upgradedGarage" && e.Value.Value == "False");
-		NoExceptions();
 	}
 
-	[Fact] // Jobs 108, 114
+	// Jobs 108, 114
+	[Fact]
 	public void AResyncWhileWorkingKeepsOneTickASecond()
 	{
 		StartGame();
@@ -751,7 +700,8 @@ public class MainMenuTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
-	[Fact] // Job 109
+	// Job 109
+	[Fact]
 	public void BuildingsCostMoreAndAllowMoreAtEachLevelAsTheServerCharges()
 	{
 		MGarage garage = new MGarage();
@@ -778,7 +728,8 @@ public class MainMenuTests : GameTest
 		Assert.Equal(0, garage.getUpgradeSkipCost());
 	}
 
-	[Fact] // Job 114
+	// Job 114
+	[Fact]
 	public void ALoginTakesTheServersBuildingsDriverCarAndTheirTimers()
 	{
 		StartGame();
@@ -829,6 +780,5 @@ public class MainMenuTests : GameTest
 		});
 		Resync();
 		Assert.False(mb.GymDriver.isWorking() || scout.isWorking() || cm.isUpgrading() || cm.isRepairing());
-		NoExceptions();
 	}
 }

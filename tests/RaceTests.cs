@@ -13,19 +13,22 @@ using Xunit.Abstractions;
 /// splash enters a race that the race room would hand over, and the race scene runs with the game
 /// server stand-in.
 /// </summary>
-public class RaceTests : GameTest
+public class RaceTests : GameTest, IDisposable
 {
 	readonly List<string> problems = new List<string>();
 	readonly ITestOutputHelper output;
+	readonly int startDelay = GameServer.RaceRoom.StartDelay;
 
 	public RaceTests(ITestOutputHelper output)
 	{
 		this.output = output;
+		GameServer.RaceRoom.StartDelay = 1;
 		Debug.Logged += OnLogged;
 	}
 
-	public new void Dispose()
+	void IDisposable.Dispose()
 	{
+		GameServer.RaceRoom.StartDelay = startDelay;
 		Debug.Logged -= OnLogged;
 		base.Dispose();
 	}
@@ -51,22 +54,36 @@ public class RaceTests : GameTest
 	}
 
 	/// <summary>
-	/// The race the race room hands over (the socket's race JSON, its track completed from the
-	/// catalogue as LevelSelectionManager does), confirmed to the server as RegulationManager does,
-	/// then its track scene loaded.
+	/// The race the race room hands over: subscribed through the game's socket to a track (as
+	/// LevelSelectionManager does), taken when CHANGE_STATUS_RACE starts it, shortened (laps, lap
+	/// time), confirmed to the server as RegulationManager does, then its track scene loaded.
 	/// </summary>
-	static MRace EnterRace(int laps = 2, int type = 0, float lapSeconds = 10f)
+	static MRace EnterRace(int laps = 2, float lapSeconds = 6f, int track = 1)
 	{
-		string id = "race-" + Guid.NewGuid().ToString("N");
-		MRace race = JsonMapper.ToObject<MRace>("{\"id\":\"" + id + "\",\"totalLaps\":" + laps + ",\"type\":" + type
-			+ ",\"status\":0,\"delta\":30,\"track\":{\"id\":1,\"name\":\"track.rome.name\",\"length\":4200,\"bends\":55,\"laps\":3,\"fakeTiming\":"
-			+ lapSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}}");
+		MRace race = null;
+		bool started = false;
+		socket s = socket.getInstance();
+		s.setCallback("SUBSCRIBED", json => {
+			ServerPacket<MRaceAndUsers> packet = JsonMapper.ToObject<ServerPacket<MRaceAndUsers>>(json);
+			race = packet.Data.race;
+		});
+		s.setCallback("CHANGE_STATUS_RACE", json => { started = race != null && JsonMapper.ToObject<JsonData>(json)["race"].ToString() == race.getId(); });
+		bool open = false;
+		s.openSocket(ok => open = ok);
+		Assert.True(RunUntil(() => open), "race room not reached");
+		s.writeSocket("SUBSCRIBE {\"user\":" + MUser.getInstance().Id + ",\"city\":\"" + track + "\",\"cList\":"
+			+ ChiefMechanic.getInstance().CurrentCar.getClistJson() + "}");
+		Assert.True(RunUntil(() => started, 15f), "race not started by the race room");
+		s.closingSocket();
+		s.clearCallbacks();
 		MTrack local = Tracks.getTrackById(race.getTrack().getId());
 		race.getTrack().setImage(local.getImage());
 		race.getTrack().setTrackScene(local.getTrackScene());
+		race.getTrack().setFakeTiming(lapSeconds);
+		race.setTotalLaps(laps);
 		MUser.getInstance().CurrentSelectedRace = race;
-		MUser.getInstance().CurrentRaceId = id;
-		MUser.getInstance().CurrentRaceType = type;
+		MUser.getInstance().CurrentRaceId = race.getId();
+		MUser.getInstance().CurrentRaceType = 0;
 		bool confirmed = false;
 		string reply = null;
 		ServerRequest.getInstance().sendConfSubscribeUser((d, r, j) => { confirmed = r.isResultOp(); reply = j; });
@@ -78,23 +95,318 @@ public class RaceTests : GameTest
 
 	static AlreRoRaceManager Race { get { return AlreRoRaceManager.getInstance(); } }
 
+	static NGUIManager Hud { get { return NGUIManager.getInstance(); } }
+
 	static AlreRoVehicle UserCar { get { return Race.getVehicleById(-1).GetComponent<AlreRoVehicle>(); } }
 
+	static AlreRoVehicle[] Cars { get { return Race.getVehicles().Select(v => v.GetComponent<AlreRoVehicle>()).ToArray(); } }
+
+	static GameServer.Race ServerRace()
+	{
+		return ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id).Race;
+	}
+
+	static void Click(GameObject go)
+	{
+		Assert.True(go.activeInHierarchy, go.name + " is hidden");
+		go.SendMessage("OnClick");
+		EngineLoop.Frame();
+	}
+
+	static void WaitForStart()
+	{
+		Assert.True(RunUntil(() => Race.getRaceStatus() == 1, 30f), "race not started");
+	}
+
+	static void WaitForFinish()
+	{
+		Assert.True(RunUntil(() => UserCar.hasFinished, 60f), "race not finished; lap " + UserCar.currentLapNum);
+	}
+
+	// ---------------------------------------------------------------- the race
+
+	// Job 60
+	// Job 62
+	// Job 63
+	// Job 64
+	// Job 65
+	// Job 66
+	// Job 67
+	// Job 73
+	// Job 74
 	[Fact]
-	public void Explore()
+	public void RaceRunsFromQualifyingToTheResults()
 	{
 		SignIn();
-		EnterRace();
-		Assert.True(RunUntil(() => Race.getRaceStatus() == 1, 60f), "race not started");
-		output.WriteLine("started at " + Time.time);
-		Assert.True(RunUntil(() => UserCar.hasFinished, 60f), "race not finished; lap " + UserCar.currentLapNum);
-		output.WriteLine("finished at " + Time.time);
-		foreach (GameObject v in Race.getVehicles()) {
-			AlreRoVehicle c = v.GetComponent<AlreRoVehicle>();
-			output.WriteLine(c.userName + " pos " + c.currentRacePosition + " lap " + c.currentLapNum + " total " + c.TotalLapTimeSeconds);
+		MDriver driver = MTalentScout.getInstance().getDriver();
+		float energy = driver.getEnergy();
+		MRace race = EnterRace();
+		GameServer.Race server = ServerRace();
+
+		// Set-up and qualifying: the closed path, the cars on the grid behind the line in the
+		// server's qualifying order, the times listed; the crowd is heard.
+		Assert.True(RunUntil(() => Race.getVehicles() != null), "no qualifying");
+		Assert.InRange(Race.pathWay.TotalPathLength, 100f, 105f);
+		Assert.Equal(energy, Race.tmpPilotaEnergia);
+		Assert.Equal(server.Entrants.OrderBy(e => e.GridPosition).Select(e => e.UserId), Cars.Select(c => c.userId));
+		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Cars.Select(c => c.startPosition));
+		float[] grid = Cars.Select(c => c.getTotalPathDistance()).ToArray();
+		Assert.True(grid[0] < 0 && grid.SequenceEqual(grid.OrderByDescending(d => d)), string.Join(" ", grid));
+		Assert.True(Race.raceQualificationSceneWrapper.activeSelf);
+		Transform rows = Hud.qualificationsHUDWrapper.transform;
+		for (int i = 0; i < 5; i++) {
+			UILabel row = rows.FindChild("qualRow" + i).GetComponent<UILabel>();
+			Assert.StartsWith((i + 1) + ". " + Cars[i].carName + "  ", row.text);
+			Assert.Equal(Cars[i].isCurrentUserCar() ? Color.yellow : Color.white, row.color);
 		}
-		Assert.True(RunUntil(() => RaceResultHUDWrapper.getInstance() != null, 10f));
-		EngineLoop.RunFor(30f);
+		EngineLoop.RunFor(0.5f);
+		Assert.All(AlreRoAudioManager.getInstance().GetComponentsInChildren<AudioSource>(), a => Assert.True(a.isPlaying));
+
+		// The start: the race view and HUD, the chase camera on the user's car, the title, the
+		// start's timing game; then the engines.
+		Assert.True(RunUntil(() => Race.raceSceneWrapper.activeSelf, 30f), "race view not shown");
+		Assert.False(Race.raceQualificationSceneWrapper.activeSelf);
+		Assert.Equal("1/2", Hud.lapLabel.text);
+		Assert.Equal(UserCar.startPosition + "/5", Hud.positionLabel.text);
+		CameraMover cam = Race.raceSceneWrapper.GetComponentInChildren<CameraMover>();
+		Assert.Same(UserCar.transform, cam.target);
+		Assert.Equal("GP of Rome", Hud.titleLabel.text);
+		Assert.True(PerpetualMiniGameCheckPoint.getCheckPoint("start").enabled && Hud.PMGPanel.transform.childCount == 1);
+		Assert.Equal(0f, Cars[0].GetComponent<SteeringBehaviours>().maxWalkSpeed);
+		WaitForStart();
+		EngineLoop.RunFor(0.5f);
+		Assert.All(Cars, c => Assert.True(c.audio.isPlaying));
+		Assert.True(AlreRoAudioManager.getInstance().cameraSource.isPlaying);
+		AudioSource other = Cars.First(c => !c.isCurrentUserCar()).audio;
+		Assert.Equal(0.3f * other.volume, UserCar.audio.volume, 3);
+		float factor = race.getTrack().getFakeTiming() / Cars.Min(c => race.getTimeForVehicleAndLap(c.userId, 1));
+		Assert.Equal(factor, Race.getCurrentTimingFactor(), 4);
+
+		// Running: each car keeps to the path and runs its lap in its own server time scaled to
+		// the track's; the order follows the distance covered; the position label follows the
+		// user's place. The camera turns to the pilot's view and back.
+		cam.toggleNormalCamera();
+		Assert.Equal("PilotPOV", cam.target.name);
+		cam.toggleNormalCamera();
+		cam.toggleNormalCamera();
+		Assert.Same(UserCar.transform, cam.target);
+		Dictionary<int, float> lapStart = new Dictionary<int, float>(), lapTime = new Dictionary<int, float>();
+		Assert.True(RunUntil(() => {
+			foreach (AlreRoVehicle c in Cars) {
+				Vector3 p = c.transform.position;
+				Assert.True(Vector3.Distance(p, Race.pathWay.MapPointToPath(p)) < 1f, c.userName + " off the path at " + p);
+				if (c.currentLapNum == 1 && !lapStart.ContainsKey(c.userId)) lapStart[c.userId] = Time.time;
+				if (c.currentLapNum == 2 && !lapTime.ContainsKey(c.userId)) lapTime[c.userId] = Time.time - lapStart[c.userId];
+			}
+			return lapTime.Count == 5;
+		}, 30f), "first lap not run");
+		foreach (AlreRoVehicle c in Cars)
+			Assert.InRange(lapTime[c.userId], 0.9f * factor * race.getTimeForVehicleAndLap(c.userId, 1), 1.1f * factor * race.getTimeForVehicleAndLap(c.userId, 1));
+		Assert.Equal("2/2", Hud.lapLabel.text);
+		EngineLoop.RunFor(2.5f);
+		float[] order = Cars.Select(c => c.getTotalPathDistance()).ToArray();
+		Assert.True(order.SequenceEqual(order.OrderByDescending(d => d)), string.Join(" ", order));
+		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Cars.Select(c => c.currentRacePosition));
+		Assert.Equal(UserCar.currentRacePosition + "/5", Hud.positionLabel.text);
+
+		float engine = other.volume;
+		// The finish: the banner, then the results with the race sound lowered.
+		WaitForFinish();
+		Assert.True(Hud.raceFinishedHUDWrapper.activeSelf);
+		Assert.True(RunUntil(() => Race.raceResultSceneWrapper.activeSelf, 6f), "no results");
+		Assert.False(Race.raceSceneWrapper.activeSelf || Hud.raceHUDWrapper.activeSelf);
+		Assert.False(AlreRoAudioManager.getInstance().cameraSource.isPlaying);
+		Assert.Equal(engine / 2, other.volume, 3);
+
+		// The results: the drivers by race time (the user's row marked), the rewards counted up
+		// to the server's, one more race for the driver, saved.
+		EngineLoop.RunFor(0.5f);
+		ResultsPanelManager panel = ResultsPanelManager.getInstance();
+		AlreRoVehicle[] byTime = Cars.OrderBy(c => c.TotalLapTimeSeconds).ToArray();
+		for (int i = 0; i < 5; i++) {
+			GameObject row = panel.getGO("gridPanel/DriverRowResult" + (i + 1));
+			Assert.Equal(byTime[i].carName, row.GetComponent<DriverRowResult>().getLabel("NameLabel").text);
+			Assert.Equal(Utils.formatTimeMillis(byTime[i].TotalLapTimeSeconds), row.GetComponent<DriverRowResult>().getLabel("TimeLabel").text);
+			Assert.Equal(byTime[i].isCurrentUserCar(), row.transform.FindChild("CurrentUserSprite").gameObject.activeSelf);
+		}
+		GameServer.User su = ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id);
+		Assert.True(RunUntil(() => MUser.getInstance().Money == su.Money, 10f), "rewards not counted");
+		Assert.Equal(su.Score, MUser.getInstance().Score);
+		Assert.Equal(1, driver.NumRaces);
+		Assert.Equal(Utils.formatCurrency(su.Money, 0), panel.transform.parent.GetComponent<RaceResultHUDWrapper>().getLabel("LeftWrapper/CoinsWrapper/Label").text);
+		AssertNoProblems();
+	}
+
+	// Job 61
+	[Fact]
+	public void WithoutARaceTheSceneRunsAnOfflineTestRace()
+	{
+		SignIn();
+		MUser.getInstance().CurrentSelectedRace = null;
+		Application.LoadLevel("gpofrome");
+		Assert.True(RunUntil(() => Race != null && Race.getRaceStatus() == 1, 20f), "test race not started");
+		MTrack track = Tracks.getTrackById(7);
+		Assert.Equal(track.getId(), Race.currentRace.getTrack().getId());
+		Assert.Equal(new[] { "Vehicle 1", "Vehicle 2", "Vehicle 3", "Vehicle 4", "Vehicle 5" }, Cars.Select(c => c.carName));
+		Assert.Same(ChiefMechanic.getInstance().CurrentCar.CurrentLivery, Cars[0].Livery);
+		Assert.True(UserCar.userId == 1 && UserCar.isCurrentUserCar());
+		Assert.False(Race.raceQualificationSceneWrapper.activeSelf);
+		Assert.Equal("1/5", Hud.lapLabel.text);
+		Assert.True(RunUntil(() => Cars.All(c => c.currentLapNum == 1 && c.getTotalPathDistance() > 5f), 5f), "cars not running");
+		Assert.Equal(Translate.l(track.getName()), Hud.titleLabel.text);
+		AssertNoProblems();
+	}
+
+	/// <summary>
+	/// Plays the timing game's buttons as they come: each is pressed when the given share of its
+	/// time has gone (above 0.9 is perfect, 0.4 to 0.6 nice).
+	/// </summary>
+	static void PlayButtons(params float[] shares)
+	{
+		Dictionary<PMGButton, float> seen = new Dictionary<PMGButton, float>();
+		int pressed = 0;
+		Assert.True(RunUntil(() => {
+			foreach (PMGButton b in Hud.PMGPanel.GetComponentsInChildren<PMGButton>()) {
+				if (!seen.ContainsKey(b)) seen[b] = Time.time + 1f / 30f;
+				else if (b.ButtonActive && pressed < shares.Length && Time.time - seen[b] >= shares[pressed] * b.time) {
+					b.SendMessage("OnPress", true);
+					pressed++;
+				}
+			}
+			return pressed == shares.Length;
+		}, 20f), "buttons not played: " + pressed);
+	}
+
+	// Job 68
+	// Job 75
+	[Fact]
+	public void TimingGameScoresAndFiveStarsGiveTheBonus()
+	{
+		SignIn();
+		EnterRace(1);
+		Assert.True(RunUntil(() => Race.raceSceneWrapper.activeSelf, 30f), "race view not shown");
+		PlayButtons(0.5f, 0.95f, 0.95f);
+		// Nice then two perfect: 40 × 1 + 100 × 2 + 100 × 3, and the mean accuracy 80.
+		Assert.Equal("%80", Hud.percentage.text);
+		Assert.Equal(" x4", Hud.multiplicator.text);
+		Assert.True(RunUntil(() => Hud.PMGResultPrefab.activeSelf), "no result popup");
+		Assert.Equal(Translate.l("minigame.time.result.2"), Hud.PMGResultPrefab.GetComponent<FinderBaseClass>().getLabel("fumetto/bonusPhrase").text);
+		Assert.False(Hud.DriverTimingsHUDWrapper.activeSelf);
+		Assert.Equal(540, Race.getScore());
+		Assert.Equal(80f, Race.accuracyValue);
+		Assert.True(RunUntil(() => ServerRace().User.PendingBonus > 0), "result not sent");
+		Assert.True(RunUntil(() => Hud.DriverTimingsHUDWrapper.activeSelf, 4f), "race HUD not back");
+
+		// The results: 540 of 600 is within the tenth of tolerance: five stars, and the bonus
+		// from the server counted up after the race's rewards.
+		WaitForFinish();
+		GameServer.User su = ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id);
+		Assert.True(RunUntil(() => ServerRace().StarsBonusGiven, 30f), "no five-star bonus");
+		ResultsPanelManager panel = ResultsPanelManager.getInstance();
+		Assert.True(RunUntil(() => MUser.getInstance().Money == su.Money && panel.getLabel("scorePanel/Minigame/ScorePan/ScoreVal").text == "540", 30f),
+			"bonus not counted: " + MUser.getInstance().Money + " of " + su.Money);
+		for (int i = 0; i < 5; i++) Assert.True(panel.getGO("scorePanel/Minigame/ScorePan/Stars/star" + i + "/on").activeSelf, "star " + i);
+		Assert.Equal("80%", panel.getLabel("scorePanel/Minigame/AccuracyPan/AccuracyVal").text);
+		Assert.StartsWith("+", panel.getLabel("scorePanel/Minigame/ResultsPan/TDollars/dollar").text);
+		EngineLoop.RunFor(3f);
+		Assert.Equal(1, MTalentScout.getInstance().getDriver().NumRaces);
+		AssertNoProblems();
+	}
+
+	/// <summary>The floating texts over a car.</summary>
+	static string[] CarTexts(AlreRoVehicle car)
+	{
+		Transform t = Hud.raceHUDWrapper.transform.FindChild("HUDText " + car.name);
+		return t == null ? new string[0] : t.GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+	}
+
+	static StartMiniGameButton StartButton()
+	{
+		StartMiniGameButton b = null;
+		Assert.True(RunUntil(() => (b = Hud.raceHUDWrapper.GetComponentInChildren<StartMiniGameButton>()) != null, 20f), "no mini-game button");
+		return b;
+	}
+
+	// Job 69
+	[Fact]
+	public void CurveDrawnAlongTheBendTakesTimeOff()
+	{
+		SignIn();
+		EnterRace(2, 12f);
+		WaitForStart();
+		// The user's car reaches the starter before the left bend: the button counts down.
+		Click(StartButton().gameObject);
+		Camera cam = Camera.main;
+		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
+		Assert.Null(Hud.raceHUDWrapper.GetComponentInChildren<StartMiniGameButton>());
+		// The player draws the bend with the mouse, then lets go.
+		foreach (Vector3 p in iTweenPath.GetPathPoints(Scenes.RaceParts.CurvePathName)) {
+			Input.SetMouse(cam.WorldToScreenPoint(p), true);
+			EngineLoop.Frame();
+		}
+		Input.SetMouse(Input.mousePosition, false);
+		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
+		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
+		Assert.InRange(game.getScore() / game.getMaxScore(), 0.9f, 1f);
+		Assert.InRange(game.getBonus(), -1000f, -800f);
+		Assert.True(game.GetComponentsInChildren<LineRenderer>()[1].positionCount > 0, "no score line");
+		Assert.Contains(Translate.l("minigame.curve.success", new Dictionary<string, string> { { "sec", (game.getBonus() / 1000).ToString("F3") } }), CarTexts(UserCar));
+		Assert.Same(UserCar.transform, CameraMover.getInstance().target);
+		Assert.True(RunUntil(() => ServerRace().User.PendingBonus > 0), "result not sent");
+		Assert.Equal(-game.getBonus() / 1000, ServerRace().User.PendingBonus, 2);
+		AssertNoProblems();
+	}
+
+	// Job 70
+	[Fact]
+	public void RegulationDialsSetFromMemoryGiveCarCondition()
+	{
+		SignIn();
+		// A long lap: the game is over before the car reaches the curve game's starter.
+		EnterRace(1, 40f);
+		WaitForStart();
+		MiniGameManager.getInstance().generateNewMiniGame(UserCar.currentLapNum);
+		Click(StartButton().gameObject);
+		FinderBaseClass gui = Hud.raceHUDWrapper.GetComponentInChildren<rotSwitch>().transform.parent.parent.parent.GetComponent<FinderBaseClass>();
+		UILabel timer = gui.getLabel("timerLabel");
+		// The three targets are shown for a moment, then the dials open.
+		Assert.True(RunUntil(() => timer.text.Contains("[-]"), 5f), "targets not shown");
+		int[] targets = System.Text.RegularExpressions.Regex.Matches(timer.text, @"\](\d)\[").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		Assert.Equal(3, targets.Distinct().Count());
+		rotSwitch[] dials = Enumerable.Range(1, 3).Select(i => gui.getGO("SwtchContainer/." + i + "SwitchCont/rotSwitch").GetComponent<rotSwitch>()).ToArray();
+		Assert.True(RunUntil(() => dials[0].Active, 3f), "dials not open");
+		for (int i = 0; i < 3; i++)
+			for (int k = 0; k < targets[i]; k++) Click(dials[i].gameObject);
+		Assert.Equal(targets, dials.Select(d => d.CurrentValue));
+		// At the end the matches are shown green and the car gets its condition back.
+		Assert.True(RunUntil(() => !dials[0].Active, 8f), "game not ended");
+		Assert.Equal(Color.green, gui.getSprite("SwtchContainer/.2SwitchCont/indicator").color);
+		Assert.True(RunUntil(() => CarTexts(UserCar).Contains(Translate.l("minigame.regulation.result.3")), 5f), "no result over the car");
+		Assert.True(RunUntil(() => ServerRace().CarBonus > 0), "result not sent");
+		Assert.Equal(4, ServerRace().CarBonus);
+		AssertNoProblems();
+	}
+
+	// Job 71
+	[Fact]
+	public void DrivingStyleChosenInTheBendReachesTheServerAndTheNotices()
+	{
+		SignIn();
+		EnterRace(3);
+		WaitForStart();
+		// In the right bend the style button comes up, with the race sound lowered.
+		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button");
+		Click(Hud.behaviourButton);
+		Assert.True(Hud.BehaviourContainer.activeSelf);
+		Assert.False(RaceNotificationManager.getInstance().gameObject.activeSelf);
+		Click(Hud.BehaviourContainer.transform.FindChild("beh3").gameObject);
+		Assert.Equal(3, ChiefMechanic.getInstance().getPossibleCar().getDriverBehavior());
+		Assert.True(RunUntil(() => ServerRace().User.Behaviour == 3), "style not sent");
+		Assert.True(RunUntil(() => !Hud.behaviourButton.activeSelf, 3f), "style button not hidden");
+		Assert.True(RaceNotificationManager.getInstance().gameObject.activeSelf);
+		// On the last lap the update tells of the user's new style.
+		Assert.True(RunUntil(() => RaceNotificationManager.getInstance().GetComponentsInChildren<RaceNotification>()
+			.Any(n => n.GetComponentInChildren<UILabel>().text.StartsWith(UserCar.carName)), 40f), "no notice of the new style");
 		AssertNoProblems();
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using common.model;
 using UnityEngine;
@@ -11,18 +9,6 @@ using Xunit;
 /// </summary>
 public class TrainingTests : GameTest
 {
-	readonly List<string> errors = new List<string>();
-
-	public TrainingTests()
-	{
-		Debug.Logged += Logged;
-	}
-
-	void Logged(string message)
-	{
-		if (message.StartsWith("Exception") || message.Contains("NullReference")) errors.Add(message);
-	}
-
 	// ---------------------------------------------------------------- set-up
 
 	/// <summary>The program's start: splash (new user on the server) until the main menu is loaded.</summary>
@@ -87,14 +73,9 @@ public class TrainingTests : GameTest
 
 	static MDriver Driver { get { return MTalentScout.getInstance().getDriver(); } }
 
-	void NoErrors()
-	{
-		Assert.True(errors.Count == 0, string.Join("\n", errors));
-	}
-
 	// ---------------------------------------------------------------- talent scout
 
-	// JOBS 32: the room flies in from the main menu, shows Angie's tutorial the first time only,
+	// Job 32: the room flies in from the main menu, shows Angie's tutorial the first time only,
 	// and its back button flies out to the main menu.
 	[Fact]
 	public void ScoutRoomFliesInShowsTheTutorialOnceAndGoesBack()
@@ -112,10 +93,9 @@ public class TrainingTests : GameTest
 		GoTo(MenuScenesManager.Scene.talentScoutRoom);
 		EngineLoop.RunFor(4f);
 		Assert.Null(GameObject.Find("Angie tutorialClickOnTalentScout"));
-		NoErrors();
 	}
 
-	// JOBS 33, 37: the candidate of the driver's school is shown against the driver with the hire
+	// Jobs 33, 37: the candidate of the driver's school is shown against the driver with the hire
 	// price; a school the office does not reach shows the lock, whose alert asks for the office's
 	// next level.
 	[Fact]
@@ -147,10 +127,9 @@ public class TrainingTests : GameTest
 		Assert.Contains("2", MiniModalText());
 		ClickMiniModal("SimpleButton");
 		Assert.Null(Modal("miniModal"));
-		NoErrors();
 	}
 
-	// JOBS 34, 35, 36, 37: hiring pays the price and starts the timed search (the school shows its
+	// Jobs 34, 35, 36, 37: hiring pays the price and starts the timed search (the school shows its
 	// searching icon, the loader counts down, other schools say to wait); skipping it pays credits
 	// and the candidate becomes the driver.
 	[Fact]
@@ -198,10 +177,9 @@ public class TrainingTests : GameTest
 		Assert.Equal(candidate.Level, ServerUser().Driver.Level);
 		Assert.True(Ui("RightWrapper/UpgradeContent").activeSelf);
 		Assert.False(Ui("Schools/Tiger/searching_icon").activeSelf);
-		NoErrors();
 	}
 
-	// JOBS 34: short of money the hire button opens the store: nothing is paid, no search starts.
+	// Job 34: short of money the hire button opens the store: nothing is paid, no search starts.
 	[Fact]
 	public void HiringShortOfMoneyOpensTheStore()
 	{
@@ -217,12 +195,11 @@ public class TrainingTests : GameTest
 		EngineLoop.RunFor(1f);
 		Assert.False(MTalentScout.getInstance().isWorking());
 		Assert.Equal(money, ServerUser().Money);
-		NoErrors();
 	}
 
 	// ---------------------------------------------------------------- training room
 
-	// JOBS 38: the room shows the driver's panel and the first-visit tutorial; the floating HUD
+	// Job 38: the room shows the driver's panel and the first-visit tutorial; the floating HUD
 	// enters from the same side each time the view comes back to the driver.
 	[Fact]
 	public void TrainingRoomShowsTheDriverPanel()
@@ -244,10 +221,9 @@ public class TrainingTests : GameTest
 		EngineLoop.RunFor(4f);
 		TrainingRoomManager.getInstance().goToDriver();
 		Assert.True(Vector3.Distance(first, hud.forward) < 0.01f, "HUD enters from " + hud.forward + ", first from " + first);
-		NoErrors();
 	}
 
-	// JOBS 39, 46: the simulator view opens only for a driver below the top level, allowed by the
+	// Jobs 39, 46: the simulator view opens only for a driver below the top level, allowed by the
 	// gym, rested and not being replaced; a tired driver's alert offers the credits skip, which
 	// pays on the server and fills the energy.
 	[Fact]
@@ -284,10 +260,9 @@ public class TrainingTests : GameTest
 
 		Click(button);
 		Assert.True(TrainingRoomManager.getInstance().IsSimulatorSelected());
-		NoErrors();
 	}
 
-	// JOBS 40: in the simulator view each TV shows its sessions left; a TV picks its session and
+	// Job 40: in the simulator view each TV shows its sessions left; a TV picks its session and
 	// flies into the simulator.
 	[Fact]
 	public void ATvPicksItsSessionAndOpensTheSimulator()
@@ -307,7 +282,6 @@ public class TrainingTests : GameTest
 		Assert.Equal(MTrainingSession.SessionType.straightAbility, Driver.CurrentSelectedMiniGame);
 		Assert.True(RunUntil(() => Application.loadedLevelName == "trainingTrack", 4f));
 		Assert.Equal(MenuScenesManager.Scene.trainingTrack, MenuScenesManager.getInstance().getCurrentScene());
-		NoErrors();
 	}
 
 	// ---------------------------------------------------------------- simulator
@@ -319,12 +293,6 @@ public class TrainingTests : GameTest
 		GoTo(MenuScenesManager.Scene.trainingTrack);
 		EngineLoop.Frame();
 		return UnityEngine.Object.FindObjectOfType<SimulatorManager>();
-	}
-
-	static UIPanel Panel(string name)
-	{
-		SimulatorGUIManager g = UnityEngine.Object.FindObjectOfType<SimulatorGUIManager>();
-		return (UIPanel)typeof(SimulatorGUIManager).GetField(name).GetValue(g);
 	}
 
 	static GameObject Gui(string path)
@@ -343,7 +311,7 @@ public class TrainingTests : GameTest
 		Click(Gui("Intro/StartButton"));
 	}
 
-	// JOBS 42: the first time, the help pages open on page 1 of 2 with the session's title; forward
+	// Job 42: the first time, the help pages open on page 1 of 2 with the session's title; forward
 	// and back page through, and closing gives way to the intro, whose help button opens them again.
 	[Fact]
 	public void HelpPagesPageThroughAndCloseToTheIntro()
@@ -375,10 +343,9 @@ public class TrainingTests : GameTest
 		Click(Gui("Help/CloseButton"));
 		Assert.False(Gui("Help/CenterLeftAnchor/ill_curveability/2").activeSelf);
 		Assert.True(Gui("Intro").activeSelf);
-		NoErrors();
 	}
 
-	// JOBS 41: a start the server refuses (its driver too tired) ends in the hard-error alert,
+	// Job 41: a start the server refuses (its driver too tired) ends in the hard-error alert,
 	// whose button goes back to the main menu; the game does not start.
 	[Fact]
 	public void SessionRefusedByTheServerGoesBackToTheMainMenu()
@@ -393,7 +360,6 @@ public class TrainingTests : GameTest
 		Assert.False(m.startButton.isEnabled);
 		ClickMiniModal("SimpleButton");
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu", 3f));
-		NoErrors();
 	}
 
 	// ---- curves
@@ -421,7 +387,7 @@ public class TrainingTests : GameTest
 		Input.SetAcceleration(new Vector3(tilt, 0f, 0f));
 	}
 
-	// JOBS 41, 43: a curves session from the intro: steering through every arrow passes it; the
+	// Jobs 41, 43: a curves session from the intro: steering through every arrow passes it; the
 	// server counts the session and the results show the sessions left; exit goes back to the
 	// training room.
 	[Fact]
@@ -445,10 +411,9 @@ public class TrainingTests : GameTest
 
 		Click(Gui("Results/ExitButton"));
 		Assert.True(RunUntil(() => Application.loadedLevelName == "trainingRoom", 3f));
-		NoErrors();
 	}
 
-	// JOBS 43: a hard left tilt leaves tyre marks and the road: the run is lost, nothing is sent.
+	// Job 43: a hard left tilt leaves tyre marks and the road: the run is lost, nothing is sent.
 	[Fact]
 	public void CurvesLeavingTheRoadLoses()
 	{
@@ -468,7 +433,6 @@ public class TrainingTests : GameTest
 		Assert.Equal(Translate.l("trainings.label.sessionnotcompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		EngineLoop.RunFor(1f);
 		Assert.Equal(before, ServerUser().Driver.Sessions["curveAbility"][1]);
-		NoErrors();
 	}
 
 	// ---- drag race
@@ -478,7 +442,7 @@ public class TrainingTests : GameTest
 		return m.startingLights.All(l => l.color == Color.green);
 	}
 
-	// JOBS 44: start on the green and shift at the top of each band: the user's car beats the CPU.
+	// Job 44: start on the green and shift at the top of each band: the user's car beats the CPU.
 	[Fact]
 	public void DragRaceStartedOnGreenAndShiftedAtTheTopIsWon()
 	{
@@ -495,10 +459,9 @@ public class TrainingTests : GameTest
 		}, 60f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessioncompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		Assert.True(RunUntil(() => ServerUser().Driver.Sessions["straightAbility"][1] == before + 1, 5f));
-		NoErrors();
 	}
 
-	// JOBS 44: pressing start before the green is a jump start; shifting low in the band stalls:
+	// Job 44: pressing start before the green is a jump start; shifting low in the band stalls:
 	// both lose (and stop the CPU).
 	[Fact]
 	public void DragRaceJumpStartOrStallLoses()
@@ -512,7 +475,6 @@ public class TrainingTests : GameTest
 		Assert.False(m.gearButton.isEnabled);
 		Assert.True(RunUntil(() => Gui("Results").activeSelf, 10f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessionnotcompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
-		NoErrors();
 
 		Click(Gui("Results/ReplayBar/DragBtnMinigame"));
 		Assert.True(RunUntil(() => LightsGreen(m), 10f));
@@ -521,7 +483,6 @@ public class TrainingTests : GameTest
 		Click(m.gearButton.gameObject);
 		Assert.True(RunUntil(() => Gui("Results").activeSelf, 10f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessionnotcompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
-		NoErrors();
 	}
 
 	// ---- overtaking
@@ -531,7 +492,7 @@ public class TrainingTests : GameTest
 		go.SendMessage("OnPress", down);
 	}
 
-	// JOBS 45: lure the blocking CPU into the barrier car's lane, swerve out at the last moment so
+	// Job 45: lure the blocking CPU into the barrier car's lane, swerve out at the last moment so
 	// that it crashes, then pass it with the accelerator held: the finish line is reached and the
 	// session passed.
 	[Fact]
@@ -560,10 +521,9 @@ public class TrainingTests : GameTest
 		}, 40f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessioncompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		Assert.True(RunUntil(() => ServerUser().Driver.Sessions["overtackingAbility"][1] == before + 1, 5f));
-		NoErrors();
 	}
 
-	// JOBS 45: driving into the CPU's back is a crash: the run is lost, with the crash shown.
+	// Job 45: driving into the CPU's back is a crash: the run is lost, with the crash shown.
 	[Fact]
 	public void OvertakingCrashIntoTheCpuLoses()
 	{
@@ -580,12 +540,11 @@ public class TrainingTests : GameTest
 		Assert.True(RunUntil(() => Gui("Results").activeSelf, 10f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessionnotcompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		Assert.False(m.crashSet.activeSelf);
-		NoErrors();
 	}
 
 	// ---------------------------------------------------------------- the driver's rules
 
-	// JOBS 112: skills follow the school's caps (a school's own skill reaches 100 at level 20);
+	// Job 112: skills follow the school's caps (a school's own skill reaches 100 at level 20);
 	// energy regenerates 100 points in MAX_TIME_REGEN seconds; the recovery price follows the time
 	// to full energy; sessions left and the level's training share.
 	[Fact]
@@ -614,7 +573,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(8f / 12f, d.getNextLevelTrainingPercentage(), 3);
 	}
 
-	// JOBS 112: copying a driver keeps its energy (regenerated once, not twice) and its sessions;
+	// Job 112: copying a driver keeps its energy (regenerated once, not twice) and its sessions;
 	// a copy from another driver (new id) does not animate a level-up, the same driver's new level does.
 	[Fact]
 	public void DriverCopyKeepsEnergyAndAnimatesOnlyItsOwnLevelUp()

@@ -319,7 +319,6 @@ namespace GameServer
 				if (u.RepairStart.ContainsKey(c.Type)) u.RepairStart[c.Type] = c.Condition;
 			}
 			u.Driver.SetCondition(u.Driver.Condition(now) - driverWear, now);
-			u.Driver.NumRaces++;
 		}
 
 		JsonObject RaceQualification(Request r, User u, long now)
@@ -357,7 +356,7 @@ namespace GameServer
 		/// <summary>
 		/// Mini-game results of the user's race: "lap" (timing game: up to 1.5 s off the next lap), "Condition" /
 		/// "DriverCondition" (bonus × 2 condition points back after the race), "time" (curve game: its bonus in ms,
-		/// positive = time lost), "condition" (regulation dial: (score - 1) × 2 car condition points). Returns the
+		/// positive = time lost), "condition" (regulation dial: its score, matches - 1, × 2 car condition points). Returns the
 		/// seconds or points granted.
 		/// </summary>
 		JsonObject MinigameResult(Request r, User u, long now)
@@ -382,7 +381,7 @@ namespace GameServer
 					race.DriverBonus += granted;
 					break;
 				case "condition":
-					granted = 2 * (r.Num("score") - 1);
+					granted = 2 * r.Num("score");
 					race.CarBonus += granted;
 					break;
 				case "time":

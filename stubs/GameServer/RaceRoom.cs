@@ -14,19 +14,24 @@ using System.Threading;
 namespace GameServer
 {
 	/// <summary>
-	/// SUBSCRIBE {"user","city","cList"} puts the user in the waiting race of that track (city = track id), a new one when
+	/// SUBSCRIBE {"user","city","cList"} (cList: the user's own car) puts the user in the waiting race of that track (city = track id), a new one when
 	/// none waits there or it is full; SUBSCRIBED to the user and NEW_USER_SUB to the others carry ServerPacket
 	/// &lt;MRaceAndUsers&gt; (the users, and the race with its seconds to the start). UNSUBSCRIBE (or a closed connection)
 	/// takes the user out of a waiting race: UNSUBSCRIBED to the user, UNSUBSCRIBED_USER (same packet) to the others.
 	/// StartDelay seconds after its first subscriber a race starts: CHANGE_STATUS_RACE {"race"} to its users, who then
-	/// confirm their regulations over HTTP within the race's deltaAssembly (Game.ConfSubscribe asks Refusal). A bad line
-	/// gets ERROR {"errorCode"}. Rooms change only under the Game's lock, as the HTTP requests do.
+	/// confirm their regulations over HTTP within the race's deltaAssembly (Game.ConfSubscribe asks Refusal); with fewer
+	/// than MinUsers it is aborted instead: ABORTED {"race"}. A bad line gets ERROR {"errorCode"}; a SUBSCRIBE to a race
+	/// that starts within ClosingMs gets ERROR RoomClosing (the game subscribes again a second later). Rooms change only under the Game's lock, as the HTTP requests do.
 	/// </summary>
 	public sealed class RaceRoom : IDisposable
 	{
 		/// <summary>Seconds from a race's first subscriber to its start (tests shorten it).</summary>
 		public static int StartDelay = 30;
 		public const int MaxUsers = 5;
+		/// <summary>Users a race needs at its start (tests raise it).</summary>
+		public static int MinUsers = 1;
+		/// <summary>The race room's own errorCode: the track's race is about to start, subscribe again.</summary>
+		public const int RoomClosing = 1008, ClosingMs = 1000;
 		/// <summary>Seconds for the regulations after the start (the race's deltaAssembly), and slack for the request's trip.</summary>
 		public const int Assembly = 30, AssemblySlack = 15;
 		/// <summary>Seconds after its start that a race is kept.</summary>
@@ -178,13 +183,19 @@ namespace GameServer
 		{
 			int userId = Int(args["user"]), trackId;
 			string city = Str(args["city"]);
-			if (!game.Users.Any(u => u.Id == userId)) { Error(c, Game.UnknownUser); return; }
-			if (!int.TryParse(city, out trackId)) { Error(c, Game.BadRequest); return; }
+			User user = game.Users.FirstOrDefault(u => u.Id == userId);
+			if (user == null) { Error(c, Game.UnknownUser); return; }
+			// cList: the car the user races (its components and driver).
+			JsonObject car = args["cList"] as JsonObject;
+			bool own = car != null && Int(car["driver_id"]) == user.Driver.Id
+				&& new[] { "aero_id", "engine_id", "tyres_id" }.All(k => user.Car.Any(x => x.Id == Int(car[k])));
+			if (!own || !int.TryParse(city, out trackId)) { Error(c, Game.BadRequest); return; }
 			// One waiting race per user: another track's, or this one's from an earlier connection, is left first.
 			foreach (RoomRace r in waiting.Values.ToList())
 				foreach (Member m in r.Members.Where(x => x.UserId == userId).ToList()) Leave(r, m);
 			RoomRace race;
-			if (!waiting.TryGetValue(city, out race) || race.Members.Count >= MaxUsers)
+			if (waiting.TryGetValue(city, out race) && race.StartAt - Ms() < ClosingMs) { Error(c, RoomClosing); return; }
+			if (race == null || race.Members.Count >= MaxUsers)
 			{
 				race = new RoomRace { Id = "race" + nextRace++, City = city, TrackId = trackId, StartAt = Ms() + StartDelay * 1000L };
 				waiting[city] = race;
@@ -244,7 +255,9 @@ namespace GameServer
 					race.StartedAt = now;
 					RoomRace w;
 					if (waiting.TryGetValue(race.City, out w) && w == race) waiting.Remove(race.City);
-					foreach (Member m in race.Members) Send(m.Conn, "CHANGE_STATUS_RACE", new JsonObject { ["race"] = race.Id });
+					bool aborted = race.Members.Count < MinUsers;
+					if (aborted) races.Remove(race.Id);
+					foreach (Member m in race.Members) Send(m.Conn, aborted ? "ABORTED" : "CHANGE_STATUS_RACE", new JsonObject { ["race"] = race.Id });
 				}
 				else if (race.Started && now - race.StartedAt > Kept * 1000L)
 				{

@@ -37,7 +37,7 @@ namespace common.model {
 		
 		public MWorker Clone() {
 			MWorker nm=((MWorker)this.MemberwiseClone());
-			nm.Alerts.Clear();
+			nm.Alerts=new List<string>();
 			foreach (string al in this.Alerts) {
 				nm.Alerts.Add(al);
 			}

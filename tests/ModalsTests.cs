@@ -1,0 +1,533 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using common.model;
+using UnityEngine;
+using viewer.model;
+using Xunit;
+
+/// <summary>
+/// Jobs 78-81, 84-92: the league button, rankings and cups, the pop-ups and their queue, the
+/// challenge badge and modals, the modal stack, mini modal, store, confirm modals, profile and the
+/// UI helpers, from the program's start against the game server stand-in.
+/// </summary>
+public class ModalsTests : GameTest
+{
+	public ModalsTests()
+	{
+		// A fresh program: the statics the game keeps for its whole run start empty.
+		typeof(RankingsButton).GetField("lastTimeCheckLeague", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+		((System.Collections.IList)typeof(NotificationModal).GetField("notificationList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		GoogleIAB.purchasesPaid = false;
+	}
+
+	// ---------------------------------------------------------------- set-up and steps
+
+	static void StartGame()
+	{
+		Application.LoadLevel("splash");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu" && GUIDataManager.getInstance() != null, 20), "main menu not reached");
+		Assert.True(RunUntil(() => MLeagueManager.getInstance().CurrentLeague.Duration > 0), "league not loaded");
+		EngineLoop.RunFor(0.2f);
+	}
+
+	static void OnServer(Action<GameServer.User> change)
+	{
+		lock (ServerStandIn.Game) change(ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id));
+	}
+
+	/// <summary>The player's turbo points on the server (league by them, as after races); the game asks for its league.</summary>
+	static void ServerTurboPoints(int tp)
+	{
+		OnServer(u => {
+			u.TurboPoints = tp;
+			u.League = GameServer.Rules.LeagueOf(tp);
+		});
+		UpdateLeague();
+	}
+
+	static void UpdateLeague()
+	{
+		MLeagueManager.getInstance().CurrentLeague = null;
+		Server.getInstance().updateCurrentLeague();
+		Assert.True(RunUntil(() => MLeagueManager.getInstance().CurrentLeague.Duration > 0), "league not updated");
+	}
+
+	static void Click(GameObject go)
+	{
+		go.SendMessage("OnClick");
+	}
+
+	static GameObject Go(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		Assert.True(go != null, path + " not found");
+		return go;
+	}
+
+	static GameObject Modal(string id)
+	{
+		return ModalManager.getInstance().getModal(id);
+	}
+
+	static string Text(Component c, string path)
+	{
+		return c.transform.FindChild(path).GetComponent<UILabel>().text;
+	}
+
+	static GameObject Menu(string name)
+	{
+		return Go("UI Root/Camera/Anchor/ButtonsPanel/" + name);
+	}
+
+	static RankingsModal OpenRankings()
+	{
+		Click(Menu("LeagueButton"));
+		RankingsModal m = Modal("rankingsModal").GetComponent<RankingsModal>();
+		Assert.True(RunUntil(() => m.usersList.transform.childCount > 0), "no ranking rows");
+		EngineLoop.Frame();
+		return m;
+	}
+
+	static RankingsLine[] Rows(RankingsModal m)
+	{
+		return m.usersList.GetComponentsInChildren<RankingsLine>().OrderBy(r => r.name).ToArray();
+	}
+
+	// ---------------------------------------------------------------- J. Rankings / leagues
+
+	// Job 78
+	[Fact]
+	public void TheLeagueButtonShowsTheCupTheTurboPointsAndTheResetCountdown()
+	{
+		StartGame();
+		RankingsButton b = RankingsButton.getInstance();
+		LeagueCup cup = b.cup.GetComponent<LeagueCup>();
+		Assert.Equal(4, cup.LeagueId);
+		Assert.Equal("F5", cup.leagueLabel.text);
+		Assert.Equal(LeagueCup.PURPLE, cup.cup.color);
+		Assert.Equal("0", b.pointsLabel.text);
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(Utils.formatTimeSeconds(MLeagueManager.getInstance().getTimeToCompleteWorking()), b.leagueResetTimeLabel.text);
+
+		// Races earned 150 TP: 0-200 is three quarters full, and the points punch in.
+		ServerTurboPoints(150);
+		Assert.Equal("150", b.pointsLabel.text);
+		Assert.Equal(0.75f, b.progressBar.value, 3);
+		Assert.False(MUser.getInstance().AnimateTurboPoints);
+	}
+
+	// Job 79
+	[Fact]
+	public void LeaguePrizesShowOneNoticePerResetAndAreConsumed()
+	{
+		StartGame();
+		int money = MUser.getInstance().Money;
+		OnServer(u => {
+			u.Money += 10000 + 2500;
+			u.Prizes.Add(GameServer.Shapes.Prize(0, 10000, 1, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(1, 10, 1, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(0, 2500, 3, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(1, 2, 3, 4));
+		});
+		UpdateLeague();
+		Assert.Equal(money + 12500, MUser.getInstance().Money);
+		Assert.True(RunUntil(() => Modal("notificationModal") != null, 3), "no prize notice");
+		Assert.Empty(MUser.getInstance().Prizes);
+		NotificationModal n = Modal("notificationModal").GetComponent<NotificationModal>();
+		Assert.True(n.windowLeague.activeSelf);
+		Assert.Equal(Utils.formatCurrency(10000, 0), n.getLabel("WindowLeague/reward/scoreWrapper/LabelMoney").text);
+		Assert.Equal(Utils.formatCurrency(10, 0), n.getLabel("WindowLeague/reward/scoreWrapper/LabelCredits").text);
+		Assert.Equal("number-1", n.getSprite("WindowLeague/rank/positionWrapper/NumberSprite").spriteName);
+		Assert.Equal("st", n.getLabel("WindowLeague/rank/positionWrapper/NumberLabel").text);
+
+		// The second reset's notice waits in the queue until the first is closed.
+		EngineLoop.RunFor(2.1f);
+		Click(n.gameObject);
+		EngineLoop.Frame();
+		Assert.Equal(Utils.formatCurrency(2500, 0), n.getLabel("WindowLeague/reward/scoreWrapper/LabelMoney").text);
+		Assert.Equal("rd", n.getLabel("WindowLeague/rank/positionWrapper/NumberLabel").text);
+		Assert.Contains("\"prizes\":[]", PlayerPrefs.GetString(MUser.PP_USER));
+	}
+
+	// Job 80
+	[Fact]
+	public void TheRankingsModalListsTheUsersLeagueAndTeachesItTheFirstTime()
+	{
+		StartGame();
+		ServerTurboPoints(150);
+		RankingsModal m = OpenRankings();
+		Assert.True(m.tabs[4].value);
+		Assert.Equal("TP 150", m.progressBarLabel.text);
+		Assert.Equal(0.75f, m.pointsProgressBar.value, 3);
+		Assert.False(m.lockIcon.gameObject.activeSelf);
+		List<GameServer.User> league;
+		lock (ServerStandIn.Game) league = ServerStandIn.Game.Users.Where(u => u.League == 4).OrderByDescending(u => u.TurboPoints).ThenBy(u => u.Id).ToList();
+		RankingsLine[] rows = Rows(m).Where(r => r.rankLabel.gameObject.activeSelf).ToArray();
+		Assert.Equal(rows.Select(r => int.Parse(r.rankLabel.text.TrimEnd('.'))).OrderBy(p => p), rows.Select(r => int.Parse(r.rankLabel.text.TrimEnd('.'))));
+		RankingsLine mine = rows.Single(r => r.userHighlighter.gameObject.activeSelf);
+		Assert.Equal(MUser.getInstance().Nick, mine.usernameLabel.text);
+		Assert.Equal("150 pt", mine.pointsLabel.text);
+		Assert.Equal((league.FindIndex(u => u.Id == MUser.getInstance().Id) + 1) + ".", mine.rankLabel.text);
+		Assert.NotNull(GameObject.Find("Angie tutorialClickOnRanking"));
+		Assert.Equal(1, CurrentUserParameters.getInstance().getTutorialStatus(3));
+		EngineLoop.RunFor(1.1f);
+		Assert.Equal(Utils.formatTimeSeconds(MLeagueManager.getInstance().getTimeToCompleteWorking()), m.getLabel("NextResetTimingLabel").text);
+
+		// Closed and opened again: no tutorial the second time.
+		UnityEngine.Object.Destroy(GameObject.Find("Angie tutorialClickOnRanking"));
+		Click(m.getGO("CloseButton"));
+		EngineLoop.Frame();
+		Assert.Null(Modal("rankingsModal"));
+		OpenRankings();
+		Assert.Null(GameObject.Find("Angie tutorialClickOnRanking"));
+	}
+
+	// Job 81
+	[Fact]
+	public void EachLeagueTabShowsItsCupAndRangeAndLocksTheOthers()
+	{
+		StartGame();
+		RankingsModal m = OpenRankings();
+		int rows = m.usersList.transform.childCount;
+		Assert.Equal("0 - 200", m.cup.levelsLabel.text);
+		Click(m.tabs[0].gameObject);
+		Assert.Equal("F1", m.cup.leagueLabel.text);
+		Assert.Equal(LeagueCup.GOLD, m.cup.cup.color);
+		Assert.Equal("2000 - 5000", m.cup.levelsLabel.text);
+		Assert.True(m.lockIcon.gameObject.activeSelf);
+		Assert.Equal(0f, m.pointsProgressBar.value);
+		Assert.Equal(Color.grey, m.tabs[4].GetComponentInChildren<UILabel>().color);
+		Assert.Equal(Color.black, m.tabs[0].GetComponentInChildren<UILabel>().color);
+		EngineLoop.RunFor(0.5f);
+
+		// Back to the user's league: its rows come from the cache, once each.
+		Click(m.tabs[4].gameObject);
+		EngineLoop.RunFor(0.2f);
+		Assert.Equal(rows, m.usersList.transform.childCount);
+	}
+
+	// ---------------------------------------------------------------- K. Pop-ups, challenge badge
+
+	// Job 84
+	[Fact]
+	public void LevelAndDriverPopUpsShowOneAtATimeInTheirOrder()
+	{
+		StartGame();
+		OnServer(u => {
+			u.Score = 2000;
+			u.Level = 2;
+			u.Driver.Level = 2;
+		});
+		Server.getInstance().updateCurrentLeague();
+		bool stored = false;
+		Server.getInstance().updateStoreHouse(() => stored = true);
+		Assert.True(RunUntil(() => stored && MUser.getInstance().Level == 2));
+		Assert.True(RunUntil(() => Modal("notificationModal") != null, 2), "no pop-up");
+		NotificationModal n = Modal("notificationModal").GetComponent<NotificationModal>();
+		Assert.Equal(Translate.l("notification.levelUp.title"), n.getLabel("LabelTitle").text);
+		Assert.Equal("1", n.getLabel("WindowLevelUp/LabelLevelNumber").text);
+
+		// A tap before the bar has filled is ignored.
+		Click(n.gameObject);
+		Assert.NotNull(Modal("notificationModal"));
+		EngineLoop.RunFor(1.6f);
+		Assert.Equal("2", n.getLabel("WindowLevelUp/LabelLevelNumber").text);
+		Click(n.gameObject);
+		EngineLoop.Frame();
+		Assert.Equal(Translate.l("notification.driverUp.title"), n.getLabel("LabelTitle").text);
+		EngineLoop.RunFor(1.6f);
+		Click(n.gameObject);
+		EngineLoop.Frame();
+		Assert.Null(Modal("notificationModal"));
+		Assert.False(n.gameObject.activeSelf);
+	}
+
+	// Job 84: a better league shows the old cup moving off and then the new one.
+	[Fact]
+	public void ARankUpShowsTheOldAndTheNewCup()
+	{
+		StartGame();
+		ServerTurboPoints(600);
+		Assert.True(RunUntil(() => Modal("notificationModal") != null, 2), "no pop-up");
+		NotificationModal n = Modal("notificationModal").GetComponent<NotificationModal>();
+		Assert.True(n.windowRanking.activeSelf);
+		Assert.Equal("F5", n.getGO("WindowRanking/LeagueCupOld").GetComponent<LeagueCup>().leagueLabel.text);
+		Assert.False(n.getGO("WindowRanking/group").activeSelf);
+		EngineLoop.RunFor(2.3f);
+		Assert.Equal("F3", n.getGO("WindowRanking/group/LeagueCupNew").GetComponent<LeagueCup>().leagueLabel.text);
+		Assert.Equal("F3", RankingsButton.getInstance().cup.GetComponent<LeagueCup>().leagueLabel.text);
+		EngineLoop.RunFor(1.1f);
+		Click(n.gameObject);
+		EngineLoop.Frame();
+		Assert.Null(Modal("notificationModal"));
+	}
+
+	// Job 85
+	[Fact]
+	public void TheChallengeBadgeCountsNewChallengesAndItsTapOpensTheHistory()
+	{
+		StartGame();
+		GameObject button = Menu("ChallengeHistoryButton");
+		Assert.False(button.transform.FindChild("notification").gameObject.activeSelf);
+		MUser.getInstance().DeltaChallenges = 2;
+		MUser.getInstance().ChallengesReceived = 5;
+		ChallengeHistoryButton.RefreshReceivedNotifications();
+		EngineLoop.Frame();
+		Assert.True(button.transform.FindChild("notification").gameObject.activeSelf);
+		Assert.Equal("2", Text(button.transform, "notification/Label"));
+
+		Click(button);
+		ChallengeHistoryModal h = Modal(ChallengeHistoryModal.MODAL_ID).GetComponent<ChallengeHistoryModal>();
+		Assert.True(h.getGO("emptyLabel").activeSelf);
+		Assert.Contains("5", h.getLabel("receivedLabel").text);
+		Assert.False(button.transform.FindChild("notification").gameObject.activeSelf);
+		Assert.Equal(0, PlayerPrefs.GetInt(CurrentUserParameters.ppUserDeltaChallenge, -1));
+		Click(h.getGO("CloseButton"));
+		EngineLoop.Frame();
+		Assert.Null(Modal(ChallengeHistoryModal.MODAL_ID));
+	}
+
+	// ---------------------------------------------------------------- L. Modals / store
+
+	// Job 86
+	[Fact]
+	public void ModalsStackHidingTheOneBelowTheHudBadgesAndTheSceneInput()
+	{
+		StartGame();
+		GameObject badges = NotificationManager.getInstance().gameObject;
+		UICamera input = Camera.main.GetComponent<UICamera>();
+		ModalManager.showUserModal();
+		ModalManager.showMiniModal("genericAlert.title", "alert.gui.synchronization", "genericAlert.button.Ok", MiniModal.MiniModalButtonType.simple, () => ModalManager.getInstance().closeLast());
+		Assert.Equal("miniModal", ModalManager.getInstance().getLast().id);
+		Assert.Equal(-2f, ModalManager.getInstance().getLast().baseZindex);
+		Assert.False(Modal("userModal").activeSelf);
+		Assert.False(badges.activeSelf);
+		Assert.False(input.enabled);
+		EngineLoop.RunFor(0.4f);
+		Assert.Equal(0.5f, MenuCameraManager.getInstance().bgSprite.alpha, 2);
+
+		Click(Modal("miniModal").GetComponent<MiniModal>().getGO("Buttons/SimpleButton"));
+		Assert.True(Modal("userModal").activeSelf);
+		Assert.False(badges.activeSelf);
+		Modal("userModal").GetComponent<ModalWindow>().close();
+		EngineLoop.RunFor(0.4f);
+		Assert.Null(ModalManager.getInstance().getLast());
+		Assert.True(badges.activeSelf);
+		Assert.True(input.enabled);
+		Assert.Equal(0f, MenuCameraManager.getInstance().bgSprite.alpha, 2);
+	}
+
+	// Job 87
+	[Fact]
+	public void TheMiniModalShowsTheTextAndAPricedButtonThatRunsItsCallback()
+	{
+		StartGame();
+		int clicks = 0;
+		ModalManager.showMiniModal("genericAlert.title", "alert.gui.synchronization", "genericAlert.button.Ok", MiniModal.MiniModalButtonType.credits, () => clicks++, false, 12);
+		MiniModal mo = Modal("miniModal").GetComponent<MiniModal>();
+		Assert.Equal(Translate.l("alert.gui.synchronization"), mo.getLabel("text").text);
+		Assert.Equal(Translate.l("genericAlert.title"), mo.GetComponent<ModalWindow>().TitleText);
+		Assert.False(mo.getGO("CloseButton").activeSelf);
+		Assert.False(mo.getGO("Buttons/SimpleButton").activeSelf);
+		Assert.Equal(Utils.formatCurrency(12, 0), mo.getLabel("Buttons/CurrencyButton/price").text);
+		Assert.Equal("icon-credits", mo.getSprite("Buttons/CurrencyButton/currencySprite").spriteName);
+		Click(mo.getGO("Buttons/CurrencyButton"));
+		Assert.Equal(1, clicks);
+		ModalManager.getInstance().closeLast();
+		EngineLoop.Frame();
+
+		// In T-dollars; with no callback there is no button at all.
+		ModalManager.showMiniModal("genericAlert.title", "alert.gui.synchronization", "genericAlert.button.Ok", MiniModal.MiniModalButtonType.tdollars, null, true, 300);
+		mo = Modal("miniModal").GetComponent<MiniModal>();
+		Assert.Equal("icon-turbodollar", mo.getSprite("Buttons/CurrencyButton/currencySprite").spriteName);
+		Assert.False(mo.getGO("Buttons/CurrencyButton").activeSelf);
+		Assert.True(mo.getGO("CloseButton").activeSelf);
+	}
+
+	// Job 88
+	[Fact]
+	public void TheStoreListsThePacksOfTheChosenTabAndAPaidPackClosesIt()
+	{
+		StartGame();
+		BuyModalMain store = ModalManager.showBuyModal(false);
+		EngineLoop.Frame();
+		FinderBaseClass f = store.GetComponent<FinderBaseClass>();
+		BuyModalTabButton credits = f.getGO("TabButtons/CreditsButton").GetComponent<BuyModalTabButton>();
+		BuyModalTabButton money = f.getGO("TabButtons/MoneyButton").GetComponent<BuyModalTabButton>();
+		Assert.True(money.bottomSprite.activeSelf);
+		Assert.False(credits.bottomSprite.activeSelf);
+		Assert.Equal(3, store.itemsList.transform.childCount);
+		Assert.Equal("icon-turbodollar", Pack(store, 0).getSprite("currencySprite").spriteName);
+
+		Click(credits.gameObject);
+		EngineLoop.Frame();
+		Assert.True(credits.bottomSprite.activeSelf);
+		Assert.False(money.bottomSprite.activeSelf);
+		Assert.Equal(3, store.itemsList.transform.childCount);
+		Assert.Equal(Utils.formatCurrency(150.0, 0), Pack(store, 1).getLabel("amountLabel").text);
+		Assert.Equal("2.49", Pack(store, 1).getLabel("priceLabel").text);
+
+		// Paid: the pack is consumed and the store closes.
+		GoogleIAB.purchasesPaid = true;
+		Click(Pack(store, 1).getGO("BuyButton"));
+		Assert.True(f.getGO("LoadingCont").activeSelf);
+		Assert.True(RunUntil(() => Modal("buyModal") == null && GoogleIAB.ownedPurchases.Count == 0, 5));
+	}
+
+	static FinderBaseClass Pack(BuyModalMain store, int i)
+	{
+		return store.itemsList.transform.GetChild(i).GetComponent<FinderBaseClass>();
+	}
+
+	// Job 89: the one confirm window, set up for a building upgrade, then for the car's repair.
+	[Fact]
+	public void TheConfirmWindowTakesTheCostTimeAndButtonOfEachUse()
+	{
+		StartGame();
+		MBuilding garage = MasterBuilder.getInstance().Garage;
+		ModalManager.showUpgradeBuildingModal(garage);
+		UpgradeModalMain mo = Modal("upgradeBuilding").GetComponent<UpgradeModalMain>();
+		Assert.Equal(Utils.formatCurrency((double)garage.getUpgradeCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
+		Assert.NotNull(mo.getGO("Button").GetComponent<StartUpgradeBuildingButton>());
+		ModalManager.getInstance().closeLast();
+		EngineLoop.Frame();
+
+		MQRCar car = ChiefMechanic.getInstance().getCurrentCar();
+		ModalManager.showCarRepairModal(false);
+		mo = Modal("confirmRepair").GetComponent<UpgradeModalMain>();
+		Assert.Equal(Utils.formatTimeSeconds(car.getRepairTime()), mo.getLabel("TimingPriceCont/__timeLabel").text);
+		Assert.Equal(Utils.formatCurrency((double)car.getRepairCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
+		Assert.True(mo.getGO("repairSpritesContent").activeSelf);
+		EngineLoop.Frame();
+		Assert.Null(mo.getGO("Button").GetComponent<StartUpgradeBuildingButton>());
+		Assert.NotNull(mo.getGO("Button").GetComponent<StartRepairModalButton>());
+	}
+
+	static UserModal OpenProfile()
+	{
+		ModalManager.showUserModal();
+		EngineLoop.Frame();
+		return UserModal.getInstance();
+	}
+
+	static void EditNick(UserModal m, string nick)
+	{
+		Click(m.getGO("EditButton"));
+		Assert.True(m.getGO("usernameTextEdit").activeSelf);
+		m.getGO("usernameTextEdit").GetComponent<UIInput>().value = nick;
+		Click(m.getGO("EditButton"));
+	}
+
+	// Job 90
+	[Fact]
+	public void TheProfileShowsLevelAndXpAndChangesTheNickOnTheServer()
+	{
+		StartGame();
+		UserModal m = OpenProfile();
+		MUser user = MUser.getInstance();
+		Assert.Equal(Translate.l("Level") + " 1", m.getLabel("LevelCont/levelLabel").text);
+		Assert.Equal("0/" + (MUser.getExpMaxByLv(1) - MUser.getExpMinByLv(1)), m.getLabel("LevelCont/expLabel").text);
+		Assert.Equal(Translate.l("userProfile.loggedAs") + ": " + Translate.l("userProfile.guest"), m.getLabel("realnameLabel").text);
+
+		string nick = "Ace" + user.Id;
+		EditNick(m, nick);
+		Assert.True(RunUntil(() => !m.getGO("LoadingCont").activeSelf, 5));
+		Assert.Equal(nick, user.Nick);
+		Assert.Equal(nick + " (ID: " + user.Id + ")", m.getLabel("usernameLabel").text);
+		lock (ServerStandIn.Game) Assert.Equal(nick, ServerStandIn.Game.Users.First(u => u.Id == user.Id).Nick);
+		Assert.StartsWith(nick, Text(GUIDataManager.getInstance().transform, "TopCenterButtonWrapper/UserStatusWrapper/NameLabel"));
+	}
+
+	// Job 90: an empty nick is not sent; one the server refuses (taken) leaves the old nick.
+	[Fact]
+	public void AnEmptyOrTakenNickKeepsTheOldOne()
+	{
+		StartGame();
+		string other;
+		lock (ServerStandIn.Game) other = (string)ServerStandIn.Game.Handle("createUser", new Dictionary<string, string>())["data"]["nick"];
+		UserModal m = OpenProfile();
+		MUser user = MUser.getInstance();
+		string old = user.Nick;
+		EditNick(m, "   ");
+		Assert.False(m.getGO("LoadingCont").activeSelf);
+		Assert.Equal(old, user.Nick);
+		Assert.True(m.getGO("usernameLabel").activeSelf);
+
+		EditNick(m, other);
+		EngineLoop.RunFor(1f);
+		Assert.Equal(old, user.Nick);
+		Assert.Equal(old + " (ID: " + user.Id + ")", m.getLabel("usernameLabel").text);
+		Assert.False(m.getGO("LoadingCont").activeSelf);
+		lock (ServerStandIn.Game) Assert.Equal(old, ServerStandIn.Game.Users.First(u => u.Id == user.Id).Nick);
+	}
+
+	// Job 91
+	[Fact]
+	public void AChallengeProposalShowsTheTrackAndBothPlayersAndGoStartsIt()
+	{
+		StartGame();
+		MRace race = new MRace();
+		race.setTrack(Tracks.getTrackById(1));
+		race.setTotalLaps(3);
+		MRaceUser me = new MRaceUser { UserName = "Me", Level = 3, BestTimes = new[] { new MTrackTimePair { tid = 1, time = 83456 } } };
+		MRaceUser rival = new MRaceUser { UserName = "Rival", Level = 5 };
+		int go = 0, closed = 0;
+		ModalManager.showChallengeModal(race, me, rival, () => closed++, () => go++);
+		EngineLoop.Frame();
+		ChallengeModal c = Modal(ChallengeModal.modalid).GetComponent<ChallengeModal>();
+		Assert.Equal(Translate.l("track.rome.name"), c.getLabel("TrackCont/TrackName").text);
+		Assert.Equal("3", c.getLabel("TrackCont/LapNumLabel").text);
+		Assert.Equal("Rival", c.getLabel("P2/NameLabel").text);
+		Assert.Equal(Translate.l("user.lvl") + " 5", c.getLabel("P2/LevelLabel").text);
+		Assert.Equal(Utils.formatTimeMillis(83.456f), c.getLabel("P1/BestTimeLabel").text);
+		Assert.Equal("--", c.getLabel("P2/BestTimeLabel").text);
+
+		Click(c.getGO("GoButton"));
+		Assert.Equal(1, go);
+		Assert.Null(Modal(ChallengeModal.modalid));
+		Assert.False(c.gameObject.activeSelf);
+
+		// Proposed again and declined: only the close callback runs.
+		ModalManager.showChallengeModal(race, rival, me, () => closed++, () => go++);
+		EngineLoop.Frame();
+		Assert.Equal("Rival", c.getLabel("P1/NameLabel").text);
+		Click(c.getGO("CloseButton"));
+		Assert.Equal(1, go);
+		Assert.Equal(1, closed);
+		Assert.Null(Modal(ChallengeModal.modalid));
+	}
+
+	// Job 92: the wheel picker shows the option in front, spins with a drag and, released, rests on the nearest option.
+	[Fact]
+	public void TheWheelPickerSpinsAndRestsOnTheNearestOption()
+	{
+		StartGame();
+		InifiniteScrollView wheel = null;
+		EngineLoop.Build(() => {
+			GameObject go = Scenes.Child(Go("UI Root/Camera/Anchor"), "Wheel");
+			for (int i = 0; i < 8; i++) {
+				Scenes.Add<InfiniteScrollViewElement>(go, "Option" + i).index = i;
+				Scenes.Add<UISprite>(go, "Option" + i + "/Sprite");
+				Scenes.Add<UILabel>(go, "Option" + i + "/Label");
+			}
+			wheel = go.AddComponent<InifiniteScrollView>();
+		});
+		int chosen = -1;
+		wheel.onScroll += i => chosen = i;
+		EngineLoop.Frame();
+		Assert.Equal(1, chosen);
+		Assert.Equal(new[] { 1 }, wheel.elements.Where(e => e.getGO("Label").activeSelf).Select(e => e.index));
+
+		// A drag of a bit less than one option, then released: the wheel goes on to the next option.
+		wheel.SendMessage("OnPress", true);
+		wheel.SendMessage("OnDrag", new Vector2(0f, 75f));
+		EngineLoop.RunFor(1.5f);
+		Assert.InRange(wheel.currentAngle, -86f, -78f);
+		wheel.SendMessage("OnPress", false);
+		EngineLoop.RunFor(1.5f);
+		Assert.Equal(-90f, wheel.currentAngle, 0);
+		Assert.Equal(2, chosen);
+	}
+}
