@@ -47,7 +47,6 @@ public static partial class Scenes
 			GameObject apply = Child(go, "Button");
 			Sends(apply, go, "SetQuality");
 			apply.AddComponent<CustomButton>().bgSprite = Add<UISprite>(apply, "Background");
-			Add<UILabel>(apply, "Label");
 			return go;
 		}
 
@@ -67,7 +66,6 @@ public static partial class Scenes
 			GameObject invite = Child(go, "InviteButton");
 			invite.AddComponent<BoxCollider>();
 			invite.AddComponent<FacebookInviteButton>();
-			Add<UILabel>(invite, "Label");
 			return go;
 		}
 
@@ -130,7 +128,6 @@ public static partial class Scenes
 			GameObject share = Child(notificationModal, "WindowDuel/ShareButton");
 			share.AddComponent<BoxCollider>();
 			share.AddComponent<FacebookShareButton>();
-			Add<UILabel>(share, "Label");
 			return share;
 		}
 
@@ -165,7 +162,6 @@ public static partial class Scenes
 			fbe.hand_glow = Add<UISprite>(behaviour, "HandGlow").gameObject;
 			fbe.behaviourContainer = Child(behaviour, "BehaviourContainer");
 			fbe.manina = Child(behaviour, "Hand");
-			fbe.tLabel = Add<UILabel>(behaviour, "Label");
 
 			GameObject[] demos = { button, curve, behaviour };
 			foreach (GameObject d in demos) d.SetActive(false);

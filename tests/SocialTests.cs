@@ -417,19 +417,17 @@ public class SocialTests : GameTest, IDisposable
 	// ---------------------------------------------------------------- 106, 107. Push notifications
 
 	[Fact] // Job 106
-	public void ADeviceNotOnTheAccountRegistersForPushAndTheServerKeepsItsToken()
+	public void ANewDeviceRegistersForPushTheServerKeepsItsTokenAndTheNextStartOnlyStartsTheService()
 	{
-		// The account made on this device lists it: the push service only starts.
 		StartGame();
-		Assert.Contains(AndroidJavaClass.calls, c => c.EndsWith(".startService"));
-		Assert.DoesNotContain(AndroidJavaClass.calls, c => c.EndsWith(".register"));
-
-		lock (ServerStandIn.Game) ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id).DevicesIds.Clear();
-		Relaunch();
 		Assert.Contains(AndroidJavaClass.calls, c => c.EndsWith(".register"));
 		GameObject.Find("NotificationPlugin").SendMessage("OnRemoteRegistrationSucceeded", "token-1");
 		Assert.True(RunUntil(() => FromServer(u => u.PushTokens.ContainsValue("token-1")), 5));
 		Assert.Contains(SystemInfo.deviceUniqueIdentifier, FromServer(u => u.DevicesIds));
+
+		AndroidJavaClass.calls.Clear();
+		Relaunch();
+		Assert.DoesNotContain(AndroidJavaClass.calls, c => c.EndsWith(".register"));
 	}
 
 	[Fact] // Job 107

@@ -225,8 +225,6 @@ namespace GameServer
 				Credits = Rules.StartCredits,
 			};
 			u.Nick = "Player" + u.Id;
-			string device = r.Str("deviceId");
-			if (!string.IsNullOrEmpty(device)) u.DevicesIds.Add(device);
 			u.Driver = new Driver
 			{
 				Id = nextRecordId++,
