@@ -127,6 +127,7 @@ public static partial class Scenes
 
 			m.windowDuel = Child(go, "WindowDuel");
 			Add<UILabel>(go, "WindowDuel/Message");
+			SocialParts.AddShareButton(go);
 			return go;
 		}
 

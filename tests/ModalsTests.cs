@@ -264,6 +264,20 @@ public class ModalsTests : GameTest
 		Assert.Null(Modal("notificationModal"));
 	}
 
+	// Job 84: the duel win pop-up (shown by the race results) forgets the opponent once closed.
+	[Fact]
+	public void ADuelWinPopUpForgetsTheOpponentWhenClosed()
+	{
+		StartGame();
+		MUser.getInstance().OpponentName = "Rival";
+		NotificationModal n = ModalManager.showNotificationModal(NotificationModal.notificationType.duelWon, new Dictionary<string, object>());
+		Assert.True(n.windowDuel.activeSelf);
+		Assert.Contains(n.getLabel("WindowDuel/Message").text, new[] { Translate.l("notification.duel.message.0"), Translate.l("notification.duel.message.1") });
+		Click(n.gameObject);
+		Assert.Null(Modal("notificationModal"));
+		Assert.Equal(string.Empty, MUser.getInstance().OpponentName);
+	}
+
 	// Job 85
 	[Fact]
 	public void TheChallengeBadgeCountsNewChallengesAndItsTapOpensTheHistory()

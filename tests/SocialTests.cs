@@ -243,10 +243,8 @@ public class SocialTests : GameTest, IDisposable
 		MUser.getInstance().OpponentName = "Rival";
 		MUser.getInstance().OpponentFacebookId = "fbRival";
 		NotificationModal win = ModalManager.showNotificationModal(NotificationModal.notificationType.duelWon, new System.Collections.Generic.Dictionary<string, object>());
-		GameObject share = null;
-		EngineLoop.Build(() => share = Scenes.SocialParts.AddShareButton(win.gameObject));
 		EngineLoop.Frame();
-		Click(share);
+		Click(win.transform.FindChild("WindowDuel/ShareButton").gameObject);
 		Assert.True(RunUntil(() => Modal("notificationModal") == null, 2));
 		Assert.False(win.gameObject.activeSelf);
 		Assert.Equal(string.Empty, MUser.getInstance().OpponentFacebookId);
