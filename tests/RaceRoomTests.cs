@@ -19,6 +19,7 @@ public class RaceRoomTests : GameTest, IDisposable
 
 	public RaceRoomTests()
 	{
+		// Kept in memory for the program's run; a start has the first map.
 		CurrentUserParameters.lastLevelSelected = MapSelectionButton.maps.europe;
 	}
 
@@ -56,14 +57,14 @@ public class RaceRoomTests : GameTest, IDisposable
 		StartGame();
 		ServerStandIn.Game.Room.Stop();
 		try {
-			Enter(MenuScenesManager.Scene.quick_race);
-			Assert.True(RunUntil(() => Modal() != null, 12f), "no alert");
+			MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.quick_race);
+			Assert.True(RunUntil(() => LevelSelectionManager.getInstance() != null && Modal() != null, 12f), "no alert");
 			Assert.Equal("alert.noInternet.message", Modal().GetComponent<MiniModal>().text);
 		} finally {
 			ServerStandIn.Game.Room = new Room(ServerStandIn.Game);
 		}
 		ConfirmMiniModal();
-		RunUntil(() => false, 0.3f);
+		WaitForSocket();
 		Subscribed(2);
 	}
 
@@ -385,13 +386,20 @@ public class RaceRoomTests : GameTest, IDisposable
 		EngineLoop.RunFor(0.2f);
 	}
 
-	/// <summary>Goes to a selection scene as the gate does; lets its socket connect.</summary>
+	/// <summary>Goes to a selection scene as the gate does; waits for its socket.</summary>
 	static LevelSelectionManager Enter(MenuScenesManager.Scene scene)
 	{
 		MenuScenesManager.getInstance().changingSceneTo(scene);
 		Assert.True(RunUntil(() => Application.loadedLevelName == scene.ToString() && LevelSelectionManager.getInstance() != null, 5f));
-		RunUntil(() => false, 0.3f);
+		WaitForSocket();
 		return LevelSelectionManager.getInstance();
+	}
+
+	/// <summary>Runs until the selection's socket is open.</summary>
+	static void WaitForSocket()
+	{
+		System.Reflection.FieldInfo ready = typeof(LevelSelectionManager).GetField("socketReady", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		RunUntil(() => (bool)ready.GetValue(LevelSelectionManager.getInstance()), 5f);
 	}
 
 	/// <summary>Selects a track of the map shown and enters its race room.</summary>
@@ -435,6 +443,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		}
 		JsonData settings = JsonMapper.ToObject((Resources.Load("settings") as TextAsset).text);
 		TcpClient c = new TcpClient((string)settings["socketHost"], (int)settings["socketPort"]);
+		c.ReceiveTimeout = 5000;
 		string car = "{\"aero_id\":" + u.Components["Chassis"].Id + ",\"engine_id\":" + u.Components["Engine"].Id
 			+ ",\"tyres_id\":" + u.Components["Tyres"].Id + ",\"driver_id\":" + u.Driver.Id + "}";
 		new StreamWriter(c.GetStream()) { AutoFlush = true }.Write("SUBSCRIBE {\"user\":" + u.Id + ",\"city\":\"" + track + "\",\"cList\":" + car + "}\n");
