@@ -115,6 +115,8 @@ public static partial class Scenes
 			sb.defaultBehaviour = SteeringBehaviour.FollowPath;
 			sb.behaviour = SteeringBehaviour.FollowPath;
 			sb.newObstacleAvoidance = 0.5f;
+			// The oval's path points are about a unit apart: the car aims two ahead of it.
+			sb.minDistToPathPoint = 2f;
 			Child(car, "txtTarget").transform.localPosition = new Vector3(0f, 0.5f, 0f);
 			Child(car, "PilotPOV").transform.localPosition = new Vector3(0f, 0.2f, 0.1f);
 			return car;

@@ -32,7 +32,8 @@ public class RaceNotification : MonoBehaviour {
 			message = getBehaviourLabel(behId);
 		}
 
-		UILabel[] labels = GetComponentsInChildren<UILabel>();
+		// The manager's panel may be off (a mini-game's result is showing): its labels count too.
+		UILabel[] labels = GetComponentsInChildren<UILabel>(true);
 		if (labels.Length > 1) {
 			labels[0].text = driverName;
 			labels[1].text = message;
@@ -51,7 +52,10 @@ public class RaceNotification : MonoBehaviour {
 		}
 		shown = true;
 		leaveTime = Time.time + SHOWN_SECONDS;
-		StartCoroutine(leaveAfter(SHOWN_SECONDS));
+		// While the manager's panel is off, OnEnable starts it on the panel's return.
+		if (gameObject.activeInHierarchy) {
+			StartCoroutine(leaveAfter(SHOWN_SECONDS));
+		}
 		return this;
 	}
 
@@ -86,7 +90,9 @@ public class RaceNotification : MonoBehaviour {
 			leaving = true;
 			gameObject.name += " leaving";
 			StopAllCoroutines();
-			StartCoroutine(leave());
+			if (gameObject.activeInHierarchy) {
+				StartCoroutine(leave());
+			}
 		}
 		return slot;
 	}

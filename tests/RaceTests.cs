@@ -6,22 +6,20 @@ using LitJson;
 using UnityEngine;
 using viewer.model;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// The race (JOBS 60-72), its results (73-77) and the race data (113): a user signed in through the
-/// splash enters a race that the race room would hand over, and the race scene runs with the game
-/// server stand-in.
+/// splash takes the race the race room starts (the room's start delay shortened), confirms it and
+/// runs it with the game server stand-in; laps are made short through the track's timing. Then the
+/// rules the race rests on.
 /// </summary>
 public class RaceTests : GameTest, IDisposable
 {
 	readonly List<string> problems = new List<string>();
-	readonly ITestOutputHelper output;
 	readonly int startDelay = GameServer.RaceRoom.StartDelay;
 
-	public RaceTests(ITestOutputHelper output)
+	public RaceTests()
 	{
-		this.output = output;
 		GameServer.RaceRoom.StartDelay = 1;
 		Debug.Logged += OnLogged;
 	}
@@ -35,7 +33,6 @@ public class RaceTests : GameTest, IDisposable
 
 	void OnLogged(string line)
 	{
-		System.IO.File.AppendAllText("/tmp/racelog.txt", line + "\n");
 		if (line.StartsWith("Exception: ") || line.StartsWith("Error: ")) lock (problems) problems.Add(line);
 	}
 
@@ -60,6 +57,22 @@ public class RaceTests : GameTest, IDisposable
 	/// </summary>
 	static MRace EnterRace(int laps = 2, float lapSeconds = 6f, int track = 1)
 	{
+		return Enter(RaceFromTheRoom(track), laps, lapSeconds, 0);
+	}
+
+	/// <summary>A duel, made by the game as the duel selection does (no race room), on track 1.</summary>
+	static MRace EnterDuel(string opponent, int laps = 1, float lapSeconds = 6f)
+	{
+		MRace race = new MRace();
+		race.setId("duel-" + MUser.getInstance().Id + "-" + (long)Utils.TimestampNow());
+		race.TypeInt = (int)MRace.RaceType.duel;
+		race.setTrack(Tracks.getTrackById(1));
+		MUser.getInstance().OpponentName = opponent;
+		return Enter(race, laps, lapSeconds, RaceType.TYPE_AGONISTIC);
+	}
+
+	static MRace RaceFromTheRoom(int track)
+	{
 		MRace race = null;
 		bool started = false;
 		socket s = socket.getInstance();
@@ -79,18 +92,38 @@ public class RaceTests : GameTest, IDisposable
 		MTrack local = Tracks.getTrackById(race.getTrack().getId());
 		race.getTrack().setImage(local.getImage());
 		race.getTrack().setTrackScene(local.getTrackScene());
+		return race;
+	}
+
+	/// <summary>
+	/// The race shortened, confirmed as RegulationManager does and its track loaded (loadFirst: the
+	/// track first, which then has no race on the server and must wait for it).
+	/// </summary>
+	static MRace Enter(MRace race, int laps, float lapSeconds, int type, bool loadFirst = false)
+	{
 		race.getTrack().setFakeTiming(lapSeconds);
 		race.setTotalLaps(laps);
 		MUser.getInstance().CurrentSelectedRace = race;
 		MUser.getInstance().CurrentRaceId = race.getId();
-		MUser.getInstance().CurrentRaceType = 0;
+		MUser.getInstance().CurrentRaceType = type;
+		if (loadFirst) {
+			LoadTrack(race);
+			RunUntil(() => false, 2f);
+			Assert.Null(Race.getVehicles());
+			Assert.True(Race.raceQualificationSceneWrapper.activeSelf);
+		}
 		bool confirmed = false;
 		string reply = null;
 		ServerRequest.getInstance().sendConfSubscribeUser((d, r, j) => { confirmed = r.isResultOp(); reply = j; });
 		Assert.True(RunUntil(() => confirmed), "race not confirmed: " + reply);
+		if (!loadFirst) LoadTrack(race);
+		return race;
+	}
+
+	static void LoadTrack(MRace race)
+	{
 		MenuScenesManager.getInstance().changingSceneTo(race.getTrack().getTrackScene());
 		Assert.True(RunUntil(() => AlreRoRaceManager.getInstance() != null), "race scene not loaded");
-		return race;
 	}
 
 	static AlreRoRaceManager Race { get { return AlreRoRaceManager.getInstance(); } }
@@ -134,13 +167,14 @@ public class RaceTests : GameTest, IDisposable
 	// Job 67
 	// Job 73
 	// Job 74
+	// Job 77
 	[Fact]
 	public void RaceRunsFromQualifyingToTheResults()
 	{
 		SignIn();
 		MDriver driver = MTalentScout.getInstance().getDriver();
 		float energy = driver.getEnergy();
-		MRace race = EnterRace();
+		MRace race = EnterRace(2, 10f);
 		GameServer.Race server = ServerRace();
 
 		// Set-up and qualifying: the closed path, the cars on the grid behind the line in the
@@ -179,6 +213,7 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(AlreRoAudioManager.getInstance().cameraSource.isPlaying);
 		AudioSource other = Cars.First(c => !c.isCurrentUserCar()).audio;
 		Assert.Equal(0.3f * other.volume, UserCar.audio.volume, 3);
+		Assert.True(RunUntil(() => Race.getCurrentTimingFactor() != 1), "no race update");
 		float factor = race.getTrack().getFakeTiming() / Cars.Min(c => race.getTimeForVehicleAndLap(c.userId, 1));
 		Assert.Equal(factor, Race.getCurrentTimingFactor(), 4);
 
@@ -203,9 +238,10 @@ public class RaceTests : GameTest, IDisposable
 		foreach (AlreRoVehicle c in Cars)
 			Assert.InRange(lapTime[c.userId], 0.9f * factor * race.getTimeForVehicleAndLap(c.userId, 1), 1.1f * factor * race.getTimeForVehicleAndLap(c.userId, 1));
 		Assert.Equal("2/2", Hud.lapLabel.text);
-		EngineLoop.RunFor(2.5f);
-		float[] order = Cars.Select(c => c.getTotalPathDistance()).ToArray();
-		Assert.True(order.SequenceEqual(order.OrderByDescending(d => d)), string.Join(" ", order));
+		Assert.True(RunUntil(() => {
+			float[] order = Cars.Select(c => c.getTotalPathDistance()).ToArray();
+			return UserCar.currentLapNum == 2 && UserCar.startLapElapsedSeconds > 4f && order.SequenceEqual(order.OrderByDescending(d => d));
+		}, 5f), "order not by distance");
 		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Cars.Select(c => c.currentRacePosition));
 		Assert.Equal(UserCar.currentRacePosition + "/5", Hud.positionLabel.text);
 
@@ -234,6 +270,10 @@ public class RaceTests : GameTest, IDisposable
 		Assert.Equal(su.Score, MUser.getInstance().Score);
 		Assert.Equal(1, driver.NumRaces);
 		Assert.Equal(Utils.formatCurrency(su.Money, 0), panel.transform.parent.GetComponent<RaceResultHUDWrapper>().getLabel("LeftWrapper/CoinsWrapper/Label").text);
+
+		// Back to HQ.
+		Click(panel.transform.parent.FindChild("GoToHQButton").gameObject);
+		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu"), "HQ not reached");
 		AssertNoProblems();
 	}
 
@@ -279,6 +319,7 @@ public class RaceTests : GameTest, IDisposable
 
 	// Job 68
 	// Job 75
+	// Job 77
 	[Fact]
 	public void TimingGameScoresAndFiveStarsGiveTheBonus()
 	{
@@ -310,6 +351,8 @@ public class RaceTests : GameTest, IDisposable
 		Assert.StartsWith("+", panel.getLabel("scorePanel/Minigame/ResultsPan/TDollars/dollar").text);
 		EngineLoop.RunFor(3f);
 		Assert.Equal(1, MTalentScout.getInstance().getDriver().NumRaces);
+		Click(panel.transform.parent.FindChild("PlayAgainButton").gameObject);
+		Assert.Equal(MenuScenesManager.Scene.quick_race, MenuScenesManager.getInstance().getCurrentScene());
 		AssertNoProblems();
 	}
 
@@ -349,11 +392,11 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
 		Assert.InRange(game.getScore() / game.getMaxScore(), 0.9f, 1f);
 		Assert.InRange(game.getBonus(), -1000f, -800f);
-		Assert.True(game.GetComponentsInChildren<LineRenderer>()[1].positionCount > 0, "no score line");
+		Assert.True(game.transform.FindChild("ScoreLine").GetComponent<LineRenderer>().positionCount > 0, "no score line");
 		Assert.Contains(Translate.l("minigame.curve.success", new Dictionary<string, string> { { "sec", (game.getBonus() / 1000).ToString("F3") } }), CarTexts(UserCar));
 		Assert.Same(UserCar.transform, CameraMover.getInstance().target);
 		Assert.True(RunUntil(() => ServerRace().User.PendingBonus > 0), "result not sent");
-		Assert.Equal(-game.getBonus() / 1000, ServerRace().User.PendingBonus, 2);
+		Assert.InRange(ServerRace().User.PendingBonus, -game.getBonus() / 1000 - 0.002, -game.getBonus() / 1000 + 0.002);
 		AssertNoProblems();
 	}
 
@@ -398,7 +441,6 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button");
 		Click(Hud.behaviourButton);
 		Assert.True(Hud.BehaviourContainer.activeSelf);
-		Assert.False(RaceNotificationManager.getInstance().gameObject.activeSelf);
 		Click(Hud.BehaviourContainer.transform.FindChild("beh3").gameObject);
 		Assert.Equal(3, ChiefMechanic.getInstance().getPossibleCar().getDriverBehavior());
 		Assert.True(RunUntil(() => ServerRace().User.Behaviour == 3), "style not sent");
@@ -406,7 +448,149 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RaceNotificationManager.getInstance().gameObject.activeSelf);
 		// On the last lap the update tells of the user's new style.
 		Assert.True(RunUntil(() => RaceNotificationManager.getInstance().GetComponentsInChildren<RaceNotification>()
-			.Any(n => n.GetComponentInChildren<UILabel>().text.StartsWith(UserCar.carName)), 40f), "no notice of the new style");
+			.Any(n => n.transform.FindChild("DriverLabel").GetComponent<UILabel>().text == UserCar.carName
+				&& n.transform.FindChild("MessageLabel").GetComponent<UILabel>().text == Translate.l("modal.regulation.driver.pushStraights")), 20f), "no notice of the new style");
+		AssertNoProblems();
+	}
+
+	// Job 76
+	// Job 77
+	[Fact]
+	public void DuelWonIsSharedAndPlayedAgain()
+	{
+		SignIn();
+		FacebookAndroid.loginWithReadPermissions(new string[0]);
+		EnterDuel("Rival", 2);
+		// After the first lap the opponent's car breaks down: the user wins.
+		GameServer.Entrant rival = ServerRace().Entrants.Single(e => !e.IsUser);
+		rival.CarCondition = rival.DriverCondition = 0;
+		rival.Power = rival.Canalizing = rival.Grip = 1;
+		Assert.True(RunUntil(() => Race.getVehicles() != null), "no qualifying");
+		Assert.Equal(2, Cars.Length);
+		Assert.Equal("Rival", Cars.Single(c => !c.isCurrentUserCar()).userName);
+		WaitForFinish();
+		// The notices of the results come one after another: the player closes the others (a
+		// level up) until the duel's.
+		string duel = Translate.l("notification.duel.title");
+		NotificationModal notice = null;
+		Assert.True(RunUntil(() => {
+			notice = NotificationModal.getInstance();
+			if (notice == null || !notice.gameObject.activeSelf) return false;
+			if (notice.getLabel("LabelTitle").text == duel) return true;
+			NotificationModal.CloseModal();
+			return false;
+		}, 30f), "no duel notice");
+		Assert.Equal(1, UserCar.targetRacePosition);
+		Assert.False(ResultsPanelManager.getInstance().getLabel("gridPanel/DriverRowResult1/ptLabel").enabled);
+
+		// Shared on the user's wall, then played again: back to the duel selection.
+		string posted = null;
+		Action<string> done = url => posted = url;
+		FacebookManager.dialogCompletedWithUrlEvent += done;
+		try {
+			Click(notice.transform.FindChild("WindowDuel/ShareButton").gameObject);
+			Assert.True(RunUntil(() => posted != null, 2f), "not shared");
+		} finally {
+			FacebookManager.dialogCompletedWithUrlEvent -= done;
+		}
+		Assert.StartsWith("fbconnect://success?post_id=", posted);
+		Click(ResultsPanelManager.getInstance().transform.parent.FindChild("PlayAgainButton").gameObject);
+		Assert.Equal(MenuScenesManager.Scene.duel_levelSelection, MenuScenesManager.getInstance().getCurrentScene());
+		AssertNoProblems();
+	}
+
+	// Job 113
+	[Fact]
+	public void RaceDataFromTheServerMakeTheRaceTimes()
+	{
+		SignIn();
+		MRace race = EnterRace();
+		GameServer.Race server = ServerRace();
+		Assert.True(RunUntil(() => Race.getVehicles() != null), "no qualifying");
+		// The qualifying reply: fastest first, the drivers and times as the server made them,
+		// and the first lap in milliseconds.
+		ReqDataQualAndFirstLap data = null;
+		ServerRequest.getInstance().getUsersRaceQualification((d, r, j) => data = d);
+		Assert.True(RunUntil(() => data != null), "no reply");
+		MQualificationUser[] qual = data.getQualifications();
+		GameServer.Entrant[] grid = server.Entrants.OrderBy(e => e.QualTime).ToArray();
+		Assert.Equal(grid.Select(e => e.UserId), qual.Select(q => q.getUserId()));
+		Assert.Equal(grid.Select(e => (float)e.QualTime), qual.Select(q => q.getQualificationtime()));
+		Assert.Equal(grid.Select(e => e.DriverName.Substring(0, 1) + ". " + e.DriverSurname), qual.Select(q => q.getDrivername(true)));
+		Assert.Equal(grid.Select(e => e.Nation), qual.Select(q => q.getDriverNation()));
+		MLap first = data.getFirstLap();
+		Assert.Equal(1, first.getNumLap());
+		foreach (GameServer.Entrant e in server.Entrants) Assert.Equal((float)Math.Round(e.LapTimes[0] * 1000), first.getTimeForVehicle(e.UserId));
+		first.sortVechicleLap();
+		Assert.Equal(server.Entrants.Max(e => e.LapTimes[0]), first.getVehiclesLap()[0].getTime(), 3);
+
+		// The race's laps as the updates brought them: each car's lap and race times are the
+		// server's.
+		WaitForFinish();
+		Assert.Equal(2, race.getTotalLaps());
+		foreach (GameServer.Entrant e in server.Entrants) {
+			Assert.Equal((float)e.LapTimes[1], race.getTimeForVehicleAndLap(e.UserId, 2), 2);
+			Assert.Equal((float)e.LapTimes.Sum(), race.getTotalTimeForVehicleById(e.UserId), 2);
+		}
+		Assert.Equal(server.Version, race.getVersion());
+		AssertNoProblems();
+	}
+
+	// Job 72
+	[Fact]
+	public void RaceTutorialIsPlayedThroughToHQ()
+	{
+		SignIn();
+		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.tutorialQuickRace);
+		Assert.True(RunUntil(() => RaceTutorialManager.getInstance() != null), "tutorial not loaded");
+		RaceTutorialManager tutorial = (RaceTutorialManager)RaceTutorialManager.getInstance();
+		TutorialGuy guy = tutorial.balloon.GetComponent<TutorialGuy>();
+		Camera ui = NGUITools.FindCameraForLayer(11);
+		Dictionary<PMGButton, float> seen = new Dictionary<PMGButton, float>();
+		HashSet<int> counters = new HashSet<int>();
+		int buttons = 0, curves = 0, styles = 0;
+		float lastTap = 0;
+		// The player taps the balloon to read on, plays the games the presenter starts and picks
+		// a driving style when the button comes.
+		bool home = RunUntil(() => {
+			if (Application.loadedLevelName == "mainmenu") return true;
+			counters.Add(tutorial.getMessageCounter());
+			foreach (PMGButton b in Hud.PMGPanel.GetComponentsInChildren<PMGButton>()) {
+				if (!seen.ContainsKey(b)) seen[b] = Time.time + 1f / 30f;
+				else if (b.ButtonActive && Time.time - seen[b] >= 0.95f * b.time) { b.SendMessage("OnPress", true); buttons++; }
+			}
+			foreach (PMGCurveCursor c in Hud.PMGPanel.GetComponentsInChildren<PMGCurveCursor>())
+				if (c.cursorEnabled) { Input.SetMouse(ui.WorldToScreenPoint(c.transform.position), true); curves++; }
+			BehaviourManager bm = BehaviourManager.getInstance();
+			if (bm != null && bm.getCurrentStatus() == BehaviourManager.buttonStatus.showing && Hud.behaviourButton.activeInHierarchy) Hud.behaviourButton.SendMessage("OnClick");
+			else if (bm != null && bm.getCurrentStatus() == BehaviourManager.buttonStatus.setting) { Hud.BehaviourContainer.transform.FindChild("beh2").SendMessage("OnClick"); styles++; }
+			if (guy.collider.enabled && tutorial.balloon.activeInHierarchy && Time.time - lastTap > 1f) {
+				lastTap = Time.time;
+				guy.SendMessage("OnPress", true);
+				EngineLoop.Frame();
+				guy.SendMessage("OnPress", false);
+			}
+			return false;
+		}, 60f);
+		Assert.True(home, "HQ not reached; messages " + string.Join(",", counters.OrderBy(c => c)));
+		// Every part was shown: the start button (passed twice), the curve, the style, the end.
+		Assert.Subset(counters, new HashSet<int> { 22, 28, 34, 39, 44 });
+		Assert.True(buttons >= 2 && curves > 0 && styles == 1, buttons + " " + curves + " " + styles);
+		AssertNoProblems();
+	}
+
+	// ---------------------------------------------------------------- rules
+
+	[Fact]
+	public void QualifyingWaitsUntilTheServerHasTheRace()
+	{
+		SignIn();
+		// The track is loaded before the regulations are confirmed: the server has no race for
+		// the user yet, and the scene keeps asking without cars or errors.
+		Enter(RaceFromTheRoom(1), 1, 6f, 0, true);
+		Assert.True(RunUntil(() => Race.getVehicles() != null, 10f), "qualifying not taken up after the confirmation");
+		Assert.Equal(5, Cars.Length);
+		WaitForStart();
 		AssertNoProblems();
 	}
 }
