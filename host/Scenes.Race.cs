@@ -643,12 +643,10 @@ public static partial class Scenes
 			rtm.tutorialFirstPart = parts[0];
 			rtm.tutorialSecondPart = parts[1];
 			rtm.tutorialThirdPart = parts[2];
-			rtm.firstButton = Child(presenter, "FirstButton");
-			rtm.firstButton.SetActive(false);
-			rtm.firstCurve = Child(presenter, "FirstCurve");
-			rtm.firstCurve.SetActive(false);
-			rtm.firstBehaviour = Child(presenter, "FirstBehaviour");
-			rtm.firstBehaviour.SetActive(false);
+			GameObject[] demos = SocialParts.BuildTutorialDemos(presenter);
+			rtm.firstButton = demos[0];
+			rtm.firstCurve = demos[1];
+			rtm.firstBehaviour = demos[2];
 			rtm.firstBehaviourCont = Child(presenter, "FirstBehaviourCont");
 			rtm.raceHudWrapper = gui.raceHUDWrapper;
 		}

@@ -134,7 +134,7 @@ public static partial class Scenes
 		/// <summary>
 		/// The race tutorial's three demos under parent (hidden until the tutorial shows one): the
 		/// tapped button (FakeButton), the curve traced by the hand (FakeCurve, drawn with its line)
-		/// and the behaviour wheel (FakeBehaviour). No builder places them yet; a caller does.
+		/// and the behaviour wheel (FakeBehaviour). The race tutorial's presenter holds them.
 		/// </summary>
 		public static GameObject[] BuildTutorialDemos(GameObject parent)
 		{
