@@ -437,8 +437,9 @@ public class RaceTests : GameTest, IDisposable
 		SignIn();
 		EnterRace(3);
 		WaitForStart();
-		// In the right bend the style button comes up, with the race sound lowered.
-		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button");
+		// In the right bend the style button comes up, with the race sound lowered. The server makes
+		// a lap when it is first asked for, so the style is chosen once lap 2 is made: it goes in lap 3.
+		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf && ServerRace().User.LapTimes.Count >= 2, 10f), "no style button");
 		Click(Hud.behaviourButton);
 		Assert.True(Hud.BehaviourContainer.activeSelf);
 		Click(Hud.BehaviourContainer.transform.FindChild("beh3").gameObject);
