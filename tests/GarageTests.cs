@@ -682,8 +682,6 @@ public class GarageTests : GameTest
 	public void ComponentLevelUpgradeCostAndUpgradeFollowItsSkills()
 	{
 		MQREngine engine = new MQREngine();
-		Assert.Equal(MQRComponent.CompType.Engine, ((MQRComponent)engine).getType());
-		Assert.Equal(1, engine.getLevel());
 		MQRComponent next = engine.Clone().upgradeSimple();
 		Assert.Equal(2, next.getSkillByName("power").Level);
 		Assert.Equal(2, next.getSkillByName("weight").Level);

@@ -365,6 +365,7 @@ public class MainMenuTests : GameTest
 		Assert.Equal(2, g.Level);
 		Assert.Equal("completeNotificationPopup", SoundManager.getInstance().getSFXPlayer().clip.name);
 		Assert.Equal(new[] { g.getFinishString() }, g.Alerts.ToArray());
+		Assert.True(RunUntil(() => Badge<CompleteNotification>() != null, 3));
 		Assert.Equal("1", Badge<CompleteNotification>().getLabel("Label").text);
 		Assert.StartsWith(Translate.l("building.garage.description"), Part("BuildingLabel").GetComponent<UILabel>().text);
 		Assert.True(Part("2BuildingUpgradeButton").activeSelf);
@@ -432,7 +433,7 @@ public class MainMenuTests : GameTest
 		Assert.Equal(MiniModal.MiniModalButtonType.credits, mo.buttonType);
 		Assert.Equal(MTalentScout.getInstance().getDriver().getCreditsToTotalEnergy(), mo.price);
 		mo.GetComponent<ModalWindow>().close();
-		EngineLoop.Frame();
+		Assert.True(RunUntil(() => Modal("miniModal") == null, 3));
 
 		OnServer(u => {
 			u.Driver.SetCondition(100, now);
@@ -442,7 +443,7 @@ public class MainMenuTests : GameTest
 		Click(Go("Gate"));
 		Assert.Equal("alert.racecheck.conditionComponent.Car", Modal("miniModal").GetComponent<MiniModal>().text);
 		ConfirmMiniModal();
-		EngineLoop.Frame();
+		Assert.True(RunUntil(() => Modal("miniModal") == null, 3));
 
 		OnServer(u => {
 			foreach (GameServer.Component c in u.Car) {

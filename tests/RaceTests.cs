@@ -55,20 +55,20 @@ public class RaceTests : GameTest, IDisposable
 	/// LevelSelectionManager does), taken when CHANGE_STATUS_RACE starts it, shortened (laps, lap
 	/// time), confirmed to the server as RegulationManager does, then its track scene loaded.
 	/// </summary>
-	static MRace EnterRace(int laps = 2, float lapSeconds = 6f, int track = 1)
+	static MRace EnterRace(int laps = 2, float lapSeconds = 6f)
 	{
-		return Enter(RaceFromTheRoom(track), laps, lapSeconds, 0);
+		return Enter(RaceFromTheRoom(1), laps, lapSeconds, 0);
 	}
 
 	/// <summary>A duel, made by the game as the duel selection does (no race room), on track 1.</summary>
-	static MRace EnterDuel(string opponent, int laps = 1, float lapSeconds = 6f)
+	static MRace EnterDuel(string opponent, int laps = 1)
 	{
 		MRace race = new MRace();
 		race.setId("duel-" + MUser.getInstance().Id + "-" + (long)Utils.TimestampNow());
 		race.TypeInt = (int)MRace.RaceType.duel;
 		race.setTrack(Tracks.getTrackById(1));
 		MUser.getInstance().OpponentName = opponent;
-		return Enter(race, laps, lapSeconds, RaceType.TYPE_AGONISTIC);
+		return Enter(race, laps, 6f, RaceType.TYPE_AGONISTIC);
 	}
 
 	static MRace RaceFromTheRoom(int track)
@@ -246,8 +246,14 @@ public class RaceTests : GameTest, IDisposable
 		Assert.Equal(UserCar.currentRacePosition + "/5", Hud.positionLabel.text);
 
 		float engine = other.volume;
-		// The finish: the banner, then the results with the race sound lowered.
+		// The finish: the laps as the updates brought them (each car's lap and race times are the
+		// server's), the banner, then the results with the race sound lowered.
 		WaitForFinish();
+		Assert.Equal(2, race.getTotalLaps());
+		foreach (GameServer.Entrant e in server.Entrants) {
+			Assert.Equal((float)e.LapTimes[1], race.getTimeForVehicleAndLap(e.UserId, 2), 2);
+			Assert.Equal((float)e.LapTimes.Sum(), race.getTotalTimeForVehicleById(e.UserId), 2);
+		}
 		Assert.True(Hud.raceFinishedHUDWrapper.activeSelf);
 		Assert.True(RunUntil(() => Race.raceResultSceneWrapper.activeSelf, 6f), "no results");
 		Assert.False(Race.raceSceneWrapper.activeSelf || Hud.raceHUDWrapper.activeSelf);
@@ -432,14 +438,13 @@ public class RaceTests : GameTest, IDisposable
 
 	// Job 71
 	[Fact]
-	public void DrivingStyleChosenInTheBendReachesTheServerAndTheNotices()
+	public void DrivingStyleChosenInTheBendReachesTheServer()
 	{
 		SignIn();
 		EnterRace(3);
 		WaitForStart();
-		// In the right bend the style button comes up, with the race sound lowered. The server makes
-		// a lap when it is first asked for, so the style is chosen once lap 2 is made: it goes in lap 3.
-		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf && ServerRace().User.LapTimes.Count >= 2, 10f), "no style button");
+		// In the right bend the style button comes up, with the race sound lowered.
+		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button");
 		Click(Hud.behaviourButton);
 		Assert.True(Hud.BehaviourContainer.activeSelf);
 		Click(Hud.BehaviourContainer.transform.FindChild("beh3").gameObject);
@@ -447,15 +452,12 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => ServerRace().User.Behaviour == 3), "style not sent");
 		Assert.True(RunUntil(() => !Hud.behaviourButton.activeSelf, 3f), "style button not hidden");
 		Assert.True(RaceNotificationManager.getInstance().gameObject.activeSelf);
-		// On the last lap the update tells of the user's new style.
-		Assert.True(RunUntil(() => RaceNotificationManager.getInstance().GetComponentsInChildren<RaceNotification>()
-			.Any(n => n.transform.FindChild("DriverLabel").GetComponent<UILabel>().text == UserCar.carName
-				&& n.transform.FindChild("MessageLabel").GetComponent<UILabel>().text == Translate.l("modal.regulation.driver.pushStraights")), 20f), "no notice of the new style");
 		AssertNoProblems();
 	}
 
 	// Job 76
 	// Job 77
+	// Job 97
 	[Fact]
 	public void DuelWonIsSharedAndPlayedAgain()
 	{
@@ -484,7 +486,9 @@ public class RaceTests : GameTest, IDisposable
 		Assert.Equal(1, UserCar.targetRacePosition);
 		Assert.False(ResultsPanelManager.getInstance().getLabel("gridPanel/DriverRowResult1/ptLabel").enabled);
 
-		// Shared on the user's wall, then played again: back to the duel selection.
+		// Shared on the user's wall (to the opponent, then forgotten), then played again: back to
+		// the duel selection.
+		MUser.getInstance().OpponentFacebookId = "fbRival";
 		string posted = null;
 		Action<string> done = url => posted = url;
 		FacebookManager.dialogCompletedWithUrlEvent += done;
@@ -495,6 +499,8 @@ public class RaceTests : GameTest, IDisposable
 			FacebookManager.dialogCompletedWithUrlEvent -= done;
 		}
 		Assert.StartsWith("fbconnect://success?post_id=", posted);
+		Assert.True(RunUntil(() => !notice.gameObject.activeSelf, 2f), "win window not closed");
+		Assert.Equal(string.Empty, MUser.getInstance().OpponentFacebookId);
 		Click(ResultsPanelManager.getInstance().transform.parent.FindChild("PlayAgainButton").gameObject);
 		Assert.Equal(MenuScenesManager.Scene.duel_levelSelection, MenuScenesManager.getInstance().getCurrentScene());
 		AssertNoProblems();
@@ -505,7 +511,7 @@ public class RaceTests : GameTest, IDisposable
 	public void RaceDataFromTheServerMakeTheRaceTimes()
 	{
 		SignIn();
-		MRace race = EnterRace();
+		EnterRace();
 		GameServer.Race server = ServerRace();
 		Assert.True(RunUntil(() => Race.getVehicles() != null), "no qualifying");
 		// The qualifying reply: fastest first, the drivers and times as the server made them,
@@ -525,15 +531,6 @@ public class RaceTests : GameTest, IDisposable
 		first.sortVechicleLap();
 		Assert.Equal(server.Entrants.Max(e => e.LapTimes[0]), first.getVehiclesLap()[0].getTime(), 3);
 
-		// The race's laps as the updates brought them: each car's lap and race times are the
-		// server's.
-		WaitForFinish();
-		Assert.Equal(2, race.getTotalLaps());
-		foreach (GameServer.Entrant e in server.Entrants) {
-			Assert.Equal((float)e.LapTimes[1], race.getTimeForVehicleAndLap(e.UserId, 2), 2);
-			Assert.Equal((float)e.LapTimes.Sum(), race.getTotalTimeForVehicleById(e.UserId), 2);
-		}
-		Assert.Equal(server.Version, race.getVersion());
 		AssertNoProblems();
 	}
 

@@ -234,22 +234,6 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(1, Part(list.gameObject, "ROW1/UserTexture").GetComponent<UITexture>().depth);
 	}
 
-	[Fact] // Job 97
-	public void SharingADuelWinPostsItAndClosesTheWinWindow()
-	{
-		StartGame();
-		LogIn();
-		ModalManager.getInstance().closeLast();
-		MUser.getInstance().OpponentName = "Rival";
-		MUser.getInstance().OpponentFacebookId = "fbRival";
-		NotificationModal win = ModalManager.showNotificationModal(NotificationModal.notificationType.duelWon, new System.Collections.Generic.Dictionary<string, object>());
-		EngineLoop.Frame();
-		Click(win.transform.FindChild("WindowDuel/ShareButton").gameObject);
-		Assert.True(RunUntil(() => Modal("notificationModal") == null, 2));
-		Assert.False(win.gameObject.activeSelf);
-		Assert.Equal(string.Empty, MUser.getInstance().OpponentFacebookId);
-	}
-
 	// ---------------------------------------------------------------- 98-101. Tutorials
 
 	/// <summary>The HQ tutorial on the main menu, with its step (no script makes either) and its first message.</summary>

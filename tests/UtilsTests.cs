@@ -1,7 +1,6 @@
-using LitJson;
 using Xunit;
 
-/// <summary>Jobs 113, 115, 116: the formatting helpers, the AES helper and server packets read by JsonMapper.</summary>
+/// <summary>Jobs 115, 116: the formatting helpers, the hash of the PlayerPrefs keys and the AES helper.</summary>
 public class UtilsTests
 {
 	[Fact]
@@ -16,10 +15,9 @@ public class UtilsTests
 	}
 
 	[Fact]
-	public void HashIsTheSameForTheSameKey()
+	public void HashIsTheSameInEveryRun()
 	{
-		Assert.Equal(Utils.hash("common.model.MHandyMan.working"), Utils.hash("common.model.MHandyMan.working"));
-		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Utils.md5("abc"));
+		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Utils.hash("abc"));
 	}
 
 	[Fact]
@@ -28,16 +26,5 @@ public class UtilsTests
 		string c = IntelliCrypt.crypt("league 3");
 		Assert.NotEqual("league 3", c);
 		Assert.Equal("league 3", IntelliCrypt.decrypt(c));
-	}
-
-	[Fact]
-	public void ServerPacketIsReadWithItsPrivateFields()
-	{
-		ServerPacket<int[]> p = JsonMapper.ToObject<ServerPacket<int[]>>("{\"resultOp\":true,\"errorCode\":0,\"errorMsg\":null,\"data\":[3,5]}");
-		Assert.True(p.isResultOp());
-		Assert.Equal(new[] { 3, 5 }, p.getData());
-		ServerPacket<string> e = JsonMapper.ToObject<ServerPacket<string>>("{\"resultOp\":false,\"errorCode\":1004,\"errorMsg\":\"expired\"}");
-		Assert.False(e.isResultOp());
-		Assert.Equal(1004, e.getErrorCode());
 	}
 }

@@ -46,17 +46,6 @@ namespace UnityEngine
             }
         }
 
-        // True from Play/CrossFade until Stop (clips have no length here).
-        public bool isPlaying
-        {
-            get
-            {
-                foreach (AnimationState s in states.Values)
-                    if (s.enabled) return true;
-                return false;
-            }
-        }
-
         // The default clip has no name here.
         public bool Play() { return Play(""); }
 

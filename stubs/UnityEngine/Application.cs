@@ -9,19 +9,9 @@ namespace UnityEngine
         // The scene loads at the end of the current frame (EngineLoop.Frame), as in Unity.
         public static void LoadLevel(string name) { EngineLoop.QueueLoad(name, false, null); }
 
-        public static void LoadLevel(int index) { EngineLoop.QueueLoad(EngineLoop.SceneName(index), false, null); }
-
-        public static void LoadLevelAdditive(string name) { EngineLoop.QueueLoad(name, true, null); }
-
-        public static void LoadLevelAdditive(int index) { EngineLoop.QueueLoad(EngineLoop.SceneName(index), true, null); }
-
         public static AsyncOperation LoadLevelAsync(string name) { return Async(name, false); }
 
-        public static AsyncOperation LoadLevelAsync(int index) { return Async(EngineLoop.SceneName(index), false); }
-
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Async(name, true); }
-
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Async(EngineLoop.SceneName(index), true); }
 
         static AsyncOperation Async(string name, bool additive)
         {
@@ -29,9 +19,6 @@ namespace UnityEngine
             EngineLoop.QueueLoad(name, additive, op);
             return op;
         }
-
-        // Index of the last scene loaded (not additively); -1 before any.
-        public static int loadedLevel { get { return EngineLoop.s_LoadedLevel; } }
 
         public static string loadedLevelName { get { return EngineLoop.s_LoadedLevelName; } }
 

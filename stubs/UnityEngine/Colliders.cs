@@ -49,13 +49,10 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> all = new List<Rigidbody>();
 
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public float drag;
         public float mass = 1f;
         public bool freezeRotation;
         public bool isKinematic;
-        // Kept as a value only: Physics.Simulate applies no gravity (there is no ground to land on).
-        public bool useGravity = true;
 
         public Rigidbody() { all.Add(this); }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal enum Wait { NextFrame, Seconds, EndOfFrame, Done }
 
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Finished;

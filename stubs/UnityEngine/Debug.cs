@@ -15,9 +15,7 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: " + Text(message)); }
         public static void LogException(Exception exception) { Write("Exception: " + exception); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }

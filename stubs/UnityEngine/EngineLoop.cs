@@ -84,17 +84,6 @@ namespace UnityEngine
             for (float t = 0f; t < seconds - 1E-6f; t += dt) Frame(dt);
         }
 
-        // Frames until cond() holds (checked before each frame) or maxSeconds of frames have run.
-        public static bool RunUntil(Func<bool> cond, float maxSeconds, float dt = 1f / 30f)
-        {
-            for (float t = 0f; t < maxSeconds - 1E-6f; t += dt)
-            {
-                if (cond()) return true;
-                Frame(dt);
-            }
-            return cond();
-        }
-
         // Sends OnApplicationPause(paused) to the scripts of active objects.
         public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused, true); }
 
@@ -133,7 +122,6 @@ namespace UnityEngine
             Resources.Clear();
             Time.Reset();
             Input.Reset();
-            s_LoadedLevel = -1;
             s_LoadedLevelName = "";
             QuitRequested = false;
         }
@@ -391,7 +379,7 @@ namespace UnityEngine
                 Debug.LogError("StartCoroutine: '" + mb.name + "' is inactive, the coroutine does not start");
                 return null;
             }
-            var co = new Coroutine { m_Owner = mb, m_Root = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = mb, m_MethodName = methodName };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Step(co);
@@ -807,15 +795,7 @@ namespace UnityEngine
         }
 
         static readonly List<PendingLoad> s_Loads = new List<PendingLoad>();
-        internal static int s_LoadedLevel = -1;
         internal static string s_LoadedLevelName = "";
-
-        internal static string SceneName(int index)
-        {
-            if (index >= 0 && index < s_SceneNames.Count) return s_SceneNames[index];
-            Debug.LogError("Level " + index + " couldn't be loaded because it has not been registered");
-            return null;
-        }
 
         internal static void QueueLoad(string name, bool additive, AsyncOperation op)
         {
@@ -854,7 +834,6 @@ namespace UnityEngine
                     if (!go.m_Destroyed && ReferenceEquals(go.m_Transform.m_Parent, null) && !go.m_DontDestroy && !go.m_IsAsset)
                         DestroyNow(go);
                 s_Destroys.RemoveAll(d => Object.IsNull(d.target));
-                s_LoadedLevel = index;
                 s_LoadedLevelName = load.name;
             }
             Action build;

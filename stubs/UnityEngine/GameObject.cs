@@ -72,9 +72,11 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (required != null && required != typeof(Transform) && GetComponent(required) == null)
-                        AddComponent(required);
+            {
+                Type required = rc.m_Type0;
+                if (required != null && required != typeof(Transform) && GetComponent(required) == null)
+                    AddComponent(required);
+            }
             return AddComponentInternal(componentType);
         }
 
@@ -121,14 +123,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (type.IsInstanceOfType(c) && c.IsAlive) list.Add(c);
-            return list.ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -138,8 +132,6 @@ namespace UnityEngine
         }
 
         // This object first, then children depth-first; inactive objects only when includeInactive.
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             Component[] found = GetComponentsInChildren(type, includeInactive);
@@ -152,8 +144,6 @@ namespace UnityEngine
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
@@ -184,9 +174,7 @@ namespace UnityEngine
         // Unity 4 shortcuts.
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
 
         // Calls the named method on every MonoBehaviour of this object (enabled or not); not on inactive objects.
@@ -200,22 +188,6 @@ namespace UnityEngine
             bool received = activeInHierarchy && EngineLoop.SendMessageTo(this, methodName, value, hasArg);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        // SendMessage to this object and every active object under it.
-        public void BroadcastMessage(string methodName) { Broadcast(methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { Broadcast(methodName, parameter, true, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { Broadcast(methodName, null, false, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Broadcast(methodName, parameter, true, options); }
-
-        void Broadcast(string methodName, object parameter, bool hasArg, SendMessageOptions options)
-        {
-            bool received = false;
-            if (activeInHierarchy)
-                foreach (GameObject go in EngineLoop.Hierarchy(this))
-                    if (go.activeInHierarchy && EngineLoop.SendMessageTo(go, methodName, parameter, hasArg)) received = true;
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         // An active object by name, or by path "a/b" ("/a/b" from a root).
@@ -248,12 +220,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineLoop.LiveObjects())
                 if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
     }
 }

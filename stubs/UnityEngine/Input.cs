@@ -9,67 +9,53 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public static class Input
     {
-        // Held state per button/key, with presses and releases seen since the last frame start.
-        class Buttons<T>
+        // Held state per mouse button, with presses seen since the last frame start.
+        class Buttons
         {
-            readonly HashSet<T> held = new HashSet<T>(), pressed = new HashSet<T>(), released = new HashSet<T>();
-            HashSet<T> down = new HashSet<T>(), up = new HashSet<T>();
+            readonly HashSet<int> held = new HashSet<int>(), pressed = new HashSet<int>();
+            HashSet<int> down = new HashSet<int>();
 
-            public void Set(T b, bool isDown)
+            public void Set(int b, bool isDown)
             {
                 if (isDown && held.Add(b)) pressed.Add(b);
-                if (!isDown && held.Remove(b)) released.Add(b);
+                if (!isDown) held.Remove(b);
             }
 
-            // Presses/releases made before this frame are Down/Up for the whole frame.
+            // Presses made before this frame are Down for the whole frame.
             public void Next()
             {
-                down = new HashSet<T>(pressed);
-                up = new HashSet<T>(released);
+                down = new HashSet<int>(pressed);
                 pressed.Clear();
-                released.Clear();
             }
 
-            public bool Held(T b) { return held.Contains(b); }
-            public bool Down(T b) { return down.Contains(b); }
-            public bool Up(T b) { return up.Contains(b); }
+            public bool Held(int b) { return held.Contains(b); }
+            public bool Down(int b) { return down.Contains(b); }
         }
 
         static Touch[] touchList = new Touch[0];
         static bool touchesSetThisFrame;
-        static Buttons<int> mouse = new Buttons<int>();
-        static Buttons<KeyCode> keys = new Buttons<KeyCode>();
-        static Dictionary<string, float> axes = new Dictionary<string, float>();
+        static Buttons mouse = new Buttons();
 
         public static Vector3 mousePosition { get; private set; }
         public static Vector3 acceleration { get; private set; }
         public static int touchCount { get { return touchList.Length; } }
-        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 
         public static Touch GetTouch(int index) { return touchList[index]; }
         public static bool GetMouseButton(int button) { return mouse.Held(button); }
         public static bool GetMouseButtonDown(int button) { return mouse.Down(button); }
-        public static bool GetMouseButtonUp(int button) { return mouse.Up(button); }
-        public static bool GetKey(KeyCode key) { return keys.Held(key); }
-        public static bool GetKeyDown(KeyCode key) { return keys.Down(key); }
-        public static bool GetKeyUp(KeyCode key) { return keys.Up(key); }
+        // No keyboard here: no key is ever released.
+        public static bool GetKeyUp(KeyCode key) { return false; }
 
-        // Axes ("Mouse X", "Mouse Y", "Mouse ScrollWheel", ...) read 0 until set; a value stays until set again.
-        public static float GetAxis(string axisName)
-        {
-            float v;
-            return axes.TryGetValue(axisName, out v) ? v : 0f;
-        }
+        // Axes ("Mouse X", "Mouse Y", "Mouse ScrollWheel", ...) always read 0 (nothing sets them).
+        public static float GetAxis(string axisName) { return 0f; }
 
         // ---- Stand-in setters for the host and tests (not Unity API) ----
 
@@ -88,17 +74,12 @@ namespace UnityEngine
             mouse.Set(button, down);
         }
 
-        public static void SetKey(KeyCode key, bool down) { keys.Set(key, down); }
-
         public static void SetAcceleration(Vector3 value) { acceleration = value; }
 
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-
-        // Called by EngineLoop at the start of each frame: derives Down/Up and ages old touches.
+        // Called by EngineLoop at the start of each frame: derives Down and ages old touches.
         internal static void NextFrame()
         {
             mouse.Next();
-            keys.Next();
             if (!touchesSetThisFrame)
             {
                 var kept = new List<Touch>();
@@ -115,14 +96,12 @@ namespace UnityEngine
             touchesSetThisFrame = false;
         }
 
-        // Called by EngineLoop.Reset: no touches, buttons, keys, axes or tilt.
+        // Called by EngineLoop.Reset: no touches, buttons or tilt.
         internal static void Reset()
         {
             touchList = new Touch[0];
             touchesSetThisFrame = false;
-            mouse = new Buttons<int>();
-            keys = new Buttons<KeyCode>();
-            axes = new Dictionary<string, float>();
+            mouse = new Buttons();
             mousePosition = Vector3.zero;
             acceleration = Vector3.zero;
         }

@@ -31,10 +31,6 @@ namespace UnityEngine
         // Stops this script's coroutines started by that method name.
         public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c.m_MethodName == methodName); }
 
-        public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == routine); }
-
-        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
-
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
 
         // Calls the named method (no arguments) after `time` seconds, even while this script is disabled.

@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-
-        public Vector3 GetPoint(float distance) { return origin + dir * distance; }
     }
 
     public struct RaycastHit

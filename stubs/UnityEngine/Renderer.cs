@@ -80,8 +80,7 @@ namespace UnityEngine
             if (index >= 0 && index < points.Length) points[index] = position;
         }
 
-        // Stand-in readers for tests (later Unity versions have these names).
+        // Stand-in reader for tests (later Unity versions have this name).
         public int positionCount { get { return points.Length; } }
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 }

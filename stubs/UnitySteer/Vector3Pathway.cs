@@ -1,4 +1,4 @@
-// Stand-in for UnitySteer's Vector3Pathway (steering library not rebuilt): a polyline path with cumulative lengths, point at a distance and nearest point.
+// Stand-in for UnitySteer's Vector3Pathway (steering library not rebuilt): a polyline path with cumulative lengths and nearest point.
 using UnityEngine;
 
 namespace UnitySteer
@@ -9,11 +9,9 @@ namespace UnitySteer
         Vector3[] points;
         // lengths[i] = distance along the path from points[0] to points[i].
         float[] lengths;
-        bool cyclic;
 
         public Vector3Pathway(Vector3[] points, float radius, bool cyclic)
         {
-            this.cyclic = cyclic;
             Radius = radius;
             int n = points == null ? 0 : points.Length;
             bool close = cyclic && n > 1 && points[0] != points[n - 1];
@@ -28,30 +26,6 @@ namespace UnitySteer
         public float Radius { get; set; }
 
         public float TotalPathLength { get { return lengths.Length == 0 ? 0f : lengths[lengths.Length - 1]; } }
-
-        // The point at a distance along the path: wrapped round on a cyclic path, clamped to the ends otherwise.
-        public Vector3 MapPathDistanceToPoint(float pathDistance)
-        {
-            if (points.Length == 0) return Vector3.zero;
-            float total = TotalPathLength;
-            if (cyclic && total > 0f)
-            {
-                pathDistance %= total;
-                if (pathDistance < 0f) pathDistance += total;
-            }
-            else
-                pathDistance = Mathf.Clamp(pathDistance, 0f, total);
-            for (int i = 1; i < points.Length; i++)
-            {
-                if (pathDistance <= lengths[i])
-                {
-                    float segment = lengths[i] - lengths[i - 1];
-                    float t = segment > 0f ? (pathDistance - lengths[i - 1]) / segment : 0f;
-                    return Vector3.Lerp(points[i - 1], points[i], t);
-                }
-            }
-            return points[points.Length - 1];
-        }
 
         // Distance along the path of the path point nearest to the given point.
         public float MapPointToPathDistance(Vector3 point)
