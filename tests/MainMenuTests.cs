@@ -359,13 +359,13 @@ public class MainMenuTests : GameTest
 		StartGame();
 		MGarage g = MasterBuilder.getInstance().Garage;
 		StartUpgrade("Garage", g);
-		ServerJobsEndIn(1);
+		// The server counts whole seconds: 2 leave the game at least one to finish the work itself.
+		ServerJobsEndIn(2);
 		Assert.True(RunUntil(() => !g.isWorking(), 5));
 
 		Assert.Equal(2, g.Level);
 		Assert.Equal("completeNotificationPopup", SoundManager.getInstance().getSFXPlayer().clip.name);
 		Assert.Equal(new[] { g.getFinishString() }, g.Alerts.ToArray());
-		Assert.True(RunUntil(() => Badge<CompleteNotification>() != null, 3));
 		Assert.Equal("1", Badge<CompleteNotification>().getLabel("Label").text);
 		Assert.StartsWith(Translate.l("building.garage.description"), Part("BuildingLabel").GetComponent<UILabel>().text);
 		Assert.True(Part("2BuildingUpgradeButton").activeSelf);

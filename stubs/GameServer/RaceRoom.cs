@@ -194,7 +194,7 @@ namespace GameServer
 			foreach (RoomRace r in waiting.Values.ToList())
 				foreach (Member m in r.Members.Where(x => x.UserId == userId).ToList()) Leave(r, m);
 			RoomRace race;
-			if (waiting.TryGetValue(city, out race) && race.StartAt - Ms() < ClosingMs) { Error(c, RoomClosing); return; }
+			if (waiting.TryGetValue(city, out race) && race.StartAt - Ms() <= ClosingMs) { Error(c, RoomClosing); return; }
 			if (race == null || race.Members.Count >= MaxUsers)
 			{
 				race = new RoomRace { Id = "race" + nextRace++, City = city, TrackId = trackId, StartAt = Ms() + StartDelay * 1000L };
