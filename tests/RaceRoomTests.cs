@@ -357,7 +357,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		EngineLoop.RegisterScene("gpofrome", () => { });
 		ToRegulations(1);
 		Part("DriverBehCont/Behaviours/Behaviour3").SendMessage("OnPress", true);
-		Assert.True(RunUntil(() => Application.loadedLevelName == "gpofrome", 60f), "track not loaded");
+		Assert.True(ConfirmAtTheClocksPace(() => Application.loadedLevelName == "gpofrome"), "track not loaded");
 		GameServer.Race race;
 		lock (ServerStandIn.Game) race = ServerStandIn.Game.Users.Single(u => u.Id == MUser.getInstance().Id).Race;
 		Assert.Equal(MUser.getInstance().CurrentRaceId, race.Id);
@@ -370,7 +370,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		ToRegulations(4);
 		ServerStandIn.Game.Room.Stop();
 		ServerStandIn.Game.Room = new Room(ServerStandIn.Game);
-		Assert.True(RunUntil(() => Modal() != null, 60f), "no alert");
+		Assert.True(ConfirmAtTheClocksPace(() => Modal() != null), "no alert");
 		Assert.Equal("alert.regulation.raceexpired.message", Modal().GetComponent<MiniModal>().text);
 		ConfirmMiniModal();
 		Assert.True(RunUntil(() => Application.loadedLevelName == "quick_race" && LevelSelectionManager.getInstance() != null, 5f));
@@ -456,6 +456,22 @@ public class RaceRoomTests : GameTest, IDisposable
 		Transform t = root.transform.FindChild(path);
 		Assert.True(t != null, "no " + path);
 		return t.gameObject;
+	}
+
+	/// <summary>
+	/// Runs the regulations' countdown to its end, then frames at the clock's pace until cond holds:
+	/// the game gives the server's reply to the confirmation ten seconds of its own time.
+	/// </summary>
+	static bool ConfirmAtTheClocksPace(Func<bool> cond)
+	{
+		Assert.True(RunUntil(() => Text("LeftSide/TrackDetailsWrapper/TimingWrapper/TimerLabel") == "00:00", 60f), "countdown not ended");
+		DateTime end = DateTime.Now.AddSeconds(20);
+		while (DateTime.Now < end) {
+			EngineLoop.Frame(1f / 30f);
+			if (cond()) return true;
+			System.Threading.Thread.Sleep(33);
+		}
+		return false;
 	}
 
 	static string Text(string path)
