@@ -304,13 +304,7 @@ public static partial class Scenes
 		{
 			GameObject go = new GameObject("AngieTutorial");
 			TutorialGeneralManager m = go.AddComponent<TutorialGeneralManager>();
-			m.angie = Add<UITexture>(go, "Angie");
-			m.angie.gameObject.AddComponent<UIAnchor>();
-			m.balloon = Child(go, "Balloon");
-			m.balloon.AddComponent<BoxCollider>();
-			BalloonManager b = m.balloon.AddComponent<BalloonManager>();
-			b.label = Add<UILabel>(m.balloon, "Label");
-			b.arrow = Add<UISprite>(m.balloon, "Arrow");
+			BalloonManager b = Presenter(m, go);
 			m.balloon.AddComponent<TutorialEvent>();
 			m.exitBalloon = Child(go, "ExitBalloon");
 			m.exitBalloon.SetActive(false);

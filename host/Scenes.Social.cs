@@ -90,13 +90,7 @@ public static partial class Scenes
 			GameObject anchor = Child(root, "Camera/Anchor");
 			GameObject parts = Child(anchor, "MainTutorial");
 			MainTutorialManager m = root.AddComponent<MainTutorialManager>();
-			m.angie = Add<UITexture>(parts, "Angie");
-			m.angie.gameObject.AddComponent<UIAnchor>();
-			m.balloon = Child(parts, "Balloon");
-			m.balloon.AddComponent<BoxCollider>();
-			BalloonManager b = m.balloon.AddComponent<BalloonManager>();
-			b.label = Add<UILabel>(m.balloon, "Label");
-			b.arrow = Add<UISprite>(m.balloon, "Arrow");
+			Presenter(m, parts);
 			TutorialGuy guy = m.balloon.AddComponent<TutorialGuy>();
 			guy.enabled = false;
 			guy.camera = Camera.main;

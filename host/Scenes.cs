@@ -123,6 +123,19 @@ public static partial class Scenes
 		return cam;
 	}
 
+	/// <summary>A tutorial's presenter under parent: Angie, and the tappable balloon with its text and arrow.</summary>
+	static BalloonManager Presenter(TutorialGeneralManager m, GameObject parent)
+	{
+		m.angie = Add<UITexture>(parent, "Angie");
+		m.angie.gameObject.AddComponent<UIAnchor>();
+		m.balloon = Child(parent, "Balloon");
+		m.balloon.AddComponent<BoxCollider>();
+		BalloonManager b = m.balloon.AddComponent<BalloonManager>();
+		b.label = Add<UILabel>(m.balloon, "Label");
+		b.arrow = Add<UISprite>(m.balloon, "Arrow");
+		return b;
+	}
+
 	/// <summary>
 	/// The top HUD (GUIDataManager) on hud: user (opens the profile), driver energy (its button offers
 	/// the credits skip) and car (repair, or skip while repairing).
