@@ -246,8 +246,9 @@ public class TrainingTests : GameTest
 		Driver.Level = 1;
 		Assert.False(TrainingRoomManager.getInstance().IsSimulatorSelected());
 
-		ServerUser().Driver.SetCondition(15, GameServer.Clock.Now());
-		Driver.Condition = 15;
+		// 16 keeps the price off a rounding midpoint (at 15 it is 25.5 credits' worth of time).
+		ServerUser().Driver.SetCondition(16, GameServer.Clock.Now());
+		Driver.Condition = 16;
 		int price = Driver.getCreditsToTotalEnergy();
 		int credits = MUser.getInstance().Credits;
 		Click(button);
