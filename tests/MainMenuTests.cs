@@ -370,13 +370,14 @@ public class MainMenuTests : GameTest
 		Assert.StartsWith(Translate.l("building.garage.description"), Part("BuildingLabel").GetComponent<UILabel>().text);
 		Assert.True(Part("2BuildingUpgradeButton").activeSelf);
 		Assert.False(Part("3BuildingSkipButton").activeSelf);
-		Assert.True(RunUntil(() => FromServer(u => u.Buildings["QRGarage"].Level) == 2 && FromServer(u => u.Buildings["QRGarage"].UpgradeEnd) == 0, 3));
 
+		// The next model punches in (checked first: waiting on the server runs frames for real time).
 		EngineLoop.RunFor(0.5f);
 		Transform structure = Go("Garage/Structure").transform;
 		Assert.Null(structure.FindChild("garage_lv1(Clone)"));
 		Assert.NotNull(structure.FindChild("garage_lv2(Clone)").GetComponent<iTween>());
 		Assert.True(structure.FindChild("minlv2").gameObject.activeSelf);
+		Assert.True(RunUntil(() => FromServer(u => u.Buildings["QRGarage"].Level) == 2 && FromServer(u => u.Buildings["QRGarage"].UpgradeEnd) == 0, 3));
 	}
 
 	// Job 14

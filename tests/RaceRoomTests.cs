@@ -208,9 +208,9 @@ public class RaceRoomTests : GameTest, IDisposable
 		Join(3);
 		Assert.True(RunUntil(() => MUser.getInstance().CurrentSelectedRace != null), "not subscribed");
 		string first = MUser.getInstance().CurrentSelectedRace.getId();
-		Assert.True(RunUntil(() => MUser.getInstance().CurrentSelectedRace.getId() != first, 5f), "not subscribed again");
+		Assert.True(AtTheClocksPace(() => MUser.getInstance().CurrentSelectedRace.getId() != first, 5f), "not subscribed again");
 		Room.MinUsers = 1;
-		Assert.True(RunUntil(() => Application.loadedLevelName == "regulations", 5f), "regulations not reached");
+		Assert.True(AtTheClocksPace(() => Application.loadedLevelName == "regulations", 5f), "regulations not reached");
 		Assert.NotEqual(first, MUser.getInstance().CurrentRaceId);
 	}
 
@@ -428,7 +428,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Room.StartDelay = 1;
 		Enter(MenuScenesManager.Scene.quick_race);
 		Join(track);
-		Assert.True(RunUntil(() => RegulationManager.getInstance() != null, 10f), "regulations not reached");
+		Assert.True(AtTheClocksPace(() => RegulationManager.getInstance() != null, 10f), "regulations not reached");
 		return RegulationManager.getInstance();
 	}
 
@@ -465,7 +465,13 @@ public class RaceRoomTests : GameTest, IDisposable
 	static bool ConfirmAtTheClocksPace(Func<bool> cond)
 	{
 		Assert.True(RunUntil(() => Text("LeftSide/TrackDetailsWrapper/TimingWrapper/TimerLabel") == "00:00", 60f), "countdown not ended");
-		DateTime end = DateTime.Now.AddSeconds(20);
+		return AtTheClocksPace(cond, 20f);
+	}
+
+	/// <summary>Frames at the clock's pace: the game's own timeouts then last as long as the server's replies may.</summary>
+	static bool AtTheClocksPace(Func<bool> cond, float seconds)
+	{
+		DateTime end = DateTime.Now.AddSeconds(seconds);
 		while (DateTime.Now < end) {
 			EngineLoop.Frame(1f / 30f);
 			if (cond()) return true;
