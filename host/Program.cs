@@ -28,6 +28,7 @@ public static class Program
 			}
 			Thread.Sleep(33);
 		}
+		if (EngineLoop.QuitRequested) EngineLoop.Quit();
 		Console.WriteLine(EngineLoop.QuitRequested ? "[quit] the game quit" : "[timeout] main menu not reached");
 		return 1;
 	}

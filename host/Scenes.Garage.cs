@@ -121,7 +121,7 @@ public static partial class Scenes
 			lm.car = car;
 			GameObject strip = Child(shop, "Strip");
 			strip.AddComponent<UIPanel>();
-			strip.AddComponent<UIScrollView>();
+			UIScrollView scroll = strip.AddComponent<UIScrollView>();
 			lm.grid = Child(strip, "Grid");
 			lm.equippedFrame = Add<UISprite>(shop, "EquippedFrame");
 			lm.titleLabel = Add<UILabel>(shop, "RightPanel/Title");
@@ -130,12 +130,14 @@ public static partial class Scenes
 			Add<UILabel>(lm.lockedIcon, "Label");
 			lm.buyButton = Add<UIButton>(shop, "RightPanel/BuyButton");
 			Add<UILabel>(lm.buyButton.gameObject, "Label");
+			Sends(lm.buyButton.gameObject, shop, "BuyLivery");
 			lm.equipButton = Add<UIButton>(shop, "RightPanel/EquipButton");
 			Add<UILabel>(lm.equipButton.gameObject, "Label");
+			Sends(lm.equipButton.gameObject, shop, "EquipLivery");
 			lm.swatches = new UISprite[3];
 			for (int i = 0; i < lm.swatches.Length; i++) {
 				GameObject slot = Child(shop, "ColorsPanel/" + i);
-				slot.AddComponent<BoxCollider>();
+				Sends(slot, shop, "EquipColor");
 				lm.swatches[i] = Add<UISprite>(slot, "Swatch");
 			}
 			lm.colorSelector = Add<UISprite>(shop, "ColorsPanel/Selector").gameObject;
@@ -143,6 +145,10 @@ public static partial class Scenes
 			GameObject button = Child(shop, "Prefabs/LiveryButton");
 			button.transform.parent.gameObject.SetActive(false);
 			button.AddComponent<LiveryButton>();
+			// A finger on a livery starts the strip's drag, moves it, and its release snaps it.
+			Sends(button, shop, "StartDrag", UIButtonMessage.Trigger.OnPress);
+			Sends(button, shop, "StopDrag", UIButtonMessage.Trigger.OnRelease);
+			button.AddComponent<UIDragScrollView>().scrollView = scroll;
 			Add<UILabel>(button, "NameText");
 			Child(button, "Locked").SetActive(false);
 			Child(button, "Coin").SetActive(false);
@@ -169,15 +175,6 @@ public static partial class Scenes
 			ele.statusLight.SetActive(false);
 		}
 
-		/// <summary>A modal window's frame: its title and close button.</summary>
-		static ModalWindow AddModalWindow(GameObject go)
-		{
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "Title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
-			return w;
-		}
-
 		/// <summary>
 		/// The components modal: component tabs, the two skill rows with plus/minus buttons and
 		/// double bars, the car's four bars, the condition bar with repair/skip buttons, and the
@@ -186,7 +183,7 @@ public static partial class Scenes
 		public static GameObject BuildComponentsModal()
 		{
 			GameObject go = new GameObject("ComponentsModal");
-			AddModalWindow(go);
+			Window(go, "close", "Title");
 			go.AddComponent<ComponentModalMain>();
 
 			AddComponentTab(go, "TabButtons/ChassisButton", MQRComponent.CompType.Chassis);
@@ -271,7 +268,7 @@ public static partial class Scenes
 		public static GameObject BuildUpgradeModal()
 		{
 			GameObject go = new GameObject("UpgradeModal");
-			AddModalWindow(go);
+			Window(go, "close", "Title");
 			go.AddComponent<UpgradeModalMain>();
 			Add<UILabel>(go, "TimingPriceCont/__timeLabel");
 			Add<UILabel>(go, "TimingPriceCont/__priceLabel");
@@ -312,7 +309,7 @@ public static partial class Scenes
 			m.hud = Add<UISprite>(go, "Hud").gameObject;
 			m.hud.AddComponent<BoxCollider>();
 			m.skipButton = Add<UISprite>(go, "SkipButton").gameObject;
-			m.skipButton.AddComponent<BoxCollider>();
+			ExitButtons(go, m.skipButton, m.exitBalloon);
 			return go;
 		}
 	}

@@ -172,9 +172,7 @@ public static partial class Scenes
 		public static GameObject BuildGameModeModal()
 		{
 			GameObject go = new GameObject("GameModeModal");
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
+			Window(go);
 			GameModeButton(go, "QuickRaceButton", "OnGoToRaceClick");
 			GameModeButton(go, "DuelButton", "OnGoToDuelClick");
 			return go;
@@ -197,9 +195,7 @@ public static partial class Scenes
 		public static GameObject BuildBuyModal()
 		{
 			GameObject go = new GameObject("BuyModal");
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
+			Window(go);
 			go.AddComponent<FinderBaseClass>();
 			BuyModalMain store = go.AddComponent<BuyModalMain>();
 			StoreTab(go, "TabButtons/CreditsButton", true);
@@ -238,9 +234,7 @@ public static partial class Scenes
 		public static GameObject BuildUserModal()
 		{
 			GameObject go = new GameObject("UserModal");
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
+			Window(go);
 			go.AddComponent<UserModal>();
 			Add<UILabel>(go, "FBButtonLogin/Label");
 			Add<FacebookLoginButton>(go, "FBButtonLogin").gameObject.AddComponent<BoxCollider>();

@@ -15,21 +15,6 @@ public static partial class Scenes
 	/// <summary>The builders of this file.</summary>
 	public static class ModalsParts
 	{
-		/// <summary>A modal's window: its title and its close button (sending callback to target, if any).</summary>
-		static ModalWindow Window(GameObject go, GameObject target, string callback)
-		{
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
-			if (callback != null) {
-				w.CloseButton.gameObject.AddComponent<BoxCollider>();
-				UIButtonMessage m = w.CloseButton.gameObject.AddComponent<UIButtonMessage>();
-				m.target = target;
-				m.functionName = callback;
-			}
-			return w;
-		}
-
 		/// <summary>A league cup: tinted cup, "F" label, range label (and the button sprite of the menu's cup).</summary>
 		static LeagueCup Cup(GameObject parent, string path, bool isButton)
 		{
@@ -60,7 +45,7 @@ public static partial class Scenes
 		public static GameObject BuildRankingsModal()
 		{
 			GameObject go = new GameObject("RankingsModal");
-			Window(go, go, "CloseModal");
+			Window(go, "CloseModal").id = "rankingsModal";
 			RankingsModal m = go.AddComponent<RankingsModal>();
 			m.tabs = new UIToggle[5];
 			for (int i = 0; i < 5; i++) {
@@ -98,7 +83,7 @@ public static partial class Scenes
 		public static GameObject BuildNotificationModal()
 		{
 			GameObject go = new GameObject("NotificationModal");
-			Window(go, null, null);
+			Window(go, null).id = "notificationModal";
 			go.AddComponent<BoxCollider>();
 			NotificationModal m = go.AddComponent<NotificationModal>();
 			Add<UILabel>(go, "LabelTitle");
@@ -135,7 +120,7 @@ public static partial class Scenes
 		public static GameObject BuildChallengeModal()
 		{
 			GameObject go = new GameObject("ChallengeModal");
-			Window(go, null, null).CloseButton.gameObject.AddComponent<BoxCollider>();
+			Window(go, null).CloseButton.gameObject.AddComponent<BoxCollider>();
 			go.AddComponent<ChallengeModal>();
 			Add<UITexture>(go, "TrackCont/circuitTexture");
 			Add<UILabel>(go, "TrackCont/BendsNumLabel");
@@ -156,7 +141,7 @@ public static partial class Scenes
 		public static GameObject BuildChallengeHistoryModal()
 		{
 			GameObject go = new GameObject("ChallengeHistoryModal");
-			Window(go, go, "close");
+			Window(go);
 			ChallengeHistoryModal m = go.AddComponent<ChallengeHistoryModal>();
 			Add<UILabel>(go, "emptyLabel");
 			Add<UILabel>(go, "receivedLabel");

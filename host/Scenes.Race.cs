@@ -635,6 +635,7 @@ public static partial class Scenes
 			GameObject skip = Clickable(presenter, "SkipButton");
 			skip.AddComponent<UISprite>();
 			rtm.skipButton = skip;
+			ExitButtons(presenter, skip, exitBalloon);
 			rtm.manina = Child(presenter, "Hand");
 			rtm.manina.SetActive(false);
 			rtm.hand_glow = Child(rtm.manina, "Glow");

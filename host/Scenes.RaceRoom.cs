@@ -98,7 +98,7 @@ public static partial class Scenes
 		/// <summary>
 		/// Regulations: the track panel, the driver tab (driver data, the five driving styles and the
 		/// chosen style's texts), the component tab (regulation slider that reports to the manager,
-		/// its two labels, the car's four bars) and the tab's title.
+		/// its two labels, the car's four bars), the tab's title and a button per tab.
 		/// </summary>
 		public static void BuildRegulations()
 		{
@@ -110,6 +110,11 @@ public static partial class Scenes
 			r.parent = go;
 			TrackDetails(go);
 			Add<UILabel>(go, "CommonContents/_regulationLabel");
+			foreach (RegulationManager.RegulationTab tab in System.Enum.GetValues(typeof(RegulationManager.RegulationTab))) {
+				RegulationTabButton t = Button(go, "TabButtons/" + tab + "Button").AddComponent<RegulationTabButton>();
+				t.tabGroup = "regulations";
+				t.tab = tab;
+			}
 
 			r.DriverBehCont = Child(go, "DriverBehCont");
 			Add<UITexture>(go, "DriverBehCont/DataContainer/_spriteFlag");

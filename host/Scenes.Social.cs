@@ -17,9 +17,7 @@ public static partial class Scenes
 		static GameObject Modal(string name)
 		{
 			GameObject go = new GameObject(name);
-			ModalWindow w = go.AddComponent<ModalWindow>();
-			w.title = Add<UILabel>(go, "title");
-			w.CloseButton = Add<UISprite>(go, "CloseButton");
+			Window(go);
 			return go;
 		}
 
@@ -69,15 +67,6 @@ public static partial class Scenes
 			return go;
 		}
 
-		/// <summary>A button sending function to target on a tap.</summary>
-		static void Sends(GameObject button, GameObject target, string function)
-		{
-			button.AddComponent<BoxCollider>();
-			UIButtonMessage msg = button.AddComponent<UIButtonMessage>();
-			msg.target = target;
-			msg.functionName = function;
-		}
-
 		/// <summary>
 		/// The HQ tutorial on the main menu's UI root (MainTutorialManager finds the HUD by paths from
 		/// there): the presenter, the balloon that takes the taps (TutorialGuy, disabled: its Start
@@ -101,8 +90,7 @@ public static partial class Scenes
 			m.hud.AddComponent<BoxCollider>();
 			m.hud.SetActive(false);
 			m.skipButton = Add<UISprite>(parts, "SkipButton").gameObject;
-			Sends(m.skipButton, root, "showExitConfirmation");
-			Sends(Child(m.exitBalloon, "NoButton"), root, "hideExitConfirmation");
+			ExitButtons(root, m.skipButton, m.exitBalloon);
 			m.spriteModalBack = Add<UISprite>(parts, "ModalBack").gameObject;
 			m.spriteModalBack.SetActive(false);
 			m.ranking = Child(parts, "Ranking");

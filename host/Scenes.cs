@@ -80,15 +80,36 @@ public static partial class Scenes
 		init.statusLabel = Add<UILabel>(go, "StatusLabel");
 	}
 
+	/// <summary>
+	/// A modal's window on go: its title (at titlePath) and its close button, which a tap sends
+	/// callback to go (the window's close, or the modal's own; null: the modal wires it itself).
+	/// </summary>
+	static ModalWindow Window(GameObject go, string callback = "close", string titlePath = "title")
+	{
+		ModalWindow w = go.AddComponent<ModalWindow>();
+		w.title = Add<UILabel>(go, titlePath);
+		w.CloseButton = Add<UISprite>(go, "CloseButton");
+		if (callback != null) Sends(w.CloseButton.gameObject, go, callback);
+		return w;
+	}
+
+	/// <summary>A button (given a collider) sending function to target on a tap, or on the trigger given.</summary>
+	static void Sends(GameObject button, GameObject target, string function, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
+	{
+		if (button.GetComponent<BoxCollider>() == null) button.AddComponent<BoxCollider>();
+		UIButtonMessage msg = button.AddComponent<UIButtonMessage>();
+		msg.target = target;
+		msg.functionName = function;
+		msg.trigger = trigger;
+	}
+
 	/// <summary>The mini modal: a ModalWindow with its text, close button and two button kinds.</summary>
 	public static GameObject BuildMiniModal()
 	{
 		GameObject go = new GameObject("MiniModal");
-		ModalWindow w = go.AddComponent<ModalWindow>();
-		w.title = Add<UILabel>(go, "title");
+		Window(go);
 		go.AddComponent<MiniModal>();
 		Add<UILabel>(go, "text");
-		w.CloseButton = Add<UISprite>(go, "CloseButton");
 		Add<UILabel>(go, "Buttons/SimpleButton/Label");
 		Add<UILabel>(go, "Buttons/CurrencyButton/Label");
 		Add<UILabel>(go, "Buttons/CurrencyButton/price");
@@ -134,6 +155,17 @@ public static partial class Scenes
 		b.label = Add<UILabel>(m.balloon, "Label");
 		b.arrow = Add<UISprite>(m.balloon, "Arrow");
 		return b;
+	}
+
+	/// <summary>
+	/// A presenter's way out (its manager on manager): the skip button asks, and the exit balloon's
+	/// yes leaves the tutorial while its no goes back to it.
+	/// </summary>
+	static void ExitButtons(GameObject manager, GameObject skip, GameObject exitBalloon)
+	{
+		Sends(skip, manager, "showExitConfirmation");
+		Sends(Child(exitBalloon, "YesButton"), manager, "exitTutorial");
+		Sends(Child(exitBalloon, "NoButton"), manager, "hideExitConfirmation");
 	}
 
 	/// <summary>

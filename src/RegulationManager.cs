@@ -77,8 +77,9 @@ public class RegulationManager : FinderBaseClass
 			currentTrack = currentRace.getTrack();
 		}
 		
-		Utils.mapRaceToGUI( this, "LeftSide/TrackDetailsWrapper", currentTrack, 2 );
-		// Runs even when currentRace is null, so entering without a selected race throws here. The
+		Utils.mapRaceToGUI( this, "LeftSide/TrackDetailsWrapper", currentTrack, currentRace.getTotalLaps() );
+		// Runs even when currentRace is null, so entering without a selected race throws here (as the
+		// laps above do). The
 		// countdown ends 3 seconds before DeltaAssembly.
 		timer = currentRace.DeltaAssembly - 3;
 	}

@@ -210,7 +210,7 @@ public class TutorialGeneralManager : FinderBaseClass {
 		balloon.SetActive(false);
 		exitBalloon.SetActive(true);
 		// Balloon taps are disabled so the tutorial cannot advance behind the confirmation.
-		balloon.GetComponent<TutorialGuy>().collider.enabled = false;
+		balloon.collider.enabled = false;
 		iTween.ScaleTo(exitBalloon, iTween.Hash("scale", new Vector3(0.8f,0.8f,0.8f), "islocal", true, "time", waitTime));
 	}
 	
@@ -235,7 +235,7 @@ public class TutorialGeneralManager : FinderBaseClass {
 		}
 		balloon.SetActive(true);
 		exitBalloon.SetActive(false);
-		balloon.GetComponent<TutorialGuy>().collider.enabled = true;
+		balloon.collider.enabled = true;
 		if (angieIsOut)
 			iTween.ScaleTo(balloon.gameObject, iTween.Hash("scale", new Vector3(0.8f,0.8f,0.8f), "islocal", true, "time", waitTime));
 	}

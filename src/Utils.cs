@@ -261,12 +261,12 @@ public class Utils
     }
 
     /// <summary>
-    /// Divides by 10000 yet labels with "k". Example: 25000 gives "2.5k". Values up to 10000 are
+    /// Thousands labelled with "k". Example: 25000 gives "25k". Values up to 10000 are
     /// printed unchanged.
     /// </summary>
     public static string formatK(float value)
     {
-        return value > 10000 ? (value / 10000) + "k" : value.ToString();
+        return value > 10000 ? (value / 1000) + "k" : value.ToString();
     }
 
     public static double TimestampNow()

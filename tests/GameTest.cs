@@ -61,6 +61,12 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	/// <summary>A tap on a modal window's close button (it answers only while shown).</summary>
+	protected static void TapClose(ModalWindow window)
+	{
+		window.CloseButton.gameObject.SendMessage("OnClick");
+	}
+
 	/// <summary>Runs frames until cond holds (with a real-time pause for network replies).</summary>
 	protected static bool RunUntil(Func<bool> cond, float seconds = 10f)
 	{

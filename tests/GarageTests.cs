@@ -71,7 +71,7 @@ public class GarageTests : GameTest
 		EngineLoop.Frame();
 		Assert.Equal("componentmain", ModalManager.getInstance().getLast().id);
 		Assert.Equal(MQRComponent.CompType.Engine, ComponentModalMain.getInstance().selectedComponent.getType());
-		ModalManager.getInstance().closeLast();
+		TapClose(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 
 		Click(Bottom().transform.FindChild("2BuildingUpgradeButton").gameObject);
@@ -98,7 +98,7 @@ public class GarageTests : GameTest
 		Assert.Equal("miniModal", ModalManager.getInstance().getLast().id);
 		Assert.Equal(Translate.l("alert.upgrading.mustUpgradeBuilding", new Dictionary<string, string> { { "buildingLevel", "2" } }, true),
 			Text(ModalManager.getInstance().getLast().gameObject, "text"));
-		ModalManager.getInstance().closeLast();
+		TapClose(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 
 		OnServer(u => {
@@ -166,7 +166,7 @@ public class GarageTests : GameTest
 		for (int i = 0; i < 5; i++) Click(plus);
 		Assert.Equal(6, planned.getSkillByName("grip").Level);
 		Assert.Equal("miniModal", ModalManager.getInstance().getLast().id);
-		ModalManager.getInstance().closeLast();
+		Click(Go(ModalManager.getInstance().getLast().gameObject, "Buttons/SimpleButton"));
 		EngineLoop.Frame();
 
 		for (int i = 0; i < 7; i++) Click(minus);
@@ -231,7 +231,7 @@ public class GarageTests : GameTest
 		Click(Go(modal, "UpgradeContent/Button"));
 		EngineLoop.Frame();
 		Assert.NotNull(ModalManager.getInstance().getModal("buyModal"));
-		ModalManager.getInstance().closeLast();
+		TapClose(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 
 		Click(Go(modal, "StaminaCont/Button"));
@@ -276,7 +276,7 @@ public class GarageTests : GameTest
 		StartUpgrade(modal, "SecondSkillCont");
 		Click(Go(modal, "TabButtons/ChassisButton"));
 		StartUpgrade(modal, "SecondSkillCont");
-		ModalManager.getInstance().closeLast();
+		TapClose(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 		MMechanic tyres = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Tyres);
 		MMechanic chassis = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Chassis);
@@ -502,7 +502,7 @@ public class GarageTests : GameTest
 		int credits = MUser.getInstance().Credits;
 		AmazonInsights.recordedEvents.Clear();
 
-		shop.SendMessage("BuyLivery");
+		Click(shop.buyButton.gameObject);
 		Assert.True(RunUntil(() => MUser.getInstance().Credits == credits - 10));
 		Assert.Contains(1, ServerUser().OwnedLiveries);
 		Assert.Equal(credits - 10, ServerUser().Credits);
@@ -524,11 +524,11 @@ public class GarageTests : GameTest
 		GarageCameraManager cam = EnterGarage();
 		LiveryManager shop = OpenShop();
 		Drag(shop, -220f);
-		shop.SendMessage("BuyLivery");
+		Click(shop.buyButton.gameObject);
 		EngineLoop.Frame();
 		Assert.NotNull(ModalManager.getInstance().getModal("buyModal"));
 		Assert.False(shop.gameObject.activeSelf);
-		ModalManager.getInstance().closeLast();
+		TapClose(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 		Assert.True(shop.gameObject.activeSelf);
 		Assert.Equal("Flame", shop.titleLabel.text);
@@ -537,7 +537,7 @@ public class GarageTests : GameTest
 
 		// The device still counts 30 credits, the server 5: the server refuses.
 		MUser.getInstance().Credits = 30;
-		shop.SendMessage("BuyLivery");
+		Click(shop.buyButton.gameObject);
 		Assert.True(RunUntil(() => !shop.gameObject.activeSelf));
 		Assert.NotNull(ModalManager.getInstance().getModal("buyModal"));
 		Assert.DoesNotContain(1, ServerUser().OwnedLiveries);
@@ -552,14 +552,14 @@ public class GarageTests : GameTest
 		EnterGarage();
 		LiveryManager shop = OpenShop();
 		Drag(shop, -220f);
-		shop.SendMessage("BuyLivery");
+		Click(shop.buyButton.gameObject);
 		Assert.True(RunUntil(() => !shop.buyButton.gameObject.activeSelf));
 		MQRCar car = ChiefMechanic.getInstance().CurrentCar;
 
-		shop.SendMessage("EquipColor", Swatch(shop, 2));
+		Click(Swatch(shop, 2));
 		Assert.Equal(Utils.HexToColor(MCarLivery.colorValues[2]), shop.car.color);
 		Assert.True(shop.equipButton.isEnabled);
-		shop.SendMessage("EquipLivery", shop.equipButton.gameObject);
+		Click(shop.equipButton.gameObject);
 		Assert.Equal(1, car.CurrentLivery.id);
 		Assert.Equal(2, car.CurrentLivery.selectedColorIndex);
 		Assert.Equal(1, ChiefMechanic.getInstance().PossibleCar.CurrentLivery.id);
@@ -568,7 +568,7 @@ public class GarageTests : GameTest
 		Assert.False(shop.equipButton.isEnabled);
 
 		// A colour only tried on is dropped when the shop is left.
-		shop.SendMessage("EquipColor", Swatch(shop, 0));
+		Click(Swatch(shop, 0));
 		Assert.Equal(Color.white, shop.car.color);
 		Click(GameObject.Find("CarBuilding"));
 		Assert.False(shop.gameObject.activeSelf);
@@ -785,13 +785,14 @@ public class GarageTests : GameTest
 		return shop;
 	}
 
-	/// <summary>Drags the livery strip by dx (UI units) as NGUI's drag would, and lets it snap.</summary>
+	/// <summary>A finger on a livery of the strip drags it by dx (UI units) and lifts; the strip snaps.</summary>
 	static void Drag(LiveryManager shop, float dx)
 	{
-		shop.SendMessage("StartDrag");
-		shop.grid.transform.parent.GetComponent<UIScrollView>().MoveRelative(new Vector3(dx, 0f, 0f));
+		GameObject finger = shop.grid.GetComponentInChildren<LiveryButton>().gameObject;
+		finger.SendMessage("OnPress", true);
+		finger.SendMessage("OnDrag", new Vector2(dx, 0f));
 		EngineLoop.Frame();
-		shop.SendMessage("StopDrag");
+		finger.SendMessage("OnPress", false);
 		EngineLoop.RunFor(1f);
 	}
 

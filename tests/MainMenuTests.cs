@@ -305,6 +305,17 @@ public class MainMenuTests : GameTest
 		Click(store.GetComponent<BuyModalMain>().itemsList.transform.GetChild(0).FindChild("BuyButton").gameObject);
 		Assert.True(RunUntil(() => Modal("miniModal") != null, 2));
 		Assert.Equal("market.purchaseFailed", Modal("miniModal").GetComponent<MiniModal>().text);
+		Assert.True(Modal("miniModal").activeSelf);
+
+		// The alert's button, then the store's close button: the HQ is back.
+		ConfirmMiniModal();
+		Assert.True(store.activeSelf);
+		TapClose(store.GetComponent<ModalWindow>());
+		EngineLoop.RunFor(0.4f);
+		Assert.Null(ModalManager.getInstance().getLast());
+		Assert.True(Notifications().activeSelf);
+		Assert.True(Camera.main.GetComponent<UICamera>().enabled);
+		Assert.Equal(0f, MenuCameraManager.getInstance().bgSprite.alpha, 2);
 	}
 
 	// Job 13
@@ -337,7 +348,7 @@ public class MainMenuTests : GameTest
 		Click(Part("3BuildingSkipButton"));
 		GameObject store = Modal("buyModal");
 		Assert.True(store != null && store.activeSelf);
-		store.GetComponent<ModalWindow>().close();
+		TapClose(store.GetComponent<ModalWindow>());
 		EngineLoop.Frame();
 
 		Click(Badge<ProgressNotification>().gameObject);
@@ -409,6 +420,9 @@ public class MainMenuTests : GameTest
 		StartGame();
 		EngineLoop.RunFor(3f);
 		Click(Go("Gate"));
+		TapClose(Modal("gate").GetComponent<ModalWindow>());
+		Assert.Null(ModalManager.getInstance().getLast());
+		Click(Go("Gate"));
 		GameObject modes = Modal("gate");
 		Assert.True(modes != null && modes.activeSelf);
 		Click(modes.transform.FindChild(button).gameObject);
@@ -433,7 +447,7 @@ public class MainMenuTests : GameTest
 		MiniModal mo = Modal("miniModal").GetComponent<MiniModal>();
 		Assert.Equal(MiniModal.MiniModalButtonType.credits, mo.buttonType);
 		Assert.Equal(MTalentScout.getInstance().getDriver().getCreditsToTotalEnergy(), mo.price);
-		mo.GetComponent<ModalWindow>().close();
+		TapClose(mo.GetComponent<ModalWindow>());
 		Assert.True(RunUntil(() => Modal("miniModal") == null, 3));
 
 		OnServer(u => {
@@ -505,13 +519,13 @@ public class MainMenuTests : GameTest
 		GameObject store = Modal("buyModal");
 		Assert.True(store.activeSelf);
 		Assert.Equal(Utils.formatCurrency(25000.0, 0), store.GetComponent<BuyModalMain>().itemsList.transform.GetChild(0).GetComponent<FinderBaseClass>().getLabel("amountLabel").text);
-		store.GetComponent<ModalWindow>().close();
+		TapClose(store.GetComponent<ModalWindow>());
 		EngineLoop.Frame();
 
 		Click(hud.transform.FindChild("TopLeftButtonWrapper/CreditsWrapper").gameObject);
 		store = Modal("buyModal");
 		Assert.Equal(Utils.formatCurrency(50.0, 0), store.GetComponent<BuyModalMain>().itemsList.transform.GetChild(0).GetComponent<FinderBaseClass>().getLabel("amountLabel").text);
-		store.GetComponent<ModalWindow>().close();
+		TapClose(store.GetComponent<ModalWindow>());
 		EngineLoop.Frame();
 
 		Click(hud.transform.FindChild("TopCenterButtonWrapper/UserStatusWrapper").gameObject);
@@ -617,7 +631,7 @@ public class MainMenuTests : GameTest
 		Click(Part("3BuildingSkipButton"));
 		Assert.True(RunUntil(() => !g.isWorking(), 5));
 		Click(Part("2BuildingUpgradeButton"));
-		Modal("upgradeBuilding").GetComponent<ModalWindow>().close();
+		TapClose(Modal("upgradeBuilding").GetComponent<ModalWindow>());
 		EngineLoop.Frame();
 
 		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.trainingRoom);

@@ -325,7 +325,7 @@ public class ModalsTests : GameTest
 		Click(Modal("miniModal").GetComponent<MiniModal>().getGO("Buttons/SimpleButton"));
 		Assert.True(Modal("userModal").activeSelf);
 		Assert.False(badges.activeSelf);
-		Modal("userModal").GetComponent<ModalWindow>().close();
+		TapClose(Modal("userModal").GetComponent<ModalWindow>());
 		EngineLoop.RunFor(0.4f);
 		Assert.Null(ModalManager.getInstance().getLast());
 		Assert.True(badges.activeSelf);
@@ -339,7 +339,7 @@ public class ModalsTests : GameTest
 	{
 		StartGame();
 		int clicks = 0;
-		ModalManager.showMiniModal("genericAlert.title", "alert.gui.synchronization", "genericAlert.button.Ok", MiniModal.MiniModalButtonType.credits, () => clicks++, false, 12);
+		ModalManager.showMiniModal("genericAlert.title", "alert.gui.synchronization", "genericAlert.button.Ok", MiniModal.MiniModalButtonType.credits, () => { clicks++; ModalManager.getInstance().closeLast(); }, false, 12);
 		MiniModal mo = Modal("miniModal").GetComponent<MiniModal>();
 		Assert.Equal(Translate.l("alert.gui.synchronization"), mo.getLabel("text").text);
 		Assert.Equal(Translate.l("genericAlert.title"), mo.GetComponent<ModalWindow>().TitleText);
@@ -349,7 +349,6 @@ public class ModalsTests : GameTest
 		Assert.Equal("icon-credits", mo.getSprite("Buttons/CurrencyButton/currencySprite").spriteName);
 		Click(mo.getGO("Buttons/CurrencyButton"));
 		Assert.Equal(1, clicks);
-		ModalManager.getInstance().closeLast();
 		EngineLoop.Frame();
 
 		// In T-dollars; with no callback there is no button at all.
@@ -358,6 +357,8 @@ public class ModalsTests : GameTest
 		Assert.Equal("icon-turbodollar", mo.getSprite("Buttons/CurrencyButton/currencySprite").spriteName);
 		Assert.False(mo.getGO("Buttons/CurrencyButton").activeSelf);
 		Assert.True(mo.getGO("CloseButton").activeSelf);
+		TapClose(mo.GetComponent<ModalWindow>());
+		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
 	// Job 88
@@ -405,7 +406,8 @@ public class ModalsTests : GameTest
 		UpgradeModalMain mo = Modal("upgradeBuilding").GetComponent<UpgradeModalMain>();
 		Assert.Equal(Utils.formatCurrency((double)garage.getUpgradeCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
 		Assert.NotNull(mo.getGO("Button").GetComponent<StartUpgradeBuildingButton>());
-		ModalManager.getInstance().closeLast();
+		TapClose(mo.GetComponent<ModalWindow>());
+		Assert.Null(ModalManager.getInstance().getLast());
 		EngineLoop.Frame();
 
 		MQRCar car = ChiefMechanic.getInstance().getCurrentCar();

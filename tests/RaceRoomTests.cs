@@ -99,6 +99,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal(Translate.l("track.paris.name"), Text("LeftSide/TrackDetailsWrapper/TrackName"));
 		Assert.Equal("60%", Text("LeftSide/TrackDetailsWrapper/BendsNumLabel"));
 		Assert.Equal("4", Text("LeftSide/TrackDetailsWrapper/LapNumLabel"));
+		Assert.Equal("4", Text("LeftSide/TrackDetailsWrapper/LapNumLabel"));
 		Assert.NotNull(Part("LeftSide/TrackDetailsWrapper/circuitTexture").GetComponent<UITexture>().mainTexture);
 		Assert.True(Part("LevelsWrapper/Level1/Track3/Glow").activeSelf);
 
@@ -237,6 +238,10 @@ public class RaceRoomTests : GameTest, IDisposable
 		Enter(MenuScenesManager.Scene.quick_race);
 		Subscribed(2);
 		Click(Part("BackButton"));
+		TapClose(Modal());
+		Assert.Null(Modal());
+		Assert.True(Shown("RaceRoomWrapper/PlayerList/Player1"));
+		Click(Part("BackButton"));
 		Assert.Equal("alert.abandonRace.message", Modal().GetComponent<MiniModal>().text);
 		ConfirmMiniModal();
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu", 5f), "HQ not reached");
@@ -276,7 +281,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("userModal", Modal().id);
 		Click(Modal().transform.FindChild("FBButtonLogin").gameObject);
 		EngineLoop.RunFor(1f);
-		Modal().close();
+		TapClose(Modal());
 		Assert.True(RunUntil(() => Part("FriendsCamera").activeSelf && Part("FriendsCamera/FriendsList").transform.childCount == 2, 5f), "no friends listed");
 		Assert.Equal("Friend One", Text("FriendsCamera/FriendsList/ROW0/UserName"));
 	}
@@ -300,6 +305,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		MRace race = MUser.getInstance().CurrentSelectedRace;
 		Assert.Equal(Translate.l("track.paris.name"), Text("LeftSide/TrackDetailsWrapper/TrackName"));
 		Assert.Equal("60%", Text("LeftSide/TrackDetailsWrapper/BendsNumLabel"));
+		Assert.Equal("4", Text("LeftSide/TrackDetailsWrapper/LapNumLabel"));
 		MDriver d = MTalentScout.getInstance().getDriver();
 		Assert.StartsWith(d.Name + " " + d.Surname, Text("DriverBehCont/DataContainer/_labelRow1"));
 		Assert.True(Shown("DriverBehCont"));
@@ -310,10 +316,11 @@ public class RaceRoomTests : GameTest, IDisposable
 	}
 
 	[Fact] // Job 57
-	public void TheRegulationSliderSetsTheCarsRegulationAndItsBars()
+	public void TheRegulationSliderSetsTheCarsRegulationAndItsBarsAndTheConfirmationSendsIt()
 	{
-		RegulationManager r = ToRegulations(2);
-		r.refreshComponentTab(RegulationManager.RegulationTab.engine);
+		EngineLoop.RegisterScene("gpofrome", () => { });
+		ToRegulations(2);
+		Click(Part("TabButtons/engineButton"));
 		Assert.False(Shown("DriverBehCont"));
 		Assert.True(Shown("CompRegCont"));
 		Assert.Equal(Translate.l("modal.regulation.engine"), Text("CommonContents/_regulationLabel"));
@@ -329,10 +336,15 @@ public class RaceRoomTests : GameTest, IDisposable
 			Text("CompRegCont/CarSkillCont/SpeedProgBarSkillCont/futureValue"));
 		Assert.True(Part("CompRegCont/CarSkillCont/SpeedProgBarSkillCont/arrowSprite").activeSelf);
 
-		r.refreshComponentTab(RegulationManager.RegulationTab.chassis);
+		Click(Part("TabButtons/chassisButton"));
 		Assert.Equal(Translate.l("modal.regulation.aerodynamic"), Text("CommonContents/_regulationLabel"));
 		Assert.Equal(0.5f, slider.value);
 		Assert.Equal(MQRComponent.mapRegUIToValue(0.8f), possible.getEngine_regulation());
+		Click(Part("TabButtons/driverButton"));
+		Assert.True(Shown("DriverBehCont"));
+
+		Assert.True(ConfirmAtTheClocksPace(() => Application.loadedLevelName == "gpofrome"), "track not loaded");
+		lock (ServerStandIn.Game) Assert.Equal(MQRComponent.mapRegUIToValue(0.8f), ServerStandIn.Game.Users.Single(u => u.Id == MUser.getInstance().Id).Race.Entrants.Single(e => e.IsUser).EngineReg);
 	}
 
 	[Fact] // Job 58

@@ -144,6 +144,8 @@ public class SocialTests : GameTest, IDisposable
 		Click(Part(settings, "Button"));
 		Assert.Null(Modal("miniModal"));
 		Assert.Equal(-1, PlayerPrefs.GetInt(CurrentUserParameters.ppQualityToSet, -1));
+		TapClose(settings.GetComponent<ModalWindow>());
+		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
 	// ---------------------------------------------------------------- 94-96. Facebook
@@ -232,6 +234,8 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal("Friend One", Part(list.gameObject, "ROW0/UserName").GetComponent<UILabel>().text);
 		Assert.Equal("Friend Two", Part(list.gameObject, "ROW1/UserName").GetComponent<UILabel>().text);
 		Assert.Equal(1, Part(list.gameObject, "ROW1/UserTexture").GetComponent<UITexture>().depth);
+		TapClose(modal.GetComponent<ModalWindow>());
+		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
 	// ---------------------------------------------------------------- 98-101. Tutorials
@@ -310,8 +314,11 @@ public class SocialTests : GameTest, IDisposable
 	[Fact] // Job 100
 	public void TheSkipButtonAsksBeforeLeavingTheTutorialForTheHq()
 	{
-		MainTutorialManager m;
-		StartHqTutorial(out m);
+		StartGame();
+		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.garage);
+		Assert.True(RunUntil(() => GameObject.Find("Angie tutorialClickOnGarage") != null, 8));
+		TutorialGeneralManager m = GameObject.Find("Angie tutorialClickOnGarage").GetComponent<TutorialGeneralManager>();
+		EngineLoop.RunFor(1f);
 		Assert.True(m.skipButton.GetComponent<UISprite>().enabled);
 		Click(m.skipButton);
 		EngineLoop.RunFor(0.6f);
@@ -327,9 +334,7 @@ public class SocialTests : GameTest, IDisposable
 
 		Click(m.skipButton);
 		EngineLoop.RunFor(0.6f);
-		m.setMessageCounter(5);
-		m.exitTutorial();
-		Assert.Equal(0, m.getMessageCounter());
+		Click(m.exitBalloon.transform.FindChild("YesButton").gameObject);
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu" && TutorialGeneralManager.getInstance() == null, 5));
 	}
 

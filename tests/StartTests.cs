@@ -134,30 +134,48 @@ public class StartTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
-	[Fact] // job 104
+	[Fact] // jobs 104, 84: the driver's level up found by the resync pops up over the sync alert
 	public void LongPauseLogsInAgainAndRefreshesTheMenu()
 	{
 		Assert.True(Boot());
-		lock (ServerStandIn.Game) ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id).Money = 1234;
+		lock (ServerStandIn.Game) {
+			GameServer.User user = ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id);
+			user.Money = 1234;
+			user.Driver.Level = 2;
+		}
 		EngineLoop.Pause(true);
 		typeof(ClockManager).GetField("pauseTimestamp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 			.SetValue(ClockManager.getInstance(), Utils.getTimestamp() - ClockManager.refreshSeconds - 1);
 		EngineLoop.Pause(false);
 		Assert.Equal("alert.gui.synchronization", ModalManager.getInstance().getModal("miniModal").GetComponent<MiniModal>().text);
 		Assert.True(RunUntil(() => MUser.getInstance().Money == 1234, 5f), "no login after the pause");
-		Assert.True(RunUntil(() => ModalManager.getInstance().getLast() == null, 5f), "sync modal not closed");
+		Assert.True(RunUntil(() => ModalManager.getInstance().getModal("notificationModal") != null, 2f), "no pop-up");
+
+		// The sync's end closes the window on top, the pop-up; the sync alert is shown again and its button closes it.
+		Assert.True(RunUntil(() => ModalManager.getInstance().getModal("notificationModal") == null, 5f), "pop-up not closed");
+		ModalWindow sync = ModalManager.getInstance().getLast();
+		Assert.Equal("miniModal", sync.id);
+		Assert.True(sync.gameObject.activeSelf);
+		sync.transform.FindChild("Buttons/SimpleButton").gameObject.SendMessage("OnClick");
+		Assert.Empty(ModalManager.getInstance().modalOrderId);
 	}
 
-	[Fact] // job 105
+	[Fact] // job 105: the quit is asked by the splash's no-storage alert, and the host ends the run
 	public void PendingQualityIsAppliedOnceAtStartAndAtQuit()
 	{
 		PlayerPrefs.SetInt(CurrentUserParameters.ppQualityToSet, 0);
-		Application.LoadLevel("splash");
-		EngineLoop.RunFor(0.2f);
-		Assert.Equal(0, QualitySettings.GetQualityLevel());
-		Assert.Equal(-1, PlayerPrefs.GetInt(CurrentUserParameters.ppQualityToSet, -1));
-		PlayerPrefs.SetInt(CurrentUserParameters.ppQualityToSet, 3);
-		EngineLoop.Quit();
+		GooglePlayOBBDownloader.storageAvailable = false;
+		try {
+			Application.LoadLevel("splash");
+			EngineLoop.RunFor(0.5f);
+			Assert.Equal(0, QualitySettings.GetQualityLevel());
+			Assert.Equal(-1, PlayerPrefs.GetInt(CurrentUserParameters.ppQualityToSet, -1));
+			PlayerPrefs.SetInt(CurrentUserParameters.ppQualityToSet, 3);
+			ModalManager.getInstance().getLast().transform.FindChild("Buttons/SimpleButton").gameObject.SendMessage("OnClick");
+			Assert.Equal(1, Program.Main(new[] { "1" }));
+		} finally {
+			GooglePlayOBBDownloader.storageAvailable = true;
+		}
 		Assert.Equal(3, QualitySettings.GetQualityLevel());
 		Assert.Equal(-1, PlayerPrefs.GetInt(CurrentUserParameters.ppQualityToSet, -1));
 	}

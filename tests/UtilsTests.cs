@@ -12,6 +12,8 @@ public class UtilsTests
 		Assert.Equal("1d 1h", Utils.formatTimeSeconds(90061));
 		Assert.Equal("1h 5s", Utils.formatTimeSeconds(3605));
 		Assert.Equal("007", Utils.formatMillis(7));
+		Assert.Equal("25k", Utils.formatK(25000));
+		Assert.Equal("9000", Utils.formatK(9000));
 	}
 
 	[Fact]

@@ -325,6 +325,8 @@ namespace UnityEngine
                     else if (ps.Length == 1 && (one == null || (argType != null && !one.GetParameters()[0].ParameterType.IsAssignableFrom(argType)
                         && ps[0].ParameterType.IsAssignableFrom(argType)))) one = m;
                 }
+                // As Unity: a value the one-parameter form cannot take goes to the parameterless form, if there is one.
+                if (withArg && one != null && argType != null && none != null && !one.GetParameters()[0].ParameterType.IsAssignableFrom(argType)) one = null;
                 found = withArg ? (one ?? none) : none;
             }
             s_Methods[key] = found;
