@@ -159,11 +159,14 @@ public static partial class Scenes
 
 	/// <summary>
 	/// A presenter's way out (its manager on manager): the skip button asks, and the exit balloon's
-	/// yes leaves the tutorial while its no goes back to it.
+	/// yes leaves the tutorial while its no goes back to it. The skip button starts hidden (sprite
+	/// and collider off): the manager shows it once the presenter is out.
 	/// </summary>
 	static void ExitButtons(GameObject manager, GameObject skip, GameObject exitBalloon)
 	{
 		Sends(skip, manager, "showExitConfirmation");
+		skip.GetComponent<UISprite>().enabled = false;
+		skip.GetComponent<BoxCollider>().enabled = false;
 		Sends(Child(exitBalloon, "YesButton"), manager, "exitTutorial");
 		Sends(Child(exitBalloon, "NoButton"), manager, "hideExitConfirmation");
 	}

@@ -60,6 +60,12 @@ public class SocialTests : GameTest, IDisposable
 		go.SendMessage("OnClick");
 	}
 
+	/// <summary>A finger's tap: NGUI's event camera reaches only a shown object's enabled collider.</summary>
+	static void Tap(GameObject go)
+	{
+		if (go.activeInHierarchy && go.collider.enabled) Click(go);
+	}
+
 	/// <summary>A press and, a frame later, its release.</summary>
 	static void Press(GameObject go)
 	{
@@ -320,7 +326,7 @@ public class SocialTests : GameTest, IDisposable
 		TutorialGeneralManager m = GameObject.Find("Angie tutorialClickOnGarage").GetComponent<TutorialGeneralManager>();
 		EngineLoop.RunFor(1f);
 		Assert.True(m.skipButton.GetComponent<UISprite>().enabled);
-		Click(m.skipButton);
+		Tap(m.skipButton);
 		EngineLoop.RunFor(0.6f);
 		Assert.True(m.exitBalloon.activeSelf);
 		Assert.False(m.balloon.activeSelf);
@@ -332,10 +338,25 @@ public class SocialTests : GameTest, IDisposable
 		Assert.False(m.exitBalloon.activeSelf);
 		Assert.False(m.hud.activeSelf);
 
-		Click(m.skipButton);
+		Tap(m.skipButton);
 		EngineLoop.RunFor(0.6f);
 		Click(m.exitBalloon.transform.FindChild("YesButton").gameObject);
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu" && TutorialGeneralManager.getInstance() == null, 5));
+
+		// In the race tutorial the skip button takes no tap while the overlay fades in, before the
+		// presenter is out; then she and her balloon come out and a balloon tap reads on.
+		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.tutorialQuickRace);
+		Assert.True(RunUntil(() => TutorialGeneralManager.getInstance() != null, 5));
+		m = TutorialGeneralManager.getInstance();
+		EngineLoop.RunFor(0.5f);
+		Tap(m.skipButton);
+		EngineLoop.RunFor(0.6f);
+		Assert.False(m.exitBalloon.activeSelf);
+		Assert.True(RunUntil(() => m.skipButton.GetComponent<UISprite>().enabled, 3));
+		Assert.True(m.balloon.activeSelf && m.balloon.collider.enabled);
+		Assert.True(m.getTutorialLabel().enabled);
+		Press(m.balloon);
+		Assert.Equal(23, m.getMessageCounter());
 	}
 
 	[Fact] // Job 101
