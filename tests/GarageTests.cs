@@ -690,7 +690,7 @@ public class GarageTests : GameTest
 		Assert.Equal(cost, next.getUpgradeCost(engine));
 		Assert.Equal((int)(new MSkill("power", 2).getTime(MQRComponent.CompType.Engine) + new MSkill("weight", 2).getTime(MQRComponent.CompType.Engine)), next.getUpgradeTime(engine));
 		Assert.Equal(0, engine.getUpgradeCost(engine.Clone()));
-		Assert.Equal(Mathf.FloorToInt(1e10f), new MQRTyre().getUpgradeCost(engine));
+		Assert.Equal(int.MaxValue, new MQRTyre().getUpgradeCost(engine));
 
 		// Uneven skills: only the lowest rises, until the average reaches the next level.
 		engine.setSkillLevel("power", 4);

@@ -716,6 +716,18 @@ public class MainMenuTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
+	// Job 108: a job started by the worker itself runs its whole time, not just to the next tick.
+	[Fact]
+	public void AStartedJobRunsItsWholeTime()
+	{
+		StartGame();
+		MGarage g = MasterBuilder.getInstance().Garage;
+		g.startWorking();
+		EngineLoop.RunFor(1.1f);
+		Assert.True(g.isWorking());
+		Assert.InRange(g.getTimeToCompleteWorking(), g.getUpgradeTime() - 2, g.getUpgradeTime());
+	}
+
 	// Job 109
 	[Fact]
 	public void BuildingsCostMoreAndAllowMoreAtEachLevelAsTheServerCharges()
@@ -796,5 +808,6 @@ public class MainMenuTests : GameTest
 		});
 		Resync();
 		Assert.False(mb.GymDriver.isWorking() || scout.isWorking() || cm.isUpgrading() || cm.isRepairing());
+		Assert.Equal(0f, mb.GymDriver.getWorkingPercentage());
 	}
 }

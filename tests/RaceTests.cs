@@ -530,6 +530,12 @@ public class RaceTests : GameTest, IDisposable
 		foreach (GameServer.Entrant e in server.Entrants) Assert.Equal((float)Math.Round(e.LapTimes[0] * 1000), first.getTimeForVehicle(e.UserId));
 		first.sortVechicleLap();
 		Assert.Equal(server.Entrants.Max(e => e.LapTimes[0]), first.getVehiclesLap()[0].getTime(), 3);
+		// Laps handed over as an array (slot 0 unused) count without that slot and stay when one is set.
+		MRace race = new MRace();
+		race.setLaps(new MLap[] { null, first, null });
+		race.setLap(2, new MLap(2, first.getVehiclesLap()));
+		Assert.Equal(2, race.getTotalLaps());
+		Assert.Same(first, race.getLaps()[1]);
 
 		AssertNoProblems();
 	}

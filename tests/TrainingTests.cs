@@ -558,6 +558,10 @@ public class TrainingTests : GameTest
 		Assert.Equal(100f, d.getSkill(MDriver.Skills.curveAbility), 3);
 		Assert.Equal(80f, d.getSkill(MDriver.Skills.straightAbility), 3);
 		Assert.True(d.getSkill(MDriver.Skills.curveAbility, 10) < d.getSkill(MDriver.Skills.curveAbility));
+		MDriver copy = d.Clone();
+		copy.Level = 10;
+		copy.initSkill();
+		Assert.Equal(100f, d.getSkill(MDriver.Skills.curveAbility), 3);
 
 		d.Condition = 40;
 		d.LastTimeEnergyCheck -= 3000;

@@ -111,8 +111,9 @@ namespace common.model
         public MDriver Clone()
         {
             MDriver d = (MDriver)MemberwiseClone();
-            // MemberwiseClone shares the session dictionary, so the clone gets a fresh one filled
-            // with cloned sessions to keep the two drivers independent.
+            // MemberwiseClone shares the skill and session dictionaries, so the clone gets fresh
+            // ones (the sessions cloned) to keep the two drivers independent.
+            d.skillValues = new Dictionary<Skills, float>(this.skillValues);
             Dictionary<MTrainingSession.SessionType, MTrainingSession> tmpTs = new Dictionary<MTrainingSession.SessionType, MTrainingSession>();
             d.setTrainingSessions(tmpTs);
             foreach (KeyValuePair<MTrainingSession.SessionType, MTrainingSession> entry in this.TrainingSessions) 

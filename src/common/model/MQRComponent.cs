@@ -313,8 +313,8 @@ namespace common.model
 						} 
 					}
 				} else {
-					// A cross-type swap costs a huge sum so it can't be afforded.
-					cost = 1e10f;  
+					// A cross-type swap costs the most an int holds so it can't be afforded.
+					return int.MaxValue;
 				}
 			}
 			return Mathf.FloorToInt(cost);

@@ -70,15 +70,14 @@ namespace common.model {
 		/// </summary>
 		public int getTimeToCompleteWorking() { int remaining=(int)(finishWorkTimestamp-Utils.DateTimeToUnixTimestamp(DateTime.Now)); return (remaining>=0?remaining:0); }
 		/// <summary>
-		/// The division is done in long arithmetic before the cast, so the percentage moves only in
-		/// whole 100 steps.
+		/// 0 to 100 through the job; 0 while there is no duration.
 		/// </summary>
-		public float getWorkingPercentage() { return (float)((Utils.DateTimeToUnixTimestamp(DateTime.Now)-startWorkTimestamp)/WorkDuration) *100; }
+		public float getWorkingPercentage() { return WorkDuration==0 ? 0f : (float)((Utils.DateTimeToUnixTimestamp(DateTime.Now)-startWorkTimestamp)/WorkDuration) *100; }
 
 		//continua a lavorare se è già in lavorazione secondo i tempi passati oppure smette se non è più in lavorazione
 		public MWorker resumeWorking(int deltaDuration=-1,int duration=-1) {
 			// Both zero means the server has no job; a job still marked working locally is
-			// finished without server confirmation.
+			// finished without server confirmation. Both -1 (the defaults) only subscribe to the clock.
 			if (deltaDuration==0 && duration==0) {
 				if(isworking) {
 					if(Client.debug)
@@ -96,7 +95,7 @@ namespace common.model {
 				startWorkTimestamp=0;
 				StartWorkPerc=0;
 				this.saveData();
-			} else if(deltaDuration!=0 && duration!=0) {
+			} else if(deltaDuration!=0 && duration!=0 && (deltaDuration!=-1 || duration!=-1)) {
 				forceNotification=false;
 				isworking=true;
 				SkipWork=false;

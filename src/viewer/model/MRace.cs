@@ -183,8 +183,8 @@ namespace viewer.model
 			
 			Debug.Log("MRace.setLaps: " + this.laps.Length);
 			
-			// totalLaps becomes the array length, including the unused slot 0.
-			this.totalLaps = this.laps.Length;
+			// totalLaps leaves out the unused slot 0.
+			this.totalLaps = this.laps.Length - 1;
 		}
 		
 		public void setLap (int pos, MLap lap)

@@ -36,8 +36,7 @@ namespace viewer.model
         /// </summary>
         public MQualificationUser[] getQualifications()
         {
-            // Sorts in place once and caches the result; a later setQualifications keeps the flag
-            // set, so a new array is returned unsorted.
+            // Sorts in place once and caches the result until setQualifications gives a new array.
             if (!sorted && qual != null)
             {
                 sorted = true;
@@ -59,13 +58,14 @@ namespace viewer.model
         }
 
         /// <summary>
-        /// Not serialized; reset only by constructing a new instance.
+        /// Not serialized; reset by setQualifications.
         /// </summary>
         bool sorted = false;
 
         public void setQualifications(MQualificationUser[] qualifications)
         {
             this.qual = qualifications;
+            this.sorted = false;
         }
 
         public MLap getFirstLap()
