@@ -473,6 +473,7 @@ public class LiveryManager : MonoBehaviour {
                 }
                 else {
                     ModalManager.showBuyModal(true);
+                    ModalManager.getInstance().OnUnregisterModal += OnUnregisterBuyModalHandler;
                     this.OnLeave();
                     this.gameObject.SetActive(false);
                 }

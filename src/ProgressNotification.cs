@@ -48,6 +48,9 @@ public class ProgressNotification : FinderBaseClass
 		string message = "alert.skip.generic.message";
 		string doit = "alert.skip.generic.button";
 		Callback callback = () => {};
+		// The skip offered is the one of the worker shown now, even if another is first when the
+		// player confirms.
+		MWorker worker = firstWorker;
 
 		// Only these four worker types offer a paid skip; for any other type the click does
 		// nothing.
@@ -69,15 +72,13 @@ public class ProgressNotification : FinderBaseClass
 		{
 			show = true;
 			credits = (( MMechanic ) firstWorker).CurrentComponent().getUpgradeSkipCost();
-			// The lambda reads firstWorker when it runs, not when the modal opens, so if the first
-			// worker changes in between, the skip applies to the new one.
-			callback = () => { ModalManager.getInstance().closeLast(); ComponentModalMain.SkipUpgradeComponent(( ( MMechanic )firstWorker).CompType, false); };
+			callback = () => { ModalManager.getInstance().closeLast(); ComponentModalMain.SkipUpgradeComponent(( ( MMechanic )worker).CompType, false); };
 		}
 		else if( firstWorker is MBuilding )
 		{
 			show = true;
 			credits = (( MBuilding ) firstWorker).getUpgradeSkipCost();
-			callback = () => { ModalManager.getInstance().closeLast(); (( MBuilding ) firstWorker).SkipUpgrade(); };
+			callback = () => { ModalManager.getInstance().closeLast(); (( MBuilding ) worker).SkipUpgrade(); };
 		}
 
 		if( show )

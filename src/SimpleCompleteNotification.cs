@@ -46,6 +46,7 @@ public class SimpleCompleteNotification : FinderBaseClass
 	public SimpleCompleteNotification addMessage( int w, string m )
 	{
 		this.messages.Add( new KeyValuePair<int, string>( w, m ) );
+		gameObject.SetActive( true );
 		this.numOfMessages = this.messages.Count;
 		refreshCount();
 		return this;

@@ -357,88 +357,88 @@ public class Utils
             _this.getSprite(basestr + bendsIconName).spriteName = "equal";
             _this.getLabel(basestr + bendsNextValueName).text = apo_r2b.ToString("F0");
             _this.getLabel(basestr + bendsNextValueName).color = equalColor;
-            _this.getSprite(bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else if (apo_r1b < apo_r2b)
         {
             _this.getSprite(basestr + bendsIconName).spriteName = "arrow-green";
             _this.getLabel(basestr + bendsNextValueName).text = apo_r2b.ToString("F0");
             _this.getLabel(basestr + bendsNextValueName).color = Color.green;
-            _this.getSprite(bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else
         {
             _this.getSprite(basestr + bendsIconName).spriteName = "arrow-red";
             _this.getLabel(basestr + bendsNextValueName).text = apo_r2b.ToString("F0");
             _this.getLabel(basestr + bendsNextValueName).color = Color.red;
-            _this.getSprite(bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
+            _this.getSprite(basestr + bendsProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
             // driver1 is higher here, so the two are swapped before filling the slider. The labels
             // were already written with the values before the swap.
             apo_prog = apo_r1b;
             apo_r1b = apo_r2b;
             apo_r2b = apo_prog;
         }
-        _this.getSlider(bendsProgBarName).numberOfSteps = 100;
-        _this.getSlider(bendsProgBarName).value = apo_r1b / 100f;
-        _this.getSlider(bendsProgBarName).secondValue = apo_r2b / 100f;
+        _this.getSlider(basestr + bendsProgBarName).numberOfSteps = 100;
+        _this.getSlider(basestr + bendsProgBarName).value = apo_r1b / 100f;
+        _this.getSlider(basestr + bendsProgBarName).secondValue = apo_r2b / 100f;
         _this.getLabel(basestr + straiValueName).text = apo_r1s.ToString("F0");
         if (apo_r1s == apo_r2s)
         {
             _this.getSprite(basestr + straiIconName).spriteName = "equal";
             _this.getLabel(basestr + straiNextValueName).text = apo_r2s.ToString("F0");
             _this.getLabel(basestr + straiNextValueName).color = equalColor;
-            _this.getSprite(straiProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + straiProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else if (apo_r1s < apo_r2s)
         {
             _this.getSprite(basestr + straiIconName).spriteName = "arrow-green";
             _this.getLabel(basestr + straiNextValueName).text = apo_r2s.ToString("F0");
             _this.getLabel(basestr + straiNextValueName).color = Color.green;
-            _this.getSprite(straiProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + straiProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else
         {
             _this.getSprite(basestr + straiIconName).spriteName = "arrow-red";
             _this.getLabel(basestr + straiNextValueName).text = apo_r2s.ToString("F0");
             _this.getLabel(basestr + straiNextValueName).color = Color.red;
-            _this.getSprite(straiProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
+            _this.getSprite(basestr + straiProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
             // Same swap as for bends, so the slider value stays the lower figure.
             apo_prog = apo_r1s;
             apo_r1s = apo_r2s;
             apo_r2s = apo_prog;
         }
-        _this.getSlider(straiProgBarName).numberOfSteps = 100;
-        _this.getSlider(straiProgBarName).value = apo_r1s / 100f;
-        _this.getSlider(straiProgBarName).secondValue = apo_r2s / 100f;
+        _this.getSlider(basestr + straiProgBarName).numberOfSteps = 100;
+        _this.getSlider(basestr + straiProgBarName).value = apo_r1s / 100f;
+        _this.getSlider(basestr + straiProgBarName).secondValue = apo_r2s / 100f;
         _this.getLabel(basestr + overtValueName).text = apo_r1o.ToString("F0");
         if (apo_r1o == apo_r2o)
         {
             _this.getSprite(basestr + overIconName).spriteName = "equal";
             _this.getLabel(basestr + overtNextValueName).text = apo_r2o.ToString("F0");
             _this.getLabel(basestr + overtNextValueName).color = equalColor;
-            _this.getSprite(overtProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + overtProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else if (apo_r1o < apo_r2o)
         {
             _this.getSprite(basestr + overIconName).spriteName = "arrow-green";
             _this.getLabel(basestr + overtNextValueName).text = apo_r2o.ToString("F0");
             _this.getLabel(basestr + overtNextValueName).color = Color.green;
-            _this.getSprite(overtProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
+            _this.getSprite(basestr + overtProgBarName + "/secondValueBG").spriteName = "progress-bar-green-1";
         }
         else
         {
             _this.getSprite(basestr + overIconName).spriteName = "arrow-red";
             _this.getLabel(basestr + overtNextValueName).text = apo_r2o.ToString("F0");
             _this.getLabel(basestr + overtNextValueName).color = Color.red;
-            _this.getSprite(overtProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
+            _this.getSprite(basestr + overtProgBarName + "/secondValueBG").spriteName = "progress-bar-red-1";
             // Same swap as for bends, so the slider value stays the lower figure.
             apo_prog = apo_r1o;
             apo_r1o = apo_r2o;
             apo_r2o = apo_prog;
         }
-        _this.getSlider(overtProgBarName).numberOfSteps = 100;
-        _this.getSlider(overtProgBarName).value = apo_r1o / 100f;
-        _this.getSlider(overtProgBarName).secondValue = apo_r2o / 100f;
+        _this.getSlider(basestr + overtProgBarName).numberOfSteps = 100;
+        _this.getSlider(basestr + overtProgBarName).value = apo_r1o / 100f;
+        _this.getSlider(basestr + overtProgBarName).secondValue = apo_r2o / 100f;
     }
 
     public static void refreshDriverData(FinderBaseClass _this, string basestr, MDriver driver)

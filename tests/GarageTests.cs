@@ -304,6 +304,32 @@ public class GarageTests : GameTest
 		Assert.True(Bottom().transform.FindChild("2BuildingUpgradeButton").gameObject.activeSelf);
 	}
 
+	// Jobs 23, 82: back at HQ, the garage's badge offers the tyres; they end while its skip is asked, and the confirmation skips no other job.
+	[Fact]
+	public void ABadgeSkipConfirmedAfterItsJobEndedSkipsNoOtherJob()
+	{
+		StartGame();
+		EnterGarage();
+		GameObject modal = OpenComponents("Tyres");
+		StartUpgrade(modal, "SecondSkillCont");
+		Click(Go(modal, "TabButtons/ChassisButton"));
+		StartUpgrade(modal, "SecondSkillCont");
+		TapClose(ModalManager.getInstance().getLast());
+		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<ProgressNotification>() != null, 5f));
+		MMechanic chassis = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Chassis);
+
+		Click(UnityEngine.Object.FindObjectOfType<ProgressNotification>().gameObject);
+		EngineLoop.Frame();
+		GameObject mini = ModalManager.getInstance().getLast().gameObject;
+		Assert.True(RunUntil(() => ServerUser().Components["Tyres"].UpgradeTo == null, 15f));
+		int credits = ServerUser().Credits;
+		Click(Go(mini, "Buttons/CurrencyButton"));
+		RunFor(1f);
+		Assert.True(chassis.isWorking());
+		Assert.Equal(credits, ServerUser().Credits);
+	}
+
 	// Job 24
 	[Fact]
 	public void AFinishedUpgradeIsAppliedAcceptedAndReported()
@@ -542,6 +568,10 @@ public class GarageTests : GameTest
 		Assert.NotNull(ModalManager.getInstance().getModal("buyModal"));
 		Assert.DoesNotContain(1, ServerUser().OwnedLiveries);
 		Assert.False(LiveryManager.getLiveryById(1).owned);
+		// Closing the store shows the shop again, as after the device's own refusal.
+		TapClose(ModalManager.getInstance().getLast());
+		EngineLoop.Frame();
+		Assert.True(shop.gameObject.activeSelf);
 	}
 
 	// Job 31

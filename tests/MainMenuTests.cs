@@ -667,6 +667,11 @@ public class MainMenuTests : GameTest
 		Click(badge.gameObject);
 		Assert.Equal(0, left);
 		Assert.False(badge.gameObject.activeSelf);
+
+		// A later message shows the badge again.
+		badge.addMessage(3, "third");
+		Assert.True(badge.gameObject.activeSelf);
+		Assert.Equal("1", badge.getLabel("Label").text);
 	}
 
 	// ---------------------------------------------------------------- 108, 109, 114. Models
