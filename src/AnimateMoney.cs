@@ -35,13 +35,13 @@ public class AnimateMoney : MonoBehaviour {
 	public void setVal(int to){
 		targetVal = to;
 		// Step covers the gap in 20 ticks: from 0 to 1000 gives 50 per tick. Gaps under 20 give 0,
-		// forced to ±1 below.
+		// forced to ±1 below; no gap keeps 0.
 		step = (int)((targetVal - currentVal)/(time*10.0F));
 		
 		if(step == 0){
 			if(targetVal > currentVal){
 				step = 1;
-			}else{
+			}else if(targetVal < currentVal){
 				step = -1;
 			}
 		}

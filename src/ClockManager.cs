@@ -195,6 +195,7 @@ public class ClockManager : MonoBehaviour
                         {
                             Callback cb = new Callback(() =>
                             {
+                                synchronizing = false;
                                 // On a menu scene the data is refreshed in place; on a 2D scene
                                 // the game goes back to splash.
                                 if (MenuScenesManager.getInstance().isMenuScene())

@@ -451,7 +451,8 @@ public class ComponentModalMain : ModalContentBase
 						if (inModal) {
 							getInstance ().setRepairAreaRunning ();
 						}
-						GUIDataManager.getInstance ().refreshGarageData ();
+						if (GUIDataManager.getInstance () != null)
+							GUIDataManager.getInstance ().refreshGarageData ();
 					}
 				}),
 				null
@@ -494,7 +495,8 @@ public class ComponentModalMain : ModalContentBase
 							if (inModal) {
 								getInstance().setUpgradeAreaRunning();
 							}
-							GUIDataManager.getInstance ().refreshGarageData ();
+							if (GUIDataManager.getInstance () != null)
+								GUIDataManager.getInstance ().refreshGarageData ();
 						}
 					}),
 					null
@@ -529,7 +531,8 @@ public class ComponentModalMain : ModalContentBase
 						if (MenuScenesManager.getInstance().getCurrentScene() == MenuScenesManager.Scene.garage && inModal) {
 							getInstance().refreshRepairArea().setRepairAreaIdle();
 						}
-						GUIDataManager.getInstance ().refreshGarageData();
+						if (GUIDataManager.getInstance () != null)
+							GUIDataManager.getInstance ().refreshGarageData();
 					}
 				}),
 				null
@@ -565,7 +568,8 @@ public class ComponentModalMain : ModalContentBase
 								ComponentModalMain.getInstance().refresh ();
 								getInstance().refreshUpgradeArea().setUpgradeAreaIdle ();
 							}
-							GUIDataManager.getInstance ().refreshGarageData ();
+							if (GUIDataManager.getInstance () != null)
+								GUIDataManager.getInstance ().refreshGarageData ();
 						}
 					}),
 					null

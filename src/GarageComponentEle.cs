@@ -54,9 +54,9 @@ public class GarageComponentEle : Building {
 	}
 
 	public void OnDestroy() {
-		// Removes by type, so destroying an unregistered duplicate would also drop the registered
-		// instance.
-		instances.Remove(compType);
+		// Only the registered instance removes itself; an unregistered duplicate leaves it.
+		if (getInstance(compType) == this)
+			instances.Remove(compType);
 	}
 
 	// Use this for initialization

@@ -4,9 +4,9 @@ public class PlusMinusSkillButton : MonoBehaviour {
 
 
     private bool _disabled = false;
-    public string plusIdleSpriteName = "btn-remove-skill-plz";
+    public string plusIdleSpriteName = "btn-update-skill-plz";
     public string plusClickSpriteName = "btn-add-skill-plz-selected";
-    public string minusIdleSpriteName = "btn-update-skill-plz";
+    public string minusIdleSpriteName = "btn-remove-skill-plz";
     public string minusClickSpriteName = "btn-remove-skill-plz-selected";
 	public UISprite bgSprite;
 

@@ -251,11 +251,10 @@ public class Utils
 		}
 		// The cast truncates, and it overflows for amounts beyond int range.
 		int i = (int)c;
-		// Whole amounts print with no decimals. Any fraction, or a requested decimal count,
-		// switches to "N", which always uses the culture's default decimals (usually 2), not
-		// decimalLength.
+		// Whole amounts print with no decimals. A requested decimal count prints that many; any
+		// other fraction switches to "N", the culture's default decimals (usually 2).
 		if (decimalLength > 0 || c - i > 0) {
-			return string.Format(cultureInfo, "{0:N}", c);
+			return string.Format(cultureInfo, "{0:N" + (decimalLength > 0 ? decimalLength.ToString() : "") + "}", c);
 		}
 		return string.Format(cultureInfo, "{0:N0}", i);
     }
