@@ -81,7 +81,7 @@ public class DragRaceVehicle : MonoBehaviour{
 			
 			
 			if (isCPU){
-				if (amountOnGear >= nextChangeGearTime){
+				if (gear < 7 && amountOnGear >= nextChangeGearTime){
 					ChangeGear();
 				}
 			}

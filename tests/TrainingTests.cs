@@ -443,7 +443,8 @@ public class TrainingTests : GameTest
 		return m.startingLights.All(l => l.color == Color.green);
 	}
 
-	// Job 44: start on the green and shift at the top of each band: the user's car beats the CPU.
+	// Job 44: start on the green and shift at the top of each band: the user's car beats the CPU,
+	// which shifts once per gear.
 	[Fact]
 	public void DragRaceStartedOnGreenAndShiftedAtTheTopIsWon()
 	{
@@ -460,6 +461,7 @@ public class TrainingTests : GameTest
 		}, 60f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessioncompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		Assert.True(RunUntil(() => ServerUser().Driver.Sessions["straightAbility"][1] == before + 1, 5f));
+		Assert.InRange(m.opponentCar.GetComponent<VehicleV3>().sparkShots, 1, 7);
 	}
 
 	// Job 44: pressing start before the green is a jump start; shifting low in the band stalls:
