@@ -149,7 +149,7 @@ public class SimulatorManager : MonoBehaviour {
 						MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
 					}, false);
 				}
-			}));
+			}), delegate(WWW www) { ShowHardError(); });
 		} else {
 			yield return new WaitForSeconds(2);
 			currentMinigameManager.StartMinigame(this, difficultyLevel);
@@ -185,8 +185,11 @@ public class SimulatorManager : MonoBehaviour {
 						// and the training building level is high enough.
 						bool canContinue = (!(MTalentScout.getInstance().getDriver().isPoorCondition()) && MTalentScout.getInstance().CurrentDriver.isTrainingBuildingLevelEnough());
 						RefreshTrainingSessions(passed, canContinue);
+					} else {
+						Debug.LogError("ERRORE "+json);
+						ShowHardError();
 					}
-				}));
+				}), delegate(WWW www) { ShowHardError(); });
 			} else {
 				bool canContinue = (!(MTalentScout.getInstance().getDriver().isPoorCondition()) && MTalentScout.getInstance().CurrentDriver.isTrainingBuildingLevelEnough());
 				RefreshTrainingSessions(passed, canContinue);
@@ -197,6 +200,13 @@ public class SimulatorManager : MonoBehaviour {
 
 		// From now on, closing help goes back to the results screen.
 		comingFromIntro = false;
+	}
+
+	void ShowHardError() {
+		ModalManager.showMiniModal("genericAlert.title", "genericAlert.message.hardError","genericAlert.button.Ok", MiniModal.MiniModalButtonType.simple, delegate() {
+			ModalManager.getInstance().closeLast();
+			MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
+		}, false);
 	}
 
 	public IEnumerator DelayExit(float sec) {

@@ -455,13 +455,35 @@ public class TrainingTests : GameTest
 		StartFromIntro();
 		Assert.True(RunUntil(() => LightsGreen(m), 10f));
 		Click(m.startButton.gameObject);
-		Assert.True(RunUntil(() => {
-			if (m.gearButton.isEnabled && m.progressBar.fillAmount >= 0.76f) m.gearButton.SendMessage("OnClick");
-			return Gui("Results").activeSelf;
-		}, 60f), "no result");
+		Assert.True(RunUntil(() => ShiftAtTheTop(m) && Gui("Results").activeSelf, 60f), "no result");
 		Assert.Equal(Translate.l("trainings.label.sessioncompleted"), Label("Results/TopBar/LeftAnchor/TitleResult"));
 		Assert.True(RunUntil(() => ServerUser().Driver.Sessions["straightAbility"][1] == before + 1, 5f));
 		Assert.InRange(m.opponentCar.GetComponent<VehicleV3>().sparkShots, 1, 7);
+	}
+
+	/// <summary>The player's gear shift at the top of the band (true, to chain a wait's condition).</summary>
+	static bool ShiftAtTheTop(DragRaceManager m)
+	{
+		if (m.gearButton.isEnabled && m.progressBar.fillAmount >= 0.76f) m.gearButton.SendMessage("OnClick");
+		return true;
+	}
+
+	// Job 41: a pass that the server refuses to count (it no longer holds the started session) ends
+	// in the hard-error alert, whose button goes back to the main menu.
+	[Fact]
+	public void APassTheServerRefusesEndsInTheHardErrorAlert()
+	{
+		EnterSimulator(MTrainingSession.SessionType.straightAbility);
+		Click(Gui("Help/CloseButton"));
+		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		StartFromIntro();
+		Assert.True(RunUntil(() => LightsGreen(m), 10f));
+		ServerUser().Training = false;
+		Click(m.startButton.gameObject);
+		Assert.True(RunUntil(() => ShiftAtTheTop(m) && Modal("miniModal") != null, 60f), "no alert");
+		Assert.Equal(Translate.l("genericAlert.message.hardError"), MiniModalText());
+		ClickMiniModal("SimpleButton");
+		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu", 3f));
 	}
 
 	// Job 44: pressing start before the green is a jump start; shifting low in the band stalls:
