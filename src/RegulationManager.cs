@@ -77,11 +77,9 @@ public class RegulationManager : FinderBaseClass
 			currentTrack = currentRace.getTrack();
 		}
 		
-		Utils.mapRaceToGUI( this, "LeftSide/TrackDetailsWrapper", currentTrack, currentRace.getTotalLaps() );
-		// Runs even when currentRace is null, so entering without a selected race throws here (as the
-		// laps above do). The
-		// countdown ends 3 seconds before DeltaAssembly.
-		timer = currentRace.DeltaAssembly - 3;
+		Utils.mapRaceToGUI( this, "LeftSide/TrackDetailsWrapper", currentTrack, currentRace != null ? currentRace.getTotalLaps() : currentTrack.getLaps() );
+		// The countdown ends 3 seconds before DeltaAssembly (a race's default 30 without a race).
+		timer = ( currentRace != null ? currentRace.DeltaAssembly : 30 ) - 3;
 	}
 
 	void Start()
@@ -301,7 +299,7 @@ public class RegulationManager : FinderBaseClass
 						{
 							// With Pro, the track scene loads in the background while goToRace
 							// waits.
-							StartCoroutine( MenuScenesManager.getInstance().PrepareLoadAsync( currentRace.getTrack().getTrackScene(), null ) );
+							StartCoroutine( MenuScenesManager.getInstance().PrepareLoadAsync( currentTrack.getTrackScene(), null ) );
 						}
 						StartCoroutine( goToRace() );
 					}
