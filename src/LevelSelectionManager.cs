@@ -361,6 +361,7 @@ public class LevelSelectionManager : FinderBaseClass
         }
         if (returnToMain)
         {
+            returnToMain = false;
             MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
             socket.getInstance().closingSocket();
             // Returns so that no other flag runs after the scene change has begun.
