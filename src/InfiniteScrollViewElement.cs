@@ -12,7 +12,7 @@ public class InfiniteScrollViewElement : FinderBaseClass
     private UILabel text;
 
     // Use this for initialization
-    void Start()
+    void Awake()
     {
         if (sprite == null)
         {

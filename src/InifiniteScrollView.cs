@@ -98,7 +98,7 @@ public class InifiniteScrollView : MonoBehaviour
                     {
                         if (mod > angleStep / 2)
                         {
-                            targetAngleDiff = mod;
+                            targetAngleDiff = angleStep - mod;
                         }
                         else
                         {

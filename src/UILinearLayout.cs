@@ -146,7 +146,7 @@ public class UILinearLayout : MonoBehaviour
 			}else if(horizontalAlign==hAlign.left){
 				centerWidth=0f;
 			}else if(horizontalAlign==hAlign.right){
-				centerWidth=mRect.width;
+				centerWidth=mRect.width-sumElementsWidth;
 			}
 			
 			
@@ -184,7 +184,7 @@ public class UILinearLayout : MonoBehaviour
 				}else if(horizontalAlign==hAlign.left){
 					pos.x=lastWidthPosition+elementSize.x*0.5f;
 				}else if(horizontalAlign==hAlign.right){
-					pos.x=lastWidthPosition-elementSize.x*0.5f;
+					pos.x=lastWidthPosition+elementSize.x*0.5f;
 				}
 				
 				// Top and bottom place the row half a used height plus a margin in from the edge.
@@ -216,8 +216,8 @@ public class UILinearLayout : MonoBehaviour
 			float lastHeigthPosition=0;
 			if(verticalAlign==vAlign.middle){
 				// Middle centres the whole column: the start sits half the total stacked height
-				// below the screen middle.
-				centerHeigth=mRect.height*0.5f-sumElementsHeigth*0.5f;
+				// above the screen middle (on overrun, at the top of the computed height).
+				centerHeigth=mRect.height*0.5f+Mathf.Min(sumElementsHeigth,computedHeight)*0.5f;
 				lastHeigthPosition=centerHeigth-computedMarginsY;
 			}else if(verticalAlign==vAlign.top){
 				centerHeigth=mRect.height;
@@ -242,26 +242,26 @@ public class UILinearLayout : MonoBehaviour
 				//horizontal and vertical alignments
 				
 				if(horizontalAlign==hAlign.center){
-					pos.x=lastWidthPosition+(elementSize.x)*0.5f;
+					pos.x=centerWidth;
 				}else if(horizontalAlign==hAlign.left){
 					pos.x=lastWidthPosition+(elementSize.x)*0.5f;
 				}else if(horizontalAlign==hAlign.right){
-					pos.x=lastWidthPosition-usedWidth+elementSize.x*0.5f;
+					pos.x=lastWidthPosition-elementSize.x*0.5f;
 				}
 				
-				if(verticalAlign==vAlign.top){
-					// Each child moves by half its height before it is placed and half after, so
-					// centres are spaced by full heights.
+				if(verticalAlign!=vAlign.bottom){
+					// Each child moves by half its height before it is placed and half plus a margin
+					// after, so children are spaced by one margin.
 					lastHeigthPosition-=elementSize.y*0.5f;
 				}else if(verticalAlign==vAlign.bottom){
 					lastHeigthPosition+=elementSize.y*0.5f;
 				}
 				pos.y=lastHeigthPosition;
 				currentElement.setDimPosition(pos,elementSize);
-				if(verticalAlign==vAlign.top){
-					lastHeigthPosition-=elementSize.y;
+				if(verticalAlign!=vAlign.bottom){
+					lastHeigthPosition-=elementSize.y*0.5f+computedMarginsY;
 				}else if(verticalAlign==vAlign.bottom){
-					lastHeigthPosition+=elementSize.y;
+					lastHeigthPosition+=elementSize.y*0.5f+computedMarginsY;
 				}
 			}
 		}

@@ -523,12 +523,13 @@ public class ModalsTests : GameTest
 		InifiniteScrollView wheel = null;
 		EngineLoop.Build(() => {
 			GameObject go = Scenes.Child(Go("UI Root/Camera/Anchor"), "Wheel");
+			// The wheel's Start may run before its options' (Unity sets no order between objects).
+			wheel = go.AddComponent<InifiniteScrollView>();
 			for (int i = 0; i < 8; i++) {
 				Scenes.Add<InfiniteScrollViewElement>(go, "Option" + i).index = i;
 				Scenes.Add<UISprite>(go, "Option" + i + "/Sprite");
 				Scenes.Add<UILabel>(go, "Option" + i + "/Label");
 			}
-			wheel = go.AddComponent<InifiniteScrollView>();
 		});
 		int chosen = -1;
 		wheel.onScroll += i => chosen = i;
@@ -545,5 +546,72 @@ public class ModalsTests : GameTest
 		EngineLoop.RunFor(1.5f);
 		Assert.Equal(-90f, wheel.currentAngle, 0);
 		Assert.Equal(2, chosen);
+
+		// A shorter drag back, released past half an option: the wheel eases on to the next option without passing it.
+		wheel.SendMessage("OnPress", true);
+		wheel.SendMessage("OnDrag", new Vector2(0f, -55f));
+		EngineLoop.RunFor(1.5f);
+		Assert.InRange(wheel.currentAngle, -67f, -60f);
+		wheel.SendMessage("OnPress", false);
+		float highest = wheel.currentAngle;
+		for (int f = 0; f < 45; f++) {
+			EngineLoop.Frame();
+			highest = Math.Max(highest, wheel.currentAngle);
+		}
+		Assert.Equal(-45f, wheel.currentAngle, 0);
+		Assert.True(highest <= -45f, "passed the option: " + highest);
+		Assert.Equal(1, chosen);
+	}
+
+	// Job 92: a linear layout (as a prefab sets it: a panel, the UI camera on layer 11, two elements) places its children by its alignments.
+	[Fact]
+	public void TheLinearLayoutPlacesItsChildrenByItsAlignment()
+	{
+		// Screen 1280 x 720, margins 128 and 72. Returns the children's centres in screen pixels.
+		Func<UILinearLayout.lType, UILinearLayout.hAlign, UILinearLayout.vAlign, int, int, Vector3[]> place = (type, h, v, w, ht) => {
+			Camera cam = null;
+			UILinearLayout layout = null;
+			EngineLoop.Build(() => {
+				GameObject root = new GameObject("Layout Root");
+				root.AddComponent<UIPanel>();
+				cam = Scenes.Child(root, "Camera").AddComponent<Camera>();
+				cam.gameObject.layer = 11;
+				cam.cullingMask = 1 << 11;
+				cam.orthographic = true;
+				layout = Scenes.Child(root, "Layout").AddComponent<UILinearLayout>();
+				layout.layoutType = type;
+				layout.horizontalAlign = h;
+				layout.verticalAlign = v;
+				foreach (string name in new[] { "1", "2" }) {
+					UISprite sprite = Scenes.Add<UISprite>(layout.gameObject, name);
+					sprite.width = w;
+					sprite.height = ht;
+					sprite.gameObject.AddComponent<UILinearLayoutElement>();
+				}
+			});
+			EngineLoop.Frame();
+			Vector3[] centres = layout.children.Select(c => cam.WorldToScreenPoint(c.transform.position)).ToArray();
+			UnityEngine.Object.Destroy(layout.transform.parent.gameObject);
+			EngineLoop.Frame();
+			return centres;
+		};
+
+		// Vertical, centred in the middle: 1024 x 204.8 children one margin apart, the column centred on the screen.
+		Vector3[] p = place(UILinearLayout.lType.vertical, UILinearLayout.hAlign.center, UILinearLayout.vAlign.middle, 500, 100);
+		Assert.Equal(new[] { 640f, 640f }, p.Select(c => (float)Math.Round(c.x, 1)));
+		Assert.Equal(204.8f + 72f, p[0].y - p[1].y, 1);
+		Assert.Equal(360f, (p[0].y + p[1].y) / 2, 1);
+
+		// Vertical, top right: children shrunk to fit (207.5 square) hang from the top margin, one margin apart, against the right margin.
+		float side = 504f / 1224f * 504f;
+		p = place(UILinearLayout.lType.vertical, UILinearLayout.hAlign.right, UILinearLayout.vAlign.top, 100, 100);
+		Assert.Equal(1280f - 128f - side / 2, p[0].x, 1);
+		Assert.Equal(720f - 72f - side / 2, p[0].y, 1);
+		Assert.Equal(side + 72f, p[0].y - p[1].y, 1);
+
+		// Horizontal, right: 144 x 576 children, the second against the right margin, the first one margin left of it.
+		p = place(UILinearLayout.lType.horizontal, UILinearLayout.hAlign.right, UILinearLayout.vAlign.middle, 50, 200);
+		Assert.Equal(1280f - 128f - 72f, p[1].x, 1);
+		Assert.Equal(144f + 128f, p[1].x - p[0].x, 1);
 	}
 }
