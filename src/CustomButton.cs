@@ -42,7 +42,8 @@ public class CustomButton : FinderBaseClass {
 		if(customColor){
 			idleSpriteName = "btn-neutro";
 			clickSpriteName = "btn-neutro-hover";
-			bgSprite.color = color;
+			bgSprite.spriteName = idleSpriteName;
+			bgSprite.color = _disabled ? Color.gray : color;
 			bgSprite.alpha = 1.0f;
 		}
 	}
