@@ -212,6 +212,12 @@ public class InviteFriendsModal : ModalContentBase
    {
    }
 
+   private void OnDestroy()
+   {
+      // CheckFriends may be waiting for a login; a destroyed modal no longer answers it.
+      FacebookManager.sessionOpenedEvent -= new Action(this.CheckFriends);
+   }
+
    private void Start()
    {
         CheckFriends();

@@ -10,11 +10,15 @@ public class FakeButton : MonoBehaviour
 	private bool stopUpdate = false;
 	private bool animationStatus = false;
 	private bool firstAnimation = true;
+	private bool started = false;
 
 	public void OnEnable(){
 		hand_glow.SetActive (true);
 		hand_glow.GetComponent<UISprite>().alpha = 0.0f;
 		stopUpdate = false;
+		// Deactivation stopped the loop and Start does not run again: the demo starts over here.
+		if(started)
+			Start();
 	}
 
 	public void OnDisable(){
@@ -22,6 +26,7 @@ public class FakeButton : MonoBehaviour
 	}
 
 	void Start () {
+		started = true;
 		// Shrinks the circle from 326 to 118 pixels in 1 s to suggest a press.
 		iTween.ValueTo(gameObject,iTween.Hash("name","example","from",326,"to",118,"time", 1f,
 		
@@ -49,10 +54,10 @@ public class FakeButton : MonoBehaviour
 		circle.GetComponent<UISprite>().width = 326;
 		circle.GetComponent<UISprite>().height = 326;
 		hand_glow.GetComponent<UISprite>().alpha = 0.0f;
-		firstAnimation = true;
+		firstAnimation = false;
 		result.SetActive (false);
 		iTween.ValueTo(gameObject,iTween.Hash("name","example","from",326,"to",118,"time", 1f, "onupdate","onUpdateAnimationLevelUp"));
-		// The coroutine restarts itself, so the demo loops for as long as this object lives.
+		// The coroutine restarts itself, so the demo loops for as long as this object is active.
 		StartCoroutine(click(1.5f));
 	}
 }

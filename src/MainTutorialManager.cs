@@ -258,8 +258,7 @@ public class MainTutorialManager : TutorialGeneralManager {
 	}
 	public void showBottomButtonWrapper(bool status)
 	{
-		// The status argument is not read; the wrapper is always hidden.
-		getGO(bottomButtonWrapper).SetActive(false);
+		getGO(bottomButtonWrapper).SetActive(status);
 	}
 	public void waitBeforeChangeScene(float wait)
 	{

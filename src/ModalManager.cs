@@ -199,7 +199,7 @@ public class ModalManager : MonoBehaviour
 			getInstance ().inviteFriendsModal = NGUITools.AddChild (getInstance ().transform.FindChild ("ModalContentWrapper").gameObject, modal);
 			getInstance ().inviteFriendsModal.transform.localPosition = new Vector3 (0, 0, -20);
 		}
-		ModalWindow w = getInstance ().openModal (InviteFriendsModal.MODAL_ID, Translate.l ("modal.challengehistory.title"), getInstance ().inviteFriendsModal, dialogDimensions.normal, false, true).GetComponent<ModalWindow> ();
+		ModalWindow w = getInstance ().openModal (InviteFriendsModal.MODAL_ID, Translate.l ("modal.invitefriends.title"), getInstance ().inviteFriendsModal, dialogDimensions.normal, false, true).GetComponent<ModalWindow> ();
 		return w;
 	}
 

@@ -334,18 +334,15 @@ public class NotificationModal : FinderBaseClass {
 		// animation of new level
 		Vector3 tmpScale = levelUpLevel.gameObject.transform.localScale;
 		iTween.ScaleTo(levelUpLevel.gameObject,iTween.Hash ("scale", new Vector3(tmpScale.x * 2, tmpScale.y * 2, tmpScale.z), "time", 0.75F));
-		StartCoroutine (completeAnimationLevelUpLabel());
+		StartCoroutine (completeAnimationLevelUpLabel(tmpScale));
 	}
 
-	IEnumerator completeAnimationLevelUpLabel(){
+	IEnumerator completeAnimationLevelUpLabel(Vector3 scale){
 		// delay
 		yield return new WaitForSeconds(0.5F);
 		
 		// scaling back to start
-		Vector3 scale = levelUpLevel.gameObject.transform.localScale;
-		// Halves the scale reached so far; started 0.5 seconds into a 0.75-second doubling, it may
-		// not return exactly to the start scale.
-		iTween.ScaleTo(levelUpLevel.gameObject,iTween.Hash ("scale", new Vector3(scale.x / 2, scale.y / 2, scale.z), "time", 0.25F));
+		iTween.ScaleTo(levelUpLevel.gameObject,iTween.Hash ("scale", scale, "time", 0.25F));
 
 		// reset levelupbar to start (without animation)
 		levelUpSlider.value = 0;

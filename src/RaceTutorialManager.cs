@@ -60,7 +60,7 @@ public class RaceTutorialManager : TutorialGeneralManager {
 	void Update()
 	{
 		if(simulateClickController)
-			StartCoroutine(simulateClick(1.5f));
+			StartCoroutine("simulateClick", 1.5f);
 	}
 	public void startRace()
 	{
@@ -314,8 +314,7 @@ public class RaceTutorialManager : TutorialGeneralManager {
 	}
 	public void hideManina()
 	{
-		// StopCoroutine by name only stops coroutines started by name, so clearing the flag is
-		// what ends the blink loop.
+		// The blink loop is started by name, so StopCoroutine by name ends a pending wait.
 		StopCoroutine("simulateClick"); 
 		simulateClickController=false;
 		manina.SetActive(false);

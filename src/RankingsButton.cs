@@ -87,6 +87,7 @@ public class RankingsButton : MonoBehaviour {
 		// Each pass takes at most one money prize and one credits prize and shows them as one
 		// notice.
 		while(MUser.getInstance().Prizes.Count > 0){
+            PrizeToBeConsumed.Clear();
             Dictionary<string, object> data = new Dictionary<string, object>();
             data.Add("money", 0);
             data.Add("credits", 0);
@@ -95,18 +96,16 @@ public class RankingsButton : MonoBehaviour {
 
             foreach (MPrize prize in MUser.getInstance().Prizes)
             {
-                // Prizes of other kinds are never removed, so if one remains and nothing is added
-                // the loop never ends.
-                if (prize.What == 0 && prize.Type == 0)
+                // Prizes of other kinds are left in the list; a second prize of a kind waits for
+                // the next pass.
+                if (prize.What == 0 && prize.Type == 0 && !PrizeToBeConsumed.Exists(p => p.Type == 0))
                 {
                     data["money"] = prize.Value;
                     data["position"] =(int.Parse(prize.Data["position"]));
                     data["league"] =(int.Parse(prize.Data["league"]));
-                    // The list is not cleared between passes, so once it holds two entries nothing
-                    // more is added and the loop can repeat forever.
                     PrizeToBeConsumed.Add(prize);
                 }
-                else if (prize.What == 0 && prize.Type == 1)
+                else if (prize.What == 0 && prize.Type == 1 && !PrizeToBeConsumed.Exists(p => p.Type == 1))
                 {
                     data["credits"] = prize.Value;
                     data["position"] = (int.Parse(prize.Data["position"]));
@@ -116,6 +115,9 @@ public class RankingsButton : MonoBehaviour {
                 if (PrizeToBeConsumed.Count == 2)
                     break;
             }
+            // Only prizes of other kinds are left: nothing to show.
+            if (PrizeToBeConsumed.Count == 0)
+                break;
             foreach (MPrize prize in PrizeToBeConsumed)
             {
                 MUser.getInstance().Prizes.Remove(prize);

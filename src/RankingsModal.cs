@@ -68,7 +68,10 @@ public class RankingsModal : FinderBaseClass {
 		if (!LeagueUsers.Contains (leagueId)) {
 			ServerRequest.getInstance().getLeague(leagueId, new NetworkCallback<LeagueRequest>(
 				(LeagueRequest obj, ServerPacket<LeagueRequest> response, string json)=>{
-					
+					// The modal may be closed, or another tab chosen, before the reply comes.
+					if(this == null || leagueId != lastSelectedTabId){
+						return;
+					}
 					// check League
 					if(leagueId==MUser.getInstance().League){ // if requested league is same as current user's one
 						nextResetTime = MLeagueManager.getInstance().CurrentLeague.DeltaTime; // reflect current next reset time

@@ -74,7 +74,7 @@ public class TutorialGeneralManager : FinderBaseClass {
 		// after a 0.7 second delay.
 		iTween.ValueTo(gameObject, iTween.Hash("from", 0f, "to", -0.5f ,"islocal", true, "time", 0.6f, "delay", 0.7f, "onupdate", "onUpdateAnimation"));
 		showCloseButton(false);
-		StartCoroutine(onCompleteAnimation(0.6f));
+		StartCoroutine(onCompleteAnimation(1.3f));
 		angieIsOut = false;
 	}
 
@@ -104,12 +104,12 @@ public class TutorialGeneralManager : FinderBaseClass {
 		// one.
 		if (status) {
 			iTween.Stop (balloon.gameObject);	
-			iTween.Stop (angie.gameObject);	
+			iTween.Stop (gameObject);	
 			showAngie();
 			angieCompleteAnimation=false;
 		}
 		if (!status) {
-			iTween.Stop (angie.gameObject);	
+			iTween.Stop (gameObject);	
 			iTween.Stop (balloon.gameObject);	
 			hideAngie();
 			angieCompleteAnimation=false;

@@ -188,7 +188,8 @@ public class UserModal : ModalContentBase
 					NetworkCallback<string> callback = new NetworkCallback<string>(callBack);
 					Action<WWW> callBack2 = delegate(WWW www)
 					{
-						this.getLabel("usernameLabel").text = this.lastUsername;
+						MUser.getInstance().Nick = this.lastUsername;
+						this.getLabel("usernameLabel").text = this.lastUsername + " (ID: " + MUser.getInstance().Id + ")";
 						this.getGO("LoadingCont").SetActive(false);
 						GUIDataManager.getInstance().refreshUserData();
 					};
@@ -324,14 +325,15 @@ public class UserModal : ModalContentBase
 				}
 				else
 				{
-					// On failure finishLoading is not called, so the close button stays hidden.
 					this.showErrorMiniModalLogin();
+					this.finishLoading();
 				}
 			};
 			NetworkCallback<MUser> callback = new NetworkCallback<MUser>(callBack);
 			Action<WWW> callBack2 = delegate(WWW www)
 			{
 				this.showErrorMiniModalLogin();
+				this.finishLoading();
 			};
 			ServerRequest.getInstance().sendFacebookInfo(callback, new NetworkErrorCallback(callBack2));
 		}

@@ -151,6 +151,36 @@ public class ModalsTests : GameTest
 		Assert.Contains("\"prizes\":[]", PlayerPrefs.GetString(MUser.PP_USER));
 	}
 
+	// Job 79: three resets' prizes, two money prizes first and one of another kind among them,
+	// come one notice per reset with its own money, credits and place; the other kind is kept.
+	[Fact]
+	public void PrizesOfManyResetsShowEachResetsOwnNotice()
+	{
+		StartGame();
+		OnServer(u => {
+			u.Prizes.Add(GameServer.Shapes.Prize(0, 10000, 1, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(0, 5000, 2, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(2, 1, 1, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(1, 10, 1, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(1, 5, 2, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(0, 2500, 3, 4));
+			u.Prizes.Add(GameServer.Shapes.Prize(1, 2, 3, 4));
+		});
+		UpdateLeague();
+		Assert.True(RunUntil(() => Modal("notificationModal") != null, 3), "no prize notice");
+		NotificationModal n = Modal("notificationModal").GetComponent<NotificationModal>();
+		foreach (int[] notice in new[] { new[] { 10000, 10, 1 }, new[] { 5000, 5, 2 }, new[] { 2500, 2, 3 } }) {
+			Assert.Equal(Utils.formatCurrency(notice[0], 0), n.getLabel("WindowLeague/reward/scoreWrapper/LabelMoney").text);
+			Assert.Equal(Utils.formatCurrency(notice[1], 0), n.getLabel("WindowLeague/reward/scoreWrapper/LabelCredits").text);
+			Assert.Equal("number-" + notice[2], n.getSprite("WindowLeague/rank/positionWrapper/NumberSprite").spriteName);
+			EngineLoop.RunFor(2.1f);
+			Click(n.gameObject);
+			EngineLoop.Frame();
+		}
+		Assert.Null(Modal("notificationModal"));
+		Assert.Equal(2, MUser.getInstance().Prizes.Single().Type);
+	}
+
 	// Job 80
 	[Fact]
 	public void TheRankingsModalListsTheUsersLeagueAndTeachesItTheFirstTime()
@@ -206,6 +236,22 @@ public class ModalsTests : GameTest
 		Click(m.tabs[4].gameObject);
 		EngineLoop.RunFor(0.2f);
 		Assert.Equal(rows, m.usersList.transform.childCount);
+	}
+
+	// Job 81: a league that comes after its tab was left leaves the rows of the tab now chosen.
+	[Fact]
+	public void ALeagueThatComesAfterItsTabWasLeftIsNotShown()
+	{
+		StartGame();
+		RankingsModal m = OpenRankings();
+		string rows = string.Join(",", Rows(m).Select(r => r.name + r.usernameLabel.text));
+		lock (ServerStandIn.Game) {
+			Click(m.tabs[0].gameObject);
+			Click(m.tabs[4].gameObject);
+			EngineLoop.RunFor(0.2f);
+		}
+		Assert.False(RunUntil(() => string.Join(",", Rows(m).Select(r => r.name + r.usernameLabel.text)) != rows, 2f), "another league's rows shown");
+		Assert.Equal(LeagueCup.PURPLE, m.cup.cup.color);
 	}
 
 	// ---------------------------------------------------------------- K. Pop-ups, challenge badge

@@ -208,6 +208,23 @@ public class SocialTests : GameTest, IDisposable
 		Assert.True(FromServer(u => u.HasLiked));
 	}
 
+	[Fact] // Job 94: a login the server refuses (no Facebook id) shows the error and leaves the profile closable.
+	public void ALoginTheServerRefusesShowsTheErrorAndLeavesTheProfileClosable()
+	{
+		FacebookStandInUser.current.id = string.Empty;
+		StartGame();
+		Click(GameObject.Find("UserStatusWrapper"));
+		GameObject profile = Modal("userModal");
+		Click(Part(profile, "FBButtonLogin"));
+		Assert.True(RunUntil(() => Modal("miniModal") != null, 5), "no error shown");
+		Click(Modal("miniModal").GetComponent<MiniModal>().getGO("Buttons/SimpleButton"));
+		EngineLoop.Frame();
+		Assert.False(Part(profile, "LoadingCont").activeSelf);
+		TapClose(profile.GetComponent<ModalWindow>());
+		EngineLoop.Frame();
+		Assert.Null(ModalManager.getInstance().getLast());
+	}
+
 	static GameObject OpenInviteFriends()
 	{
 		FacebookStandInUser.current.pictureUrl = ServerStandIn.Url + "picture";
@@ -281,6 +298,8 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(Translate.l("tutorial.tutorialStep1#4"), text.text);
 		Assert.True(m.ranking.activeSelf);
 		Assert.Equal("char_angie_0", m.angie.mainTexture.name);
+		m.showBottomButtonWrapper(true);
+		Assert.True(GameObject.Find("UI Root/Camera/Anchor/ButtonsPanel/BottomButtonWrapper").activeSelf);
 		for (int i = 5; i <= 7; i++) Tap(fsm);
 		Assert.False(m.ranking.activeSelf);
 		Assert.True(m.gate.activeSelf && m.gate.collider.enabled);
@@ -357,6 +376,21 @@ public class SocialTests : GameTest, IDisposable
 		Assert.True(m.getTutorialLabel().enabled);
 		Press(m.balloon);
 		Assert.Equal(23, m.getMessageCounter());
+
+		// The hand's glow flashes every 1.5 s until the hand is hidden, and not after.
+		RaceTutorialManager r = (RaceTutorialManager)m;
+		Func<bool> flashes = () => {
+			for (int i = 0; i < 60; i++) {
+				EngineLoop.Frame();
+				if (r.hand_glow.activeSelf) return true;
+			}
+			return false;
+		};
+		r.setSimulateClickController(true);
+		Assert.True(flashes());
+		EngineLoop.Frame();
+		r.hideManina();
+		Assert.False(flashes());
 	}
 
 	[Fact] // Job 101
@@ -393,6 +427,13 @@ public class SocialTests : GameTest, IDisposable
 		Assert.False(wheel.getFirstAnimation());
 		Assert.False(curve.getFirstAnimation());
 		Assert.False(wheel.behaviourContainer.activeSelf);
+
+		// Hidden and shown again, the tap demo plays on.
+		demos[0].SetActive(false);
+		demos[0].SetActive(true);
+		Assert.False(button.result.activeSelf);
+		EngineLoop.RunFor(1.1f);
+		Assert.True(button.result.activeSelf);
 	}
 
 	// ---------------------------------------------------------------- 102. Sound
