@@ -132,8 +132,9 @@ public class AlreRoAudioManager : FinderBaseClass {
 
     AlreRoAudioManager addSource(AudioSource s, List<AudioSource> sourcesList) {
         if (s != null) {
-            if (s.isPlaying) {
-                this.allEngineSourcesActivated = false;
+            if (!s.isPlaying) {
+                if (sourcesList == this.enginesAudioSources) this.allEngineSourcesActivated = false;
+                else this.allCrowdSourcesActivated = false;
             }
             sourcesList.Add(s);
         }
