@@ -64,9 +64,8 @@ public class BehaviourManager : MonoBehaviour {
 	 */
 	public void showButton (Callback _onBehaviourAttivation= null, Callback _onBehaviourSelection=null)
 	{
-		// A second call while the button is showing does nothing, which keeps it from adding a
-		// second click component.
-		if(currentStatus!= buttonStatus.showing)
+		// A call while the button is showing, setting or disappearing does nothing.
+		if(currentStatus== buttonStatus.hidden)
 		{
 			if(behaviourCont==null)
 				behaviourCont = NGUIManager.getInstance().BehaviourContainer;
@@ -76,9 +75,10 @@ public class BehaviourManager : MonoBehaviour {
 				
 			button.SetActive(true);
 
-			// A new click component is added each time the button is shown from a state other than
-			// showing.
-			StartBehaviourSettingButton bh = button.AddComponent<StartBehaviourSettingButton>();
+			// The click component added at the first show is reused by the later ones.
+			StartBehaviourSettingButton bh = button.GetComponent<StartBehaviourSettingButton>();
+			if(bh==null)
+				bh = button.AddComponent<StartBehaviourSettingButton>();
 			bh.onClickCallbackAttivation = _onBehaviourAttivation;
 			this.onClickCallbackSelection = _onBehaviourSelection;
 			bh.manager = this;

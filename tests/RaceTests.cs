@@ -452,6 +452,9 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => ServerRace().User.Behaviour == 3), "style not sent");
 		Assert.True(RunUntil(() => !Hud.behaviourButton.activeSelf, 3f), "style button not hidden");
 		Assert.True(RaceNotificationManager.getInstance().gameObject.activeSelf);
+		// A lap later the button comes up again, with its one click handler.
+		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button next lap");
+		Assert.Single(Hud.behaviourButton.GetComponents<StartBehaviourSettingButton>());
 		AssertNoProblems();
 	}
 
