@@ -145,9 +145,9 @@ public class CurveMiniGame : IMiniGame {
 		}
 	}
 	private void ProcessInput() {
-		// Single-finger drags take priority; the mouse is used only when no finger touches the
-		// screen.
-		if (Input.touchCount==1 && Input.GetTouch(0).phase == TouchPhase.Moved) {
+		// Single-finger drags take priority, a finger held still included; the mouse is used only
+		// when no finger touches the screen.
+		if (Input.touchCount==1 && (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(0).phase == TouchPhase.Stationary)) {
 			this.delayCheck=0;
 			if (!this.isDrawing) {
 				this.isDrawing=true;

@@ -388,13 +388,19 @@ public class RaceTests : GameTest, IDisposable
 		Camera cam = Camera.main;
 		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
 		Assert.Null(Hud.raceHUDWrapper.GetComponentInChildren<StartMiniGameButton>());
-		// The player draws the bend with the mouse, then lets go.
-		foreach (Vector3 p in iTweenPath.GetPathPoints(Scenes.RaceParts.CurvePathName)) {
-			Input.SetMouse(cam.WorldToScreenPoint(p), true);
-			EngineLoop.Frame();
-		}
-		Input.SetMouse(Input.mousePosition, false);
+		// The player draws the bend with a finger, holding it still for a moment halfway, then
+		// lifts it.
 		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
+		Vector3[] bend = iTweenPath.GetPathPoints(Scenes.RaceParts.CurvePathName);
+		for (int i = 0; i < bend.Length; i++) {
+			Input.SetTouches(new Touch { position = cam.WorldToScreenPoint(bend[i]), phase = TouchPhase.Moved });
+			EngineLoop.Frame();
+			if (i == bend.Length / 2) {
+				EngineLoop.RunFor(0.5f);
+				Assert.True(game.isRunning(), "drawing ended while the finger rests");
+			}
+		}
+		Input.SetTouches(new Touch { position = cam.WorldToScreenPoint(bend[bend.Length - 1]), phase = TouchPhase.Ended });
 		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
 		Assert.InRange(game.getScore() / game.getMaxScore(), 0.9f, 1f);
 		Assert.InRange(game.getBonus(), -1000f, -800f);
