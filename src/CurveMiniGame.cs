@@ -210,14 +210,16 @@ public class CurveMiniGame : IMiniGame {
 	
 	public override void endGameAndReturnToRace() {
 		Debug.Log("*** PathControlPointGenerator input path count "+this.inputLinePoints.Count);
-		// The raw stroke is smoothed by iTween before scoring; at least one point is needed,
-		// because index 0 is read right after.
-		this.inputLinePoints=new List<Vector3>(iTweenPath.GetPathPointsFromArray(this.inputLinePoints.ToArray(), -1));
+		// The raw stroke is smoothed by iTween before scoring; a stroke that never hit the terrain
+		// has no point and scores as a miss.
+		if (this.inputLinePoints.Count>0) {
+			this.inputLinePoints=new List<Vector3>(iTweenPath.GetPathPointsFromArray(this.inputLinePoints.ToArray(), -1));
+		}
 		this.lineCount=0;
 		int lci=0;
 		List<Vector3> sourcePath=new List<Vector3>(this.pathPoints);
 		List<Vector3> points=new List<Vector3>();
-		Vector3 lastInputPoint=this.inputLinePoints[0];
+		Vector3 lastInputPoint=Vector3.zero;
 		float aux=0;
 		float dist=0;
 		foreach (Vector3 ip in this.inputLinePoints) {
@@ -243,7 +245,7 @@ public class CurveMiniGame : IMiniGame {
 		this.score=aux;
 		// Maps accuracy 0..1 to +1000..-1000 ms times maxBonus; accuracy 0.75 gives -500, a time
 		// reduction, so a negative value counts as success.
-		this.timeBonus=(0.5f-this.score/this.maxScore)*2*this.maxBonus*1000;
+		this.timeBonus=(0.5f-(this.maxScore>0?this.score/this.maxScore:0))*2*this.maxBonus*1000;
 		this.scoreLineRenderer.SetVertexCount(points.Count);
 		lci=0;
 		foreach (Vector3 p in points) {

@@ -412,6 +412,30 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
+	// Job 69
+	[Fact]
+	public void CurveDrawnOffTheGroundLosesTime()
+	{
+		SignIn();
+		EnterRace(2, 12f);
+		WaitForStart();
+		Click(StartButton().gameObject);
+		Camera cam = Camera.main;
+		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
+		// The player drags across the infield beside the bend, off the ground, then lets go.
+		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
+		for (float z = 5f; z >= -5f; z -= 0.5f) {
+			Input.SetMouse(cam.WorldToScreenPoint(new Vector3(-4f, 0f, z)), true);
+			EngineLoop.Frame();
+		}
+		Input.SetMouse(Input.mousePosition, false);
+		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
+		Assert.Equal(1000f, game.getBonus());
+		Assert.Contains(Translate.l("minigame.curve.failure", new Dictionary<string, string> { { "sec", "1.000" } }), CarTexts(UserCar));
+		Assert.True(RunUntil(() => ServerRace().User.PendingBonus < 0), "result not sent");
+		AssertNoProblems();
+	}
+
 	// Job 70
 	[Fact]
 	public void RegulationDialsSetFromMemoryGiveCarCondition()
