@@ -11,10 +11,10 @@ public class PMGButton : aPMGStep {
 	public UILabel textLabel;
 	public UISprite CursorSprite;
 	private bool cursorEnabled;
-	private int dimStepAnimation=0;
+	private float dimStepAnimation=0;
 	private float sizeCircleCounter=1.0f;
 	private float startTiming;
-	private int timeStep;
+	private float timeStep;
 	public Callback OnCloseCallback;
 	public Callback OnClickCallback;
 	void Awake() {
@@ -43,9 +43,8 @@ public class PMGButton : aPMGStep {
 		this.textLabel.text=this.text;
 		this.textLabel.transform.localPosition=new Vector3(this.textLabel.transform.localPosition.x,this.textLabel.transform.localPosition.y,this.zIndex);
 		this.startTiming=Time.time;
-		// Pixels per second, so that 295 pixels shrink away over time seconds; this is truncated
-		// to int.
-		this.dimStepAnimation=(int)(295/this.time);
+		// Pixels per second, so that 295 pixels shrink away over time seconds.
+		this.dimStepAnimation=295/this.time;
 		if (this.animationStatus) {
 			this.cursorEnabled=true;
 		}
@@ -68,14 +67,15 @@ public class PMGButton : aPMGStep {
 	
 	void LateUpdate(){
 		if (this.cursorEnabled) {
-			// Truncated to int, so with dimStepAnimation*deltaTime under 1 (for example 295 px
-			// over 10 s at 60 fps, about 0.49) the cursor never shrinks.
-			this.timeStep=(int)(this.dimStepAnimation*Time.deltaTime);
-			this.CursorSprite.width-=this.timeStep;
-			this.CursorSprite.height-=this.timeStep;
+			// The sprite shrinks in whole pixels; the fraction left over is carried to the next
+			// frame, so a slow shrink (295 px over 10 s at 60 fps, about 0.49 px a frame) still
+			// gets there.
+			this.timeStep+=this.dimStepAnimation*Time.deltaTime;
+			this.CursorSprite.width-=(int)this.timeStep;
+			this.CursorSprite.height-=(int)this.timeStep;
+			this.timeStep-=(int)this.timeStep;
 		}
-		// Timeout also requires the cursor to be 105 px wide or less, so a cursor that shrinks too
-		// slowly delays the timeout past time.
+		// Timeout also requires the cursor to be 105 px wide or less, which it reaches by about time.
 		if (this.animationStatus && this.CursorSprite.width <= 105 && Time.time-this.startTiming > this.time && this.ButtonActive) {
 			this.gameObject.GetComponent<BoxCollider>().enabled=false;
 			this.showScoreAndDie(0,0);
