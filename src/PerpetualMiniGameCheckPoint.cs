@@ -129,12 +129,12 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		initSteps ();
 		superScoreTmp = 0;
 		percentageTmp = 0;
 		multiplicatorTmp = 1;
 		previewsScoreTmp = 0;
 		numOfButtonTmp = 0;
+		initSteps ();
 		isNotTutorial = (MenuScenesManager.getInstance().getCurrentScene() != MenuScenesManager.Scene.tutorialQuickRace);
 	}
 
