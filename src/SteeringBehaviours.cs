@@ -279,7 +279,7 @@ public class SteeringBehaviours : MonoBehaviour {
 			for(int i=0; i < myPath.Length; i++){
 				if (!Physics.Linecast(_myTransform.position, myPath[i])){
 					float distToPathPoint = Vector3.Distance(_myTransform.position, myPath[i]);
-					if (distToPathPoint <= Vector3.Distance(_myTransform.position, myPath[indexOfCurrentPathPoint])){
+					if (currentPathPoint == Vector3.zero || distToPathPoint <= Vector3.Distance(_myTransform.position, currentPathPoint)){
 						currentPathPoint = myPath[i];
 						indexOfCurrentPathPoint = i;
 						tmrTimeSpentOnPathPoint = 0;
@@ -287,15 +287,11 @@ public class SteeringBehaviours : MonoBehaviour {
 					
 				}
 			}
-			// This overrides the nearest visible point found above, so the car always restarts
-			// from the first path point.
-			currentPathPoint = myPath[0];
 			if(currentPathPoint == Vector3.zero){
 				Debug.Log("no currentPathPoint selected because none was visible => wander");
 				behaviour = SteeringBehaviour.WanderSomeRandomTime;
 				behaviourAfterSomeRandomWandering = SteeringBehaviour.FollowPath;
 			}
-			indexOfCurrentPathPoint = 0;
 		}else{
 			if(Vector3.Distance(_myTransform.position, currentPathPoint) < minDistToPathPoint){
 				tmrTimeSpentOnPathPoint = 0;
