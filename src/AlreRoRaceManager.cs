@@ -253,7 +253,8 @@ public class AlreRoRaceManager : MonoBehaviour {
 			return;
 		}
 		// Polls at most every 0.5 s, and requestingStartRace keeps only one request in flight; a
-		// reply of -1 clears the flag so the next poll asks again.
+		// reply of -1 clears the flag so the next poll asks again; a refusal (the race is gone on
+		// the server) shows the race as cancelled, as a network error does.
 		if (this.lastTimeCheckStartRace == 0 || Time.time - lastTimeCheckStartRace > 0.5f){
 			this.lastTimeCheckStartRace = Time.time;
 			if (!this.requestingStartRace){
@@ -267,6 +268,16 @@ public class AlreRoRaceManager : MonoBehaviour {
 						} else {
 							this.requestingStartRace = false;
 						}
+					} else {
+						ModalManager.showMiniModal(
+							"alert.raceCancelled.title", 
+							"alert.raceCancelled.message", 
+							"alert.raceCancelled.button",
+							MiniModal.MiniModalButtonType.simple,
+							delegate {
+								MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
+							}
+						);
 					}
 				},
 				delegate (WWW www){
