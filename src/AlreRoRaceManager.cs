@@ -502,7 +502,7 @@ public class AlreRoRaceManager : MonoBehaviour {
 	                                       delegate(MLap[] resp, ServerPacket<MLap[]> response, string json)
 					{
 						// Cleared before the result check, so a failed result still allows a
-						// retry; an error callback leaves the flag set, and updates stop.
+						// retry, as the error callback does.
 						this.isRequestingRaceUpdate = false;
 
 						if (response.isResultOp ()) {
@@ -538,6 +538,7 @@ public class AlreRoRaceManager : MonoBehaviour {
 	                }, 
 						delegate(WWW www)
 						{
+							this.isRequestingRaceUpdate = false;
 						}
 					);
 	            }
