@@ -144,6 +144,14 @@ public class RaceResultHUDWrapper : FinderBaseClass
 					base.getGO("PlayAgainButton").SetActive(!flag && !flag2);
 				}));
 			}
+			else
+			{
+				// A refusal is shown as the network error is, with the way back to HQ.
+				ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, new Callback(delegate()
+				{
+					MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
+				}), false, 0);
+			}
 		}), new NetworkErrorCallback(delegate(WWW www)
 		{
 			ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, new Callback(delegate()
