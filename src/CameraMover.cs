@@ -59,15 +59,19 @@ public class CameraMover : MonoBehaviour
 
 	float y;
 	private Touch touch;
-	bool canTouchMove;
+	bool canTouchMove = true;
 	
-	void FixedUpdate ()
+	// Key events belong to rendered frames, which a physics step may skip or repeat.
+	void Update ()
 	{
 		if (Input.GetKeyUp(KeyCode.Space))
 		{
 			toggleNormalCamera();
 		}
+	}
 
+	void FixedUpdate ()
+	{
 		if (! target)
 		{
 			return;
@@ -104,7 +108,7 @@ public class CameraMover : MonoBehaviour
 
 	public void updateTouchAndClick()
 	{
-		if (Input.touchCount == 1 && Input.GetTouch(0).phase==TouchPhase.Moved)
+		if (canTouchMove && Input.touchCount == 1 && Input.GetTouch(0).phase==TouchPhase.Moved)
 		{
 			touch = Input.GetTouch(0);
 			
@@ -112,7 +116,7 @@ public class CameraMover : MonoBehaviour
 			// lowers y and draws the camera in.
 			y -= touch.deltaPosition.y* yTouchSpeed *0.02f*Time.deltaTime;
 		}
-		else if (Input.GetMouseButton(0) && Input.touchCount==0)
+		else if (canTouchMove && Input.GetMouseButton(0) && Input.touchCount==0)
 		{
 			y -= Input.GetAxis("Mouse Y") * yMouseSpeed * 0.02f*Time.deltaTime;
 	    }
