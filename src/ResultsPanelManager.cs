@@ -770,8 +770,7 @@ public class ResultsPanelManager : FinderBaseClass {
         {
             eneTot.GetComponent<UILabel>().color = Color.green;
         }
-        // A positive total gets a "-" in front.
-        eneTot.GetComponent<UILabel>().text = (eneIntTot > 0 ? "-" : string.Empty) + Utils.formatCurrency(Mathf.Round(eneIntTot)) + "%";
+        eneTot.GetComponent<UILabel>().text = Utils.formatCurrency(Mathf.Round(eneIntTot)) + "%";
 
         usuUsura.GetComponent<UILabel>().text = Utils.formatCurrency(Mathf.Round(usuIntUsura)) + "%";
         usuMinigame.GetComponent<UILabel>().text = Utils.formatCurrency(Mathf.Round(usuIntMinigame)) + "%";
@@ -779,7 +778,7 @@ public class ResultsPanelManager : FinderBaseClass {
         {
             usuTot.GetComponent<UILabel>().color = Color.green;
         }
-        usuTot.GetComponent<UILabel>().text = (usuIntTot > 0 ? "-" : string.Empty) + Utils.formatCurrency(Mathf.Round(usuIntTot)) + "%";
+        usuTot.GetComponent<UILabel>().text = Utils.formatCurrency(Mathf.Round(usuIntTot)) + "%";
 
         energiaSlider.GetComponentInChildren<UILabel>().text = Mathf.FloorToInt(d.getEnergyPerc() * 100) + "%";
         
