@@ -391,9 +391,9 @@ public class ResultsPanelManager : FinderBaseClass {
     }
 
     /// <summary>
-    /// Called on every count-up frame. Only the highest star reached is lit on each call, and
-    /// isEnter keeps a star from being lit twice. helpfactor lowers every threshold, so a star
-    /// lights a tenth of the maximum early.
+    /// Called on every count-up frame. The highest star reached is lit, then any lower one a jump
+    /// skipped, and isEnter keeps a star from being lit twice. helpfactor lowers every threshold,
+    /// so a star lights a tenth of the maximum early.
     /// </summary>
     public void updateFromValue(float newValue)
     {
@@ -464,6 +464,16 @@ public class ResultsPanelManager : FinderBaseClass {
                     stars[0].transform.GetChild(2).gameObject.SetActive(true);
                     isEnter[0] = true;
                 }
+            }
+        }
+        for (int i = 3; i >= 0; i--)
+        {
+            if (isEnter[i + 1] && !isEnter[i])
+            {
+                stars[i].transform.GetChild(0).gameObject.SetActive(false);
+                stars[i].transform.GetChild(1).gameObject.SetActive(true);
+                stars[i].transform.GetChild(2).gameObject.SetActive(true);
+                isEnter[i] = true;
             }
         }
     }
