@@ -388,13 +388,19 @@ public class RaceTests : GameTest, IDisposable
 		Camera cam = Camera.main;
 		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
 		Assert.Null(Hud.raceHUDWrapper.GetComponentInChildren<StartMiniGameButton>());
-		// The player draws the bend with the mouse, then lets go.
-		foreach (Vector3 p in iTweenPath.GetPathPoints(Scenes.RaceParts.CurvePathName)) {
-			Input.SetMouse(cam.WorldToScreenPoint(p), true);
-			EngineLoop.Frame();
-		}
-		Input.SetMouse(Input.mousePosition, false);
+		// The player draws the bend with a finger, holding it still for a moment halfway, then
+		// lifts it.
 		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
+		Vector3[] bend = iTweenPath.GetPathPoints(Scenes.RaceParts.CurvePathName);
+		for (int i = 0; i < bend.Length; i++) {
+			Input.SetTouches(new Touch { position = cam.WorldToScreenPoint(bend[i]), phase = TouchPhase.Moved });
+			EngineLoop.Frame();
+			if (i == bend.Length / 2) {
+				EngineLoop.RunFor(0.5f);
+				Assert.True(game.isRunning(), "drawing ended while the finger rests");
+			}
+		}
+		Input.SetTouches(new Touch { position = cam.WorldToScreenPoint(bend[bend.Length - 1]), phase = TouchPhase.Ended });
 		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
 		Assert.InRange(game.getScore() / game.getMaxScore(), 0.9f, 1f);
 		Assert.InRange(game.getBonus(), -1000f, -800f);
@@ -403,6 +409,30 @@ public class RaceTests : GameTest, IDisposable
 		Assert.Same(UserCar.transform, CameraMover.getInstance().target);
 		Assert.True(RunUntil(() => ServerRace().User.PendingBonus > 0), "result not sent");
 		Assert.InRange(ServerRace().User.PendingBonus, -game.getBonus() / 1000 - 0.002, -game.getBonus() / 1000 + 0.002);
+		AssertNoProblems();
+	}
+
+	// Job 69
+	[Fact]
+	public void CurveDrawnOffTheGroundLosesTime()
+	{
+		SignIn();
+		EnterRace(2, 12f);
+		WaitForStart();
+		Click(StartButton().gameObject);
+		Camera cam = Camera.main;
+		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
+		// The player drags across the infield beside the bend, off the ground, then lets go.
+		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
+		for (float z = 5f; z >= -5f; z -= 0.5f) {
+			Input.SetMouse(cam.WorldToScreenPoint(new Vector3(-4f, 0f, z)), true);
+			EngineLoop.Frame();
+		}
+		Input.SetMouse(Input.mousePosition, false);
+		Assert.True(RunUntil(() => !game.isRunning(), 2f), "drawing not ended");
+		Assert.Equal(1000f, game.getBonus());
+		Assert.Contains(Translate.l("minigame.curve.failure", new Dictionary<string, string> { { "sec", "1.000" } }), CarTexts(UserCar));
+		Assert.True(RunUntil(() => ServerRace().User.PendingBonus < 0), "result not sent");
 		AssertNoProblems();
 	}
 
@@ -452,6 +482,9 @@ public class RaceTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => ServerRace().User.Behaviour == 3), "style not sent");
 		Assert.True(RunUntil(() => !Hud.behaviourButton.activeSelf, 3f), "style button not hidden");
 		Assert.True(RaceNotificationManager.getInstance().gameObject.activeSelf);
+		// A lap later the button comes up again, with its one click handler.
+		Assert.True(RunUntil(() => Hud.behaviourButton.activeSelf, 10f), "no style button next lap");
+		Assert.Single(Hud.behaviourButton.GetComponents<StartBehaviourSettingButton>());
 		AssertNoProblems();
 	}
 
