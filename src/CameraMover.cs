@@ -61,17 +61,13 @@ public class CameraMover : MonoBehaviour
 	private Touch touch;
 	bool canTouchMove = true;
 	
-	// Key events belong to rendered frames, which a physics step may skip or repeat.
-	void Update ()
+	void FixedUpdate ()
 	{
 		if (Input.GetKeyUp(KeyCode.Space))
 		{
 			toggleNormalCamera();
 		}
-	}
 
-	void FixedUpdate ()
-	{
 		if (! target)
 		{
 			return;
