@@ -266,9 +266,8 @@ public class GarageTests : GameTest
 		Assert.False(Go(modal, "UpgradingContent").activeSelf);
 	}
 
-	// Jobs 23, 82: the badge over the garage (the work that ends first) and the slot's skip button skip too.
-	[Fact]
-	public void ComponentUpgradesAreSkippedFromTheBadgeAndTheSlot()
+	/// <summary>From the start, the garage's tyres (10 s) and chassis (14 s) upgraded, the components window closed.</summary>
+	void UpgradeTyresAndChassis()
 	{
 		StartGame();
 		EnterGarage();
@@ -277,6 +276,13 @@ public class GarageTests : GameTest
 		Click(Go(modal, "TabButtons/ChassisButton"));
 		StartUpgrade(modal, "SecondSkillCont");
 		TapClose(ModalManager.getInstance().getLast());
+	}
+
+	// Jobs 23, 82: the badge over the garage (the work that ends first) and the slot's skip button skip too.
+	[Fact]
+	public void ComponentUpgradesAreSkippedFromTheBadgeAndTheSlot()
+	{
+		UpgradeTyresAndChassis();
 		EngineLoop.Frame();
 		MMechanic tyres = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Tyres);
 		MMechanic chassis = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Chassis);
@@ -308,13 +314,7 @@ public class GarageTests : GameTest
 	[Fact]
 	public void ABadgeSkipConfirmedAfterItsJobEndedSkipsNoOtherJob()
 	{
-		StartGame();
-		EnterGarage();
-		GameObject modal = OpenComponents("Tyres");
-		StartUpgrade(modal, "SecondSkillCont");
-		Click(Go(modal, "TabButtons/ChassisButton"));
-		StartUpgrade(modal, "SecondSkillCont");
-		TapClose(ModalManager.getInstance().getLast());
+		UpgradeTyresAndChassis();
 		MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<ProgressNotification>() != null, 5f));
 		MMechanic chassis = ChiefMechanic.getInstance().getMechanicByType(MQRComponent.CompType.Chassis);

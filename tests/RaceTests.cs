@@ -376,17 +376,24 @@ public class RaceTests : GameTest, IDisposable
 		return b;
 	}
 
-	// Job 69
-	[Fact]
-	public void CurveDrawnAlongTheBendTakesTimeOff()
+	/// <summary>A race in which the user's car reaches the starter before the left bend and taps its
+	/// button as it counts down; the camera then looks down on the bend.</summary>
+	static Camera StartCurveGame()
 	{
 		SignIn();
 		EnterRace(2, 12f);
 		WaitForStart();
-		// The user's car reaches the starter before the left bend: the button counts down.
 		Click(StartButton().gameObject);
 		Camera cam = Camera.main;
 		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
+		return cam;
+	}
+
+	// Job 69
+	[Fact]
+	public void CurveDrawnAlongTheBendTakesTimeOff()
+	{
+		Camera cam = StartCurveGame();
 		Assert.Null(Hud.raceHUDWrapper.GetComponentInChildren<StartMiniGameButton>());
 		// The player draws the bend with a finger, holding it still for a moment halfway, then
 		// lifts it.
@@ -416,12 +423,7 @@ public class RaceTests : GameTest, IDisposable
 	[Fact]
 	public void CurveDrawnOffTheGroundLosesTime()
 	{
-		SignIn();
-		EnterRace(2, 12f);
-		WaitForStart();
-		Click(StartButton().gameObject);
-		Camera cam = Camera.main;
-		Assert.True(RunUntil(() => cam.transform.position.y > 14f, 5f), "camera not over the bend");
+		Camera cam = StartCurveGame();
 		// The player drags across the infield beside the bend, off the ground, then lets go.
 		CurveMiniGame game = GameObject.Find("MiniGameContainer").GetComponentInChildren<CurveMiniGame>();
 		for (float z = 5f; z >= -5f; z -= 0.5f) {
