@@ -259,28 +259,7 @@ public class AlreRoRaceManager : MonoBehaviour {
 			this.lastTimeCheckStartRace = Time.time;
 			if (!this.requestingStartRace){
 				this.requestingStartRace = true;
-				ServerRequest.getInstance().getRaceStartDelay(delegate(System.Int32 resp, ServerPacket<System.Int32> response, string json ){
-					if (response.isResultOp()){
-						if (resp != -1){
-							// requestingStartRace stays true after a valid delay, so no second
-							// startRace is scheduled by this path.
-							StartCoroutine ( startRace(resp) );
-						} else {
-							this.requestingStartRace = false;
-						}
-					} else {
-						ModalManager.showMiniModal(
-							"alert.raceCancelled.title", 
-							"alert.raceCancelled.message", 
-							"alert.raceCancelled.button",
-							MiniModal.MiniModalButtonType.simple,
-							delegate {
-								MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
-							}
-						);
-					}
-				},
-				delegate (WWW www){
+				NetworkErrorCallback raceCancelled = delegate (WWW www){
 					ModalManager.showMiniModal(
 						"alert.raceCancelled.title", 
 						"alert.raceCancelled.message", 
@@ -291,7 +270,21 @@ public class AlreRoRaceManager : MonoBehaviour {
 						}
 					);
 				           
-				}
+				};
+				ServerRequest.getInstance().getRaceStartDelay(delegate(System.Int32 resp, ServerPacket<System.Int32> response, string json ){
+					if (response.isResultOp()){
+						if (resp != -1){
+							// requestingStartRace stays true after a valid delay, so no second
+							// startRace is scheduled by this path.
+							StartCoroutine ( startRace(resp) );
+						} else {
+							this.requestingStartRace = false;
+						}
+					} else {
+						raceCancelled(null);
+					}
+				},
+				raceCancelled
 				);
 
 			}

@@ -97,6 +97,13 @@ public class RaceResultHUDWrapper : FinderBaseClass
 
 	private void refreshCurrentUser()
 	{
+		NetworkErrorCallback connectionError = new NetworkErrorCallback(delegate(WWW www)
+		{
+			ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, new Callback(delegate()
+			{
+				MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
+			}), false, 0);
+		});
 		ServerRequest.getInstance().getUserRaceStatus(new NetworkCallback<common.model.MUser>(delegate(common.model.MUser resp, ServerPacket<common.model.MUser> response, string json)
 		{
 			if (response.isResultOp())
@@ -147,18 +154,9 @@ public class RaceResultHUDWrapper : FinderBaseClass
 			else
 			{
 				// A refusal is shown as the network error is, with the way back to HQ.
-				ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, new Callback(delegate()
-				{
-					MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
-				}), false, 0);
+				connectionError(null);
 			}
-		}), new NetworkErrorCallback(delegate(WWW www)
-		{
-			ModalManager.showMiniModal("alert.connectionError.title", "alert.connectionError.message", "alert.connectionError.button", MiniModal.MiniModalButtonType.simple, new Callback(delegate()
-			{
-				MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
-			}), false, 0);
-		}));
+		}), connectionError);
 	}
 
 	public void animateBonusMinigame(common.model.MUser resp)

@@ -144,10 +144,7 @@ public class SimulatorManager : MonoBehaviour {
 					currentMinigameManager.StartMinigame(this,difficultyLevel);
 				} else {
 					Debug.LogError("ERRORE "+json);
-					ModalManager.showMiniModal("genericAlert.title", "genericAlert.message.hardError","genericAlert.button.Ok", MiniModal.MiniModalButtonType.simple, delegate() {
-						ModalManager.getInstance().closeLast();
-						MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.mainmenu);
-					}, false);
+					ShowHardError();
 				}
 			}), delegate(WWW www) { ShowHardError(); });
 		} else {
