@@ -54,7 +54,7 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 		private static int multiplicatorTmp = 1;
 		private static int numOfButtonTmp;
 		private bool scoreAnimation = false;
-		private static float previewsScoreTmp;
+		private static float previousScoreTmp;
 		private bool isMissedAgain = false;
 		private bool isNotTutorial;
 
@@ -132,7 +132,7 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 		superScoreTmp = 0;
 		percentageTmp = 0;
 		multiplicatorTmp = 1;
-		previewsScoreTmp = 0;
+		previousScoreTmp = 0;
 		numOfButtonTmp = 0;
 		initSteps ();
 		isNotTutorial = (MenuScenesManager.getInstance().getCurrentScene() != MenuScenesManager.Scene.tutorialQuickRace);
@@ -154,11 +154,11 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 		{
 		// Loads "MiniGamesJson/{circuitId}_{gameId}_{difficultId}", e.g. "MiniGamesJson/1_1_1".
 		// The asset must exist.
-		TextAsset jsonString =(TextAsset) Resources.Load("MiniGamesJson/"+circuitId+"_"+gameId+"_"+difficultId, typeof(TextAsset));
-		string d=jsonString.ToString();
+		TextAsset jsonAsset =(TextAsset) Resources.Load("MiniGamesJson/"+circuitId+"_"+gameId+"_"+difficultId, typeof(TextAsset));
+		string json=jsonAsset.ToString();
 		if(Client.debug)
-			Debug.Log("DEBUG "+ d);
-			loadStepsFromString (d);
+			Debug.Log("DEBUG "+ json);
+			loadStepsFromString (json);
 
 		if (StartsOn == startsOn.AutoStart && !isRunning) {
 			startGame();
@@ -300,7 +300,7 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 						}
 		}
 
-		public void previewsStep ()
+		public void previousStep ()
 		{
 				// Only moves the index back. nextStepDelay and isRunning are left as they are.
 				stepIndex--;
@@ -421,7 +421,7 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 		percentageTmp += score;
 		// The mean of the banded scores over numOfButtonTmp, rounded to two decimals. For example,
 		// 100 and 60 over 2 give 80 and a colour of (0.2, 0.8, 0).
-		float fin = Mathf.Round((percentageTmp/(float)numOfButtonTmp)*100)/100;
+		float fin = Mathf.Round((percentageTmp/numOfButtonTmp)*100)/100;
 		percentage.text = "%"+fin;
 		percentage.color = new Color(1-fin/100, fin/100,0,1);
 		percentageValue = fin;
@@ -462,9 +462,9 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 			iconName = "icon_PMG_bonus_time";
 			resultTitle = Translate.l ("minigame.time.result."+result);
 			string key = "minigame.time.result."+((result==0)?"failure":"success");
-			Dictionary<string, string > ponab = new Dictionary<string, string >();
-			ponab.Add("sec", timeBonus.ToString("F3"));
-		resultDsc = Translate.l(key, ponab, true);
+			Dictionary<string, string > vars = new Dictionary<string, string >();
+			vars.Add("sec", timeBonus.ToString("F3"));
+		resultDsc = Translate.l(key, vars, true);
 			break;
 
 		case bonusType.carCond:
@@ -477,14 +477,14 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 			else
 				result = 0;
 			intBonus = (result -1);
-			AlreRoRaceManager.getInstance ().minigameUsura += (int)(intBonus);
+			AlreRoRaceManager.getInstance ().minigameUsura += intBonus;
 			imageName = "mech_" + ((result > 2) ? 2 : result);
 			iconName = "icon_PMG_bonus_car";
 			resultTitle = Translate.l("minigame.carcond.result."+result);
 			string key1 = "minigame.carcond.result."+((result==0)?"failure":"success");
-			Dictionary<string, string > ponab1 = new Dictionary<string, string >();
-			ponab1.Add("per", ""+intBonus+"%");
-		resultDsc = Translate.l(key1, ponab1, true);
+			Dictionary<string, string > vars1 = new Dictionary<string, string >();
+			vars1.Add("per", ""+intBonus+"%");
+		resultDsc = Translate.l(key1, vars1, true);
 			break;
 
 		case bonusType.driverCond:
@@ -497,14 +497,14 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 			else
 				result = 0;
 			intBonus = (result - 1) * 2;
-			AlreRoRaceManager.getInstance ().minigameEnergia += (int)(intBonus);
+			AlreRoRaceManager.getInstance ().minigameEnergia += intBonus;
 			imageName = "trainer_" + currentSchool + "_"+((result>2)?2:result);
 			iconName = "icon_PMG_bonus_driver";
 			resultTitle = Translate.l("minigame.dricond.result."+result);
 			string key2 = "minigame.dricond.result."+((result==0)?"failure":"success");
-			Dictionary<string, string > ponab2 = new Dictionary<string, string >();
-			ponab2.Add("per", ""+intBonus+"%");
-		resultDsc = Translate.l(key2, ponab2, true);
+			Dictionary<string, string > vars2 = new Dictionary<string, string >();
+			vars2.Add("per", ""+intBonus+"%");
+		resultDsc = Translate.l(key2, vars2, true);
 			break;
 
 		}
