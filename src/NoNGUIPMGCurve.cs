@@ -39,8 +39,8 @@ public class NoNGUIPMGCurve : aPMGStep {
 		this.curveAccuracyCursor.renderer.material.SetColor("_Color",this.color);
 		
 		this.curveCursor.transform.localPosition=Vector3.zero;
-		GameObject PMGButton=NGUITools.AddChild(this.CheckPoint.PMGContainer,this.CheckPoint.PMGButtonPrefab);
-		NoNGUIPMGButton pmgButton=PMGButton.GetComponent<NoNGUIPMGButton>();
+		GameObject button=NGUITools.AddChild(this.CheckPoint.PMGContainer,this.CheckPoint.PMGButtonPrefab);
+		NoNGUIPMGButton pmgButton=button.GetComponent<NoNGUIPMGButton>();
 		pmgButton.pixelFix=this.pixelFix;
 		
 		// copyFrom is applied before CheckPoint is set, so the CheckPoint set below is the one
@@ -126,8 +126,8 @@ public class NoNGUIPMGCurve : aPMGStep {
 	{
 		base.copyFrom (from);
 		// copyFrom requires the source step to be a PMGCurve, or the cast throws.
-		PMGCurve from1=((PMGCurve)from);
-		this.duration=from1.duration;
-		this.path=from1.path;
+		PMGCurve fromCurve=((PMGCurve)from);
+		this.duration=fromCurve.duration;
+		this.path=fromCurve.path;
 	}
 }

@@ -105,8 +105,8 @@ public class PMGCurve : aPMGStep
 		
 
 		ResultTexture.mainTexture=NGUIManager.getInstance().resultTextures[id];
-		Vector3 wemgPos=curveEndMarker.transform.position;
-		ResultTexture.gameObject.transform.position=wemgPos;
+		Vector3 endMarkerPos=curveEndMarker.transform.position;
+		ResultTexture.gameObject.transform.position=endMarkerPos;
 		ResultTexture.gameObject.transform.parent=transform.parent;
 		ResultTexture.gameObject.SetActive(true);
 		// IsLastStep is passed on so that the final step makes the checkpoint show its result.

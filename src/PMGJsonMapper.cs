@@ -31,10 +31,10 @@ public class PMGJsonMapper
 				aPMGStep step = new PMGButton ();
 				if (stepType == "curve") {
 				step = new PMGCurve ();
-					PMGCurve cursor=(PMGCurve)step;
+					PMGCurve curve=(PMGCurve)step;
 						
-					cursor.path = path;
-					cursor.duration = duration;
+					curve.path = path;
+					curve.duration = duration;
 				}
 				
 		step.delay = delay;
