@@ -81,10 +81,10 @@ public class NoNGUIPMGButton : aPMGStep {
 	public void clicked() {
 		if (this.ButtonActive) {
 			this.ButtonActive=false;
-			float delay=Time.time-this.startTiming;
+			float elapsed=Time.time-this.startTiming;
 			// The score is the elapsed fraction of time, so a later tap, when the cursor is
 			// smaller, scores higher; a tap at 0.95 of the time gives the top grade.
-			this.showScoreAndDie(delay/this.time);
+			this.showScoreAndDie(elapsed/this.time);
 			iTween.Stop(this.CursorSprite.gameObject);
 			TweenAlpha.Begin(this.CursorSprite.gameObject,0.5f,0);
 		}

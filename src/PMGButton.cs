@@ -85,8 +85,8 @@ public class PMGButton : aPMGStep {
 	public void clicked() {
 		if (this.ButtonActive) {
 			this.ButtonActive=false;
-			float delay=Time.time-this.startTiming;
-			this.showScoreAndDie(delay/this.time);
+			float elapsed=Time.time-this.startTiming;
+			this.showScoreAndDie(elapsed/this.time);
 			iTween.Stop(this.CursorSprite.gameObject);
 			TweenAlpha.Begin(this.CursorSprite.gameObject,0.5f,0);
 		}
