@@ -13,7 +13,7 @@ public class PMGbgSpriteDestroyAnimation : MonoBehaviour {
 	private float dimStep;
 	private int dimIntStep;
 	private float alphaStep;
-	private Color colorStep;
+	private Color currentColor;
 	private float time;
 	
 	private float startTime;
@@ -23,11 +23,11 @@ public class PMGbgSpriteDestroyAnimation : MonoBehaviour {
 		alphaStep = 1.0f/alphaDuration;
 		if (sprite == null) {
 			dimStep = transform.localScale.x*0.5f/dimDuration;
-			colorStep = renderer.material.GetColor ("_Color");
+			currentColor = renderer.material.GetColor ("_Color");
 		} else {
 			// For example, a width of 80 gives 133.3 px/s, about 40 px over 0.3 s.
 			dimStep = sprite.width*0.5f/dimDuration;
-			colorStep = sprite.color;
+			currentColor = sprite.color;
 		}
 		startTime = Time.time;
 	}
@@ -35,11 +35,11 @@ public class PMGbgSpriteDestroyAnimation : MonoBehaviour {
 	void Update () {
 		time = Time.time-startTime;
 		if (time< alphaDuration) {
-			colorStep.a -= alphaStep*Time.deltaTime;
+			currentColor.a -= alphaStep*Time.deltaTime;
 			if (sprite == null) {
-				renderer.material.SetColor ("_Color", colorStep);
+				renderer.material.SetColor ("_Color", currentColor);
 			} else {
-				sprite.color=colorStep;
+				sprite.color=currentColor;
 			}
 			
 		}
