@@ -32,22 +32,22 @@ public class TalentScoutBuilding : Building {
 	}
 
 	protected override void buildingButtonsWorkerWorking () {
-		MScoutOffice garage = MasterBuilder.getInstance().ScoutOffice;
-		skipButton.amount.text = Utils.formatCurrency(garage.getUpgradeSkipCost(),0);
+		MScoutOffice office = MasterBuilder.getInstance().ScoutOffice;
+		skipButton.amount.text = Utils.formatCurrency(office.getUpgradeSkipCost(),0);
 	}
 
 	protected override void buildingButtonsWorkerFinish () {
-		MScoutOffice garage = MasterBuilder.getInstance().ScoutOffice;
+		MScoutOffice office = MasterBuilder.getInstance().ScoutOffice;
 		
-		upgradeButton.amount.text = Utils.formatCurrency(garage.getUpgradeCost(),0);
-		upgradeButton.gameObject.SetActive(garage.Level < garage.getMaxLevel());
+		upgradeButton.amount.text = Utils.formatCurrency(office.getUpgradeCost(),0);
+		upgradeButton.gameObject.SetActive(office.Level < office.getMaxLevel());
 		skipButton.gameObject.SetActive(false);
 		bottomButtonWrapper.GetComponent<UILinearLayout>().reposition();
 		refreshBuildingLabel();
 	}
 
 	protected override void setupBuldingButtons () {
-		MScoutOffice garage = MasterBuilder.getInstance().ScoutOffice;
+		MScoutOffice office = MasterBuilder.getInstance().ScoutOffice;
 		
 		detailsButton.gameObject.SetActive(true);
 		detailsButton.label.text = Translate.l("building.button.enter");
@@ -57,10 +57,10 @@ public class TalentScoutBuilding : Building {
 			openDetailsModal();
 		};
 		
-		if ( garage.Level < garage.getMaxLevel() ) {
+		if ( office.Level < office.getMaxLevel() ) {
 			upgradeButton.gameObject.SetActive(true);
 			upgradeButton.label.text = Translate.l("building.button.upgrade");
-			upgradeButton.amount.text = Utils.formatCurrency(garage.getUpgradeCost(),0);
+			upgradeButton.amount.text = Utils.formatCurrency(office.getUpgradeCost(),0);
 			upgradeButton.image.spriteName = "upgrade_building";
 			upgradeButton.onClickCallback = () => {openUpgradeModal();};
 		} else {
@@ -69,10 +69,10 @@ public class TalentScoutBuilding : Building {
 		
 		skipButton.gameObject.SetActive(false);
 		skipButton.label.text = Translate.l("component.skip");
-		skipButton.amount.text = Utils.formatCurrency(garage.getUpgradeSkipCost(),0);
+		skipButton.amount.text = Utils.formatCurrency(office.getUpgradeSkipCost(),0);
 		skipButton.onClickCallback = () => {skipWorking();};
 		// A running office upgrade replaces the upgrade button with skip.
-		if ( garage.isWorking() ) {
+		if ( office.isWorking() ) {
 			Debug.Log("UFFICIO TALENT SCOUT WORKING");
 			
 			upgradeButton.gameObject.SetActive(false);

@@ -44,8 +44,7 @@ public class TalentScoutManager : MonoBehaviour {
 		if (MTalentScout.getInstance().isWorking()) {
 			startingSchool = talentScout.CurrentSearchingDriver.School;
 		} else {
-			MDriver.Schools key = possibleDriver != null ? possibleDriver.School : currentDriver.School;
-			startingSchool = key;
+			startingSchool = possibleDriver != null ? possibleDriver.School : currentDriver.School;
 		}
 		
 		ChooseSchool(buttonContainer.getGO(startingSchool.ToString()));
@@ -78,8 +77,8 @@ public class TalentScoutManager : MonoBehaviour {
 
 	void ChooseSchool(GameObject go) {
 		selector.transform.position = go.transform.position;
-		MDriver.Schools tmpschool = (MDriver.Schools)Enum.Parse(typeof(MDriver.Schools), go.name);
-		RefreshDriverAndButton(tmpschool);
+		MDriver.Schools school = (MDriver.Schools)Enum.Parse(typeof(MDriver.Schools), go.name);
+		RefreshDriverAndButton(school);
 	}
 
 	void RefreshSearchingIcons() {
@@ -174,13 +173,13 @@ public class TalentScoutManager : MonoBehaviour {
 		um.TurboDollar = hirePrice;
 		um.time = hireTime;
 		um.setDrivers(currentDriver,possibleDriver);
-		StartSearchingDriverModalConfirm uum = um.setUpgradeButtonComponent<StartSearchingDriverModalConfirm>();
-		uum.main = this;
+		StartSearchingDriverModalConfirm confirmButton = um.setUpgradeButtonComponent<StartSearchingDriverModalConfirm>();
+		confirmButton.main = this;
 		
 		um.initContent();
 		ModalWindow window = ModalManager.getInstance().openModal(
 			"confirmHiring",Translate.l("talentScout.label.title"),uModal,ModalManager.dialogDimensions.little).GetComponent<ModalWindow>();
-		uum.modal = window;
+		confirmButton.modal = window;
 	}
 
 	public void StartSearchingDriver() {
@@ -200,8 +199,8 @@ public class TalentScoutManager : MonoBehaviour {
 
 						talentScout.startWorking(possibleDriver);
 
-						LitJson.JsonData notiView = LitJson.JsonMapper.ToObject<LitJson.JsonData>(json);
-						talentScout.setFinishWorkTimestamp(Utils.getTimestamp() + long.Parse(notiView["data"]["driver"]["deltaTime"].ToString()));
+						LitJson.JsonData reply = LitJson.JsonMapper.ToObject<LitJson.JsonData>(json);
+						talentScout.setFinishWorkTimestamp(Utils.getTimestamp() + long.Parse(reply["data"]["driver"]["deltaTime"].ToString()));
 						RefreshDriverAndButton(currentSchool);
 						RefreshSearchingIcons();
 					}
