@@ -44,8 +44,8 @@ public class SimulatorManager : MonoBehaviour {
 		// The flag is saved under a hashed key for each minigame type. It is set to 1 when that
 		// type is first started, so a player who has played it gets the short intro and a new
 		// player gets the full tutorial.
-		bool firstAccess = PlayerPrefs.GetInt(Utils.hash("EverPlayed"+statKey),0) == 1 ? true : false;
-		if(firstAccess) // open shortcut explaination
+		bool playedBefore = PlayerPrefs.GetInt(Utils.hash("EverPlayed"+statKey),0) == 1;
+		if(playedBefore) // open shortcut explaination
 			guiMan.ToggleIntroUI(true);
 		else // open complete explaination
 			guiMan.ToggleHelpUI(true).GetComponent<SimulatorTutorialManager>().InitTutorial(minigameType,this);
