@@ -31,8 +31,8 @@ public class DragRaceManager : SimMinigameManager{
 	
 	public override void StartMinigame(SimulatorManager initGameMan, int initDifficulty){
 		base.StartMinigame(initGameMan, initDifficulty);
-		userCar.GetComponent<DragRaceVehicle>().Init(this, (int)initDifficulty);
-		opponentCar.GetComponent<DragRaceVehicle>().Init(this, (int)initDifficulty);
+		userCar.GetComponent<DragRaceVehicle>().Init(this, initDifficulty);
+		opponentCar.GetComponent<DragRaceVehicle>().Init(this, initDifficulty);
 		finishLine.SetActive(true);
 		startingLight.SetActive(true);
 		foreach(UISprite lightSprite in startingLights){

@@ -18,8 +18,8 @@ public partial class OvertakingManager : SimMinigameManager{
 		go.SetActive(false);
 	}
 	
-	public override void StartMinigame(SimulatorManager ininitGameMan, int initDifficulty){
-		base.StartMinigame(ininitGameMan, initDifficulty);
+	public override void StartMinigame(SimulatorManager initGameMan, int initDifficulty){
+		base.StartMinigame(initGameMan, initDifficulty);
 		SoundManager.playFX(soundFX.introMinigame,false,false);
 		starter.SetActive(true);
 		finishLine.SetActive(true);

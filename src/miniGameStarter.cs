@@ -8,10 +8,10 @@ public class miniGameStarter : MonoBehaviour
 	/// </summary>
 	private void OnTriggerEnter(Collider other)
 	{
-        AlreRoVehicle component = other.GetComponent<AlreRoVehicle>();
-		if (component != null && component.isCurrentUserCar())
+        AlreRoVehicle vehicle = other.GetComponent<AlreRoVehicle>();
+		if (vehicle != null && vehicle.isCurrentUserCar())
 		{
-			MiniGameManager.getInstance().generateNewMiniGame(component.currentLapNum, 1);
+			MiniGameManager.getInstance().generateNewMiniGame(vehicle.currentLapNum, 1);
 		}
 	}
 
