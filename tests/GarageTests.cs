@@ -6,15 +6,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 18-31, 110, 111: the garage scene (camera, component slots, components modal, upgrades,
+/// The garage scene (camera, component slots, components modal, upgrades,
 /// repairs, the car and the livery shop) through the game's own classes against the server
 /// stand-in; then the car, component and skill rules.
 /// </summary>
 public class GarageTests : GameTest
 {
-	// ------------------------------------------------------------------ camera (18)
+	// ------------------------------------------------------------------ camera
 
-	// Job 18
 	[Fact]
 	public void CameraFliesInOrbitsTheCarAndGoesBackToHQ()
 	{
@@ -51,9 +50,8 @@ public class GarageTests : GameTest
 		Assert.Null(GameObject.Find("Angie tutorialClickOnGarage"));
 	}
 
-	// ------------------------------------------------------------------ component slots (19)
+	// ------------------------------------------------------------------ component slots
 
-	// Job 19
 	[Fact]
 	public void ComponentSlotOffersItsDetailsAndUpgrade()
 	{
@@ -82,7 +80,7 @@ public class GarageTests : GameTest
 		Assert.Equal("2", Text(upgrade.gameObject, "DoubleSkillAfter/firstSkillValue"));
 	}
 
-	// Job 19: the garage's level caps a component, and a garage being upgraded blocks its slots.
+	// The garage's level caps a component, and a garage being upgraded blocks its slots.
 	[Fact]
 	public void ComponentSlotUpgradeWaitsForTheGarage()
 	{
@@ -113,9 +111,8 @@ public class GarageTests : GameTest
 		Assert.Equal(Translate.l("alert.upgrading.mustWaitBuildingUpgrade"), Text(ModalManager.getInstance().getLast().gameObject, "text"));
 	}
 
-	// ------------------------------------------------------------------ components modal (20, 21)
+	// ------------------------------------------------------------------ components modal
 
-	// Job 20
 	[Fact]
 	public void ComponentsModalShowsATabsSkillsAndTheCar()
 	{
@@ -144,7 +141,6 @@ public class GarageTests : GameTest
 		Assert.Equal(Translate.l("skill.grip"), Text(modal, "CompSkillCont/FirstSkillCont/SkillLabel"));
 	}
 
-	// Job 21
 	[Fact]
 	public void PlannedSkillStaysWithinTheGarageCap()
 	{
@@ -176,9 +172,8 @@ public class GarageTests : GameTest
 		Assert.True(Go(modal, "UpgradeContent/Button").GetComponent<CustomButton>().disabled);
 	}
 
-	// ------------------------------------------------------------------ upgrades (22, 23, 24)
+	// ------------------------------------------------------------------ upgrades
 
-	// Job 22
 	[Fact]
 	public void UpgradingAComponentPaysAndStartsItsMechanic()
 	{
@@ -213,7 +208,7 @@ public class GarageTests : GameTest
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ProgressNotification>());
 	}
 
-	// Jobs 22, 25: nothing is sent when the upgrade or the repair cannot be paid; the store opens.
+	// Nothing is sent when the upgrade or the repair cannot be paid; the store opens.
 	[Fact]
 	public void UpgradeAndRepairAreRefusedWhenMoneyIsShort()
 	{
@@ -243,7 +238,6 @@ public class GarageTests : GameTest
 		Assert.Equal(100, ServerUser().Money);
 	}
 
-	// Job 23
 	[Fact]
 	public void SkippingAComponentUpgradePaysCreditsAndFinishesIt()
 	{
@@ -278,7 +272,7 @@ public class GarageTests : GameTest
 		TapClose(ModalManager.getInstance().getLast());
 	}
 
-	// Jobs 23, 82: the badge over the garage (the work that ends first) and the slot's skip button skip too.
+	// The badge over the garage (the work that ends first) and the slot's skip button skip too.
 	[Fact]
 	public void ComponentUpgradesAreSkippedFromTheBadgeAndTheSlot()
 	{
@@ -310,7 +304,7 @@ public class GarageTests : GameTest
 		Assert.True(Bottom().transform.FindChild("2BuildingUpgradeButton").gameObject.activeSelf);
 	}
 
-	// Jobs 23, 82: back at HQ, the garage's badge offers the tyres; they end while its skip is asked, and the confirmation skips no other job.
+	// Back at HQ, the garage's badge offers the tyres; they end while its skip is asked, and the confirmation skips no other job.
 	[Fact]
 	public void ABadgeSkipConfirmedAfterItsJobEndedSkipsNoOtherJob()
 	{
@@ -330,7 +324,6 @@ public class GarageTests : GameTest
 		Assert.Equal(credits, ServerUser().Credits);
 	}
 
-	// Job 24
 	[Fact]
 	public void AFinishedUpgradeIsAppliedAcceptedAndReported()
 	{
@@ -351,9 +344,9 @@ public class GarageTests : GameTest
 		Assert.True(Go(modal, "UpgradeContent").activeSelf);
 	}
 
-	// ------------------------------------------------------------------ repairs (25, 26, 27)
+	// ------------------------------------------------------------------ repairs
 
-	// Job 25: the car's cost is charged, whatever the tab the repair is asked from.
+	// The car's cost is charged, whatever the tab the repair is asked from.
 	[Fact]
 	public void RepairingTheCarPaysAndStartsTheHandyman()
 	{
@@ -389,7 +382,6 @@ public class GarageTests : GameTest
 		Assert.True(UI("HUD/TopRightButtonWrapper/_2CarStatusWrapper/skipButton").activeSelf);
 	}
 
-	// Job 26
 	[Fact]
 	public void SkippingTheRepairPaysCreditsAndRestoresTheCar()
 	{
@@ -416,7 +408,6 @@ public class GarageTests : GameTest
 		Assert.True(Go(modal, "StaminaCont/Button").activeSelf);
 	}
 
-	// Job 27
 	[Fact]
 	public void ARepairRestoresTheConditionWhenItsTimeIsUp()
 	{
@@ -446,9 +437,8 @@ public class GarageTests : GameTest
 		Assert.Equal(money - cost, ServerUser().Money);
 	}
 
-	// ------------------------------------------------------------------ car and liveries (28-31)
+	// ------------------------------------------------------------------ car and liveries
 
-	// Job 28
 	[Fact]
 	public void TheCarShowsTheEquippedLiveryAndTheDriversSchool()
 	{
@@ -471,7 +461,6 @@ public class GarageTests : GameTest
 		Assert.False(UI("LiveryPanel").activeSelf);
 	}
 
-	// Job 29
 	[Fact]
 	public void TheLiveryStripScrollsAndPreviewsEachLivery()
 	{
@@ -517,7 +506,6 @@ public class GarageTests : GameTest
 		Assert.Equal("Crown", shop.titleLabel.text);
 	}
 
-	// Job 30
 	[Fact]
 	public void BuyingALiveryPaysCreditsAndOwnsIt()
 	{
@@ -541,7 +529,7 @@ public class GarageTests : GameTest
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "boughtLivery" && e.Value.Value == "Flame");
 	}
 
-	// Job 30: short of credits (on the device or on the server) opens the store instead.
+	// Short of credits (on the device or on the server) opens the store instead.
 	[Fact]
 	public void BuyingALiveryIsRefusedWhenCreditsAreShort()
 	{
@@ -574,7 +562,6 @@ public class GarageTests : GameTest
 		Assert.True(shop.gameObject.activeSelf);
 	}
 
-	// Job 31
 	[Fact]
 	public void EquippingALiveryAndAColourSavesThemAndRecoloursTheCar()
 	{
@@ -607,9 +594,8 @@ public class GarageTests : GameTest
 		Assert.Equal(Utils.HexToColor(MCarLivery.colorValues[2]), shop.car.color);
 	}
 
-	// ------------------------------------------------------------------ rules (110, 111)
+	// ------------------------------------------------------------------ rules
 
-	// Job 110
 	[Fact]
 	public void CarStatsFollowItsComponentsSkills()
 	{
@@ -642,7 +628,6 @@ public class GarageTests : GameTest
 		Assert.Equal("{\"aerodynamic_reg\":0,\"engine_reg\":50,\"tyres_reg\":0,\"driver_beh\":0}", tuned.getRegJson());
 	}
 
-	// Job 110
 	[Fact]
 	public void CarConditionSetsTheRepairCostTimeAndSkip()
 	{
@@ -671,7 +656,6 @@ public class GarageTests : GameTest
 		Assert.Equal(50f, car.getCondition());
 	}
 
-	// Job 110
 	[Fact]
 	public void CarLiveryIsKeptAndSentWithTheCarsParts()
 	{
@@ -688,7 +672,6 @@ public class GarageTests : GameTest
 		Assert.Equal(11, (int)LitJson.JsonMapper.ToObject(car.getClistJson())["aero_id"]);
 	}
 
-	// Job 111
 	[Fact]
 	public void SkillValueCostAndTimeFollowItsLevel()
 	{
@@ -707,7 +690,6 @@ public class GarageTests : GameTest
 		Assert.Equal(1000f, power.getValue());
 	}
 
-	// Job 111
 	[Fact]
 	public void ComponentLevelUpgradeCostAndUpgradeFollowItsSkills()
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 6-17, 82, 83, 108, 109, 114: the main menu (HQ) from the program's start - its camera, the
+/// The main menu (HQ) from the program's start - its camera, the
 /// buildings with their upgrades, the HUD and the work badges - against the game server stand-in.
 /// </summary>
 public class MainMenuTests : GameTest
@@ -123,9 +123,8 @@ public class MainMenuTests : GameTest
 		ClearSingletons();
 	}
 
-	// ---------------------------------------------------------------- 6. HQ camera intro
+	// ---------------------------------------------------------------- HQ camera intro
 
-	// Job 6
 	[Fact]
 	public void OnAFreshStartTheCameraFliesInTheBackdropFadesAndUnreadPushMessagesShow()
 	{
@@ -141,7 +140,6 @@ public class MainMenuTests : GameTest
 		Assert.Contains(AndroidJavaClass.calls, c => c.EndsWith(".getAndShowMessageUnread"));
 	}
 
-	// Job 6
 	[Fact]
 	public void BackFromARoomTheCameraFliesInFromThatRoom()
 	{
@@ -160,9 +158,8 @@ public class MainMenuTests : GameTest
 		Assert.DoesNotContain(AndroidJavaClass.calls, c => c.EndsWith(".getAndShowMessageUnread"));
 	}
 
-	// ---------------------------------------------------------------- 7, 8. Selecting, the model by level
+	// ---------------------------------------------------------------- Selecting, the model by level
 
-	// Job 7
 	[Fact]
 	public void TappingABuildingSelectsItAndFillsTheBottomBar()
 	{
@@ -187,7 +184,6 @@ public class MainMenuTests : GameTest
 		Assert.False(Part("BuildingLabel").activeInHierarchy);
 	}
 
-	// Jobs 8, 7
 	[Fact]
 	public void EachBuildingShowsTheModelOfItsLevelAndTheTopLevelOffersNoUpgrade()
 	{
@@ -215,9 +211,8 @@ public class MainMenuTests : GameTest
 		Assert.False(Part("2BuildingUpgradeButton").activeSelf);
 	}
 
-	// ---------------------------------------------------------------- 9-11. Entering the rooms
+	// ---------------------------------------------------------------- Entering the rooms
 
-	// Jobs 9, 10, 11
 	[Theory]
 	[InlineData("Garage", MenuScenesManager.Scene.garage)]
 	[InlineData("DriverTrainings", MenuScenesManager.Scene.trainingRoom)]
@@ -234,9 +229,8 @@ public class MainMenuTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevelName == room.ToString()));
 	}
 
-	// ---------------------------------------------------------------- 12, 13. Upgrading, skipping
+	// ---------------------------------------------------------------- Upgrading, skipping
 
-	// Job 12
 	[Fact]
 	public void AnUpgradeIsPaidOnTheServerAndTimedByTheClock()
 	{
@@ -263,7 +257,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(Utils.formatCurrency((double)g.getUpgradeSkipCost()), Part("3BuildingSkipButton/Money").GetComponent<UILabel>().text);
 	}
 
-	// Jobs 12, 86, 88
 	[Fact]
 	public void AnUpgradeIsRefusedWhileItsWorkersAreBusyAndOpensTheStoreWhenMoneyIsShort()
 	{
@@ -318,7 +311,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(0f, MenuCameraManager.getInstance().bgSprite.alpha, 2);
 	}
 
-	// Job 13
 	[Fact]
 	public void SkippingAnUpgradeWithCreditsFinishesItAtOnce()
 	{
@@ -335,7 +327,6 @@ public class MainMenuTests : GameTest
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "upgradedGarage" && e.Value.Value == "True");
 	}
 
-	// Jobs 13, 82
 	[Fact]
 	public void WithCreditsShortTheSkipOpensTheStoreFromTheBarAndFromTheBadge()
 	{
@@ -361,9 +352,8 @@ public class MainMenuTests : GameTest
 		Assert.True(g.isWorking());
 	}
 
-	// ---------------------------------------------------------------- 14. The end of an upgrade
+	// ---------------------------------------------------------------- The end of an upgrade
 
-	// Jobs 14, 8
 	[Fact]
 	public void WhenAnUpgradeEndsTheBuildingLevelsUpWithSoundAlertAndItsNextModel()
 	{
@@ -391,7 +381,6 @@ public class MainMenuTests : GameTest
 		Assert.True(RunUntil(() => FromServer(u => u.Buildings["QRGarage"].Level) == 2 && FromServer(u => u.Buildings["QRGarage"].UpgradeEnd) == 0, 3));
 	}
 
-	// Job 14
 	[Fact]
 	public void WhenTheScoutOfficeIsUpgradedTheScoutProposesDriversFromMoreSchools()
 	{
@@ -409,9 +398,8 @@ public class MainMenuTests : GameTest
 		Assert.NotSame(before, scout.LastCiroScouting[MDriver.Schools.Dragon]);
 	}
 
-	// ---------------------------------------------------------------- 15. The gate
+	// ---------------------------------------------------------------- The gate
 
-	// Job 15
 	[Theory]
 	[InlineData("QuickRaceButton", "quick_race")]
 	[InlineData("DuelButton", "duel_levelSelection")]
@@ -435,7 +423,6 @@ public class MainMenuTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevelName == scene));
 	}
 
-	// Job 15
 	[Fact]
 	public void TheGateFirstChecksTheDriversEnergyThenTheCarThenARepair()
 	{
@@ -474,9 +461,8 @@ public class MainMenuTests : GameTest
 		Assert.Null(Modal("gate"));
 	}
 
-	// ---------------------------------------------------------------- 16, 17. HUD
+	// ---------------------------------------------------------------- HUD
 
-	// Job 16
 	[Fact]
 	public void TheHudShowsPlayerDriverCarAndMoneyAndCountsPaymentsDown()
 	{
@@ -509,7 +495,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(Utils.formatCurrency((double)user.Money, 0), text("TopLeftButtonWrapper/CoinsWrapper/Label"));
 	}
 
-	// Jobs 17, 88, 90
 	[Fact]
 	public void TheHudMoneyCreditsAndProfileButtonsOpenTheStoreAndTheProfile()
 	{
@@ -534,7 +519,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(MUser.getInstance().Nick + " (ID: " + MUser.getInstance().Id + ")", profile.GetComponent<UserModal>().getLabel("usernameLabel").text);
 	}
 
-	// Job 17
 	[Fact]
 	public void TheHudDriverAndCarButtonsRestTheDriverAndRepairOrSkipTheRepairOfTheCar()
 	{
@@ -571,9 +555,8 @@ public class MainMenuTests : GameTest
 		Assert.True(FromServer(u => u.RepairEnd) == 0);
 	}
 
-	// ---------------------------------------------------------------- 82, 83. Badges
+	// ---------------------------------------------------------------- Badges
 
-	// Job 82
 	[Fact]
 	public void AProgressBadgeShowsTheWorkLeftAndItsTapSkipsItForCredits()
 	{
@@ -598,7 +581,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(credits - skip, FromServer(u => u.Credits));
 	}
 
-	// Job 83
 	[Fact]
 	public void ADoneBadgeCountsFinishedWorkAndItsTapShowsTheMessageAndClearsTheAlert()
 	{
@@ -621,7 +603,6 @@ public class MainMenuTests : GameTest
 		Assert.True(garage.toolTip.activeSelf);
 	}
 
-	// Jobs 83, 89
 	[Fact]
 	public void AnUnreadDoneBadgeOutlivesOpeningTheUpgradeWindowAndLeavingTheHq()
 	{
@@ -642,7 +623,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal("1", Badge<CompleteNotification>().getLabel("Label").text);
 	}
 
-	// Job 83
 	[Fact]
 	public void ASimpleDoneBadgeShowsEachMessageForTwoSecondsAndHidesWhenEmpty()
 	{
@@ -674,9 +654,8 @@ public class MainMenuTests : GameTest
 		Assert.Equal("1", badge.getLabel("Label").text);
 	}
 
-	// ---------------------------------------------------------------- 108, 109, 114. Models
+	// ---------------------------------------------------------------- Models
 
-	// Job 108
 	[Fact]
 	public void AnUpgradeOutlivesARestartAndOneThatEndedMeanwhileIsReportedAtTheNextStart()
 	{
@@ -705,7 +684,6 @@ public class MainMenuTests : GameTest
 		Assert.Contains(AmazonInsights.recordedEvents, e => e.Key == "upgradedGarage" && e.Value.Value == "False");
 	}
 
-	// Jobs 108, 114
 	[Fact]
 	public void AResyncWhileWorkingKeepsOneTickASecond()
 	{
@@ -721,7 +699,7 @@ public class MainMenuTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
-	// Job 108: a job started by the worker itself runs its whole time, not just to the next tick.
+	// A job started by the worker itself runs its whole time, not just to the next tick.
 	[Fact]
 	public void AStartedJobRunsItsWholeTime()
 	{
@@ -733,7 +711,6 @@ public class MainMenuTests : GameTest
 		Assert.InRange(g.getTimeToCompleteWorking(), g.getUpgradeTime() - 2, g.getUpgradeTime());
 	}
 
-	// Job 109
 	[Fact]
 	public void BuildingsCostMoreAndAllowMoreAtEachLevelAsTheServerCharges()
 	{
@@ -761,7 +738,6 @@ public class MainMenuTests : GameTest
 		Assert.Equal(0, garage.getUpgradeSkipCost());
 	}
 
-	// Job 114
 	[Fact]
 	public void ALoginTakesTheServersBuildingsDriverCarAndTheirTimers()
 	{

@@ -8,7 +8,7 @@ using viewer.model;
 using Xunit;
 
 /// <summary>
-/// Jobs 78-81, 84-92: the league button, rankings and cups, the pop-ups and their queue, the
+/// The league button, rankings and cups, the pop-ups and their queue, the
 /// challenge badge and modals, the modal stack, mini modal, store, confirm modals, profile and the
 /// UI helpers, from the program's start against the game server stand-in.
 /// </summary>
@@ -95,9 +95,8 @@ public class ModalsTests : GameTest
 		return m.usersList.GetComponentsInChildren<RankingsLine>().OrderBy(r => r.name).ToArray();
 	}
 
-	// ---------------------------------------------------------------- J. Rankings / leagues
+	// ---------------------------------------------------------------- Rankings / leagues
 
-	// Job 78
 	[Fact]
 	public void TheLeagueButtonShowsTheCupTheTurboPointsAndTheResetCountdown()
 	{
@@ -118,7 +117,6 @@ public class ModalsTests : GameTest
 		Assert.False(MUser.getInstance().AnimateTurboPoints);
 	}
 
-	// Job 79
 	[Fact]
 	public void LeaguePrizesShowOneNoticePerResetAndAreConsumed()
 	{
@@ -151,7 +149,7 @@ public class ModalsTests : GameTest
 		Assert.Contains("\"prizes\":[]", PlayerPrefs.GetString(MUser.PP_USER));
 	}
 
-	// Job 79: three resets' prizes, two money prizes first and one of another kind among them,
+	// Three resets' prizes, two money prizes first and one of another kind among them,
 	// come one notice per reset with its own money, credits and place; the other kind is kept.
 	[Fact]
 	public void PrizesOfManyResetsShowEachResetsOwnNotice()
@@ -181,7 +179,6 @@ public class ModalsTests : GameTest
 		Assert.Equal(2, MUser.getInstance().Prizes.Single().Type);
 	}
 
-	// Job 80
 	[Fact]
 	public void TheRankingsModalListsTheUsersLeagueAndTeachesItTheFirstTime()
 	{
@@ -214,7 +211,6 @@ public class ModalsTests : GameTest
 		Assert.Null(GameObject.Find("Angie tutorialClickOnRanking"));
 	}
 
-	// Job 81
 	[Fact]
 	public void EachLeagueTabShowsItsCupAndRangeAndLocksTheOthers()
 	{
@@ -238,7 +234,7 @@ public class ModalsTests : GameTest
 		Assert.Equal(rows, m.usersList.transform.childCount);
 	}
 
-	// Job 81: a league that comes after its tab was left leaves the rows of the tab now chosen.
+	// A league that comes after its tab was left leaves the rows of the tab now chosen.
 	[Fact]
 	public void ALeagueThatComesAfterItsTabWasLeftIsNotShown()
 	{
@@ -254,9 +250,8 @@ public class ModalsTests : GameTest
 		Assert.Equal(LeagueCup.PURPLE, m.cup.cup.color);
 	}
 
-	// ---------------------------------------------------------------- K. Pop-ups, challenge badge
+	// ---------------------------------------------------------------- Pop-ups, challenge badge
 
-	// Job 84
 	[Fact]
 	public void LevelAndDriverPopUpsShowOneAtATimeInTheirOrder()
 	{
@@ -290,7 +285,7 @@ public class ModalsTests : GameTest
 		Assert.False(n.gameObject.activeSelf);
 	}
 
-	// Job 84: a better league shows the old cup moving off and then the new one.
+	// A better league shows the old cup moving off and then the new one.
 	[Fact]
 	public void ARankUpShowsTheOldAndTheNewCup()
 	{
@@ -310,7 +305,7 @@ public class ModalsTests : GameTest
 		Assert.Null(Modal("notificationModal"));
 	}
 
-	// Job 84: the duel win pop-up (shown by the race results) forgets the opponent once closed.
+	// The duel win pop-up (shown by the race results) forgets the opponent once closed.
 	[Fact]
 	public void ADuelWinPopUpForgetsTheOpponentWhenClosed()
 	{
@@ -324,7 +319,6 @@ public class ModalsTests : GameTest
 		Assert.Equal(string.Empty, MUser.getInstance().OpponentName);
 	}
 
-	// Job 85
 	[Fact]
 	public void TheChallengeBadgeCountsNewChallengesAndItsTapOpensTheHistory()
 	{
@@ -349,9 +343,8 @@ public class ModalsTests : GameTest
 		Assert.Null(Modal(ChallengeHistoryModal.MODAL_ID));
 	}
 
-	// ---------------------------------------------------------------- L. Modals / store
+	// ---------------------------------------------------------------- Modals / store
 
-	// Job 86
 	[Fact]
 	public void ModalsStackHidingTheOneBelowTheHudBadgesAndTheSceneInput()
 	{
@@ -379,7 +372,6 @@ public class ModalsTests : GameTest
 		Assert.Equal(0f, MenuCameraManager.getInstance().bgSprite.alpha, 2);
 	}
 
-	// Job 87
 	[Fact]
 	public void TheMiniModalShowsTheTextAndAPricedButtonThatRunsItsCallback()
 	{
@@ -407,7 +399,6 @@ public class ModalsTests : GameTest
 		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
-	// Job 88
 	[Fact]
 	public void TheStoreListsThePacksOfTheChosenTabAndAPaidPackClosesIt()
 	{
@@ -442,7 +433,7 @@ public class ModalsTests : GameTest
 		return store.itemsList.transform.GetChild(i).GetComponent<FinderBaseClass>();
 	}
 
-	// Job 89: the one confirm window, set up for a building upgrade, then for the car's repair.
+	// The one confirm window, set up for a building upgrade, then for the car's repair.
 	[Fact]
 	public void TheConfirmWindowTakesTheCostTimeAndButtonOfEachUse()
 	{
@@ -482,7 +473,6 @@ public class ModalsTests : GameTest
 		Click(m.getGO("EditButton"));
 	}
 
-	// Job 90
 	[Fact]
 	public void TheProfileShowsLevelAndXpAndChangesTheNickOnTheServer()
 	{
@@ -502,7 +492,7 @@ public class ModalsTests : GameTest
 		Assert.StartsWith(nick, Text(GUIDataManager.getInstance().transform, "TopCenterButtonWrapper/UserStatusWrapper/NameLabel"));
 	}
 
-	// Job 90: an empty nick is not sent; one the server refuses (taken) leaves the old nick.
+	// An empty nick is not sent; one the server refuses (taken) leaves the old nick.
 	[Fact]
 	public void AnEmptyOrTakenNickKeepsTheOldOne()
 	{
@@ -525,7 +515,6 @@ public class ModalsTests : GameTest
 		lock (ServerStandIn.Game) Assert.Equal(old, ServerStandIn.Game.Users.First(u => u.Id == user.Id).Nick);
 	}
 
-	// Job 91
 	[Fact]
 	public void AChallengeProposalShowsTheTrackAndBothPlayersAndGoStartsIt()
 	{
@@ -561,7 +550,7 @@ public class ModalsTests : GameTest
 		Assert.Null(Modal(ChallengeModal.modalid));
 	}
 
-	// Job 92: the wheel picker shows the option in front, spins with a drag and, released, rests on the nearest option.
+	// The wheel picker shows the option in front, spins with a drag and, released, rests on the nearest option.
 	[Fact]
 	public void TheWheelPickerSpinsAndRestsOnTheNearestOption()
 	{
@@ -609,7 +598,7 @@ public class ModalsTests : GameTest
 		Assert.Equal(1, chosen);
 	}
 
-	// Job 92: a linear layout (as a prefab sets it: a panel, the UI camera on layer 11, two elements) places its children by its alignments.
+	// A linear layout (as a prefab sets it: a panel, the UI camera on layer 11, two elements) places its children by its alignments.
 	[Fact]
 	public void TheLinearLayoutPlacesItsChildrenByItsAlignment()
 	{

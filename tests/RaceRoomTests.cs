@@ -10,7 +10,7 @@ using Xunit;
 using Room = GameServer.RaceRoom;
 
 /// <summary>
-/// Jobs 47-59: the quick race and duel track selection with the race room over the socket, and the
+/// The quick race and duel track selection with the race room over the socket, and the
 /// regulations before the race, from the program's start against the game server stand-in.
 /// </summary>
 public class RaceRoomTests : GameTest, IDisposable
@@ -31,9 +31,9 @@ public class RaceRoomTests : GameTest, IDisposable
 		Dispose();
 	}
 
-	// ---------------------------------------------------------------- 47-49. Track selection
+	// ---------------------------------------------------------------- Track selection
 
-	[Fact] // Job 47
+	[Fact]
 	public void TheGateOpensTheTrackSelectionOnTheLastMapWithNoTrackChosen()
 	{
 		StartGame();
@@ -51,7 +51,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Null(MUser.getInstance().CurrentSelectedRace);
 	}
 
-	[Fact] // Job 47: with the room out of reach the game says so, and its retry connects again.
+	[Fact] // With the room out of reach the game says so, and its retry connects again.
 	public void ARaceRoomOutOfReachOffersARetryThatReconnects()
 	{
 		StartGame();
@@ -68,7 +68,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Subscribed(2);
 	}
 
-	[Fact] // Job 48
+	[Fact]
 	public void SwitchingMapsClearsTheTrackAndTheMapIsKeptForTheNextVisit()
 	{
 		StartGame();
@@ -88,7 +88,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.False(Shown("LevelsWrapper/Level1"));
 	}
 
-	[Fact] // Job 49
+	[Fact]
 	public void SelectingATrackShowsItsPanelAndSelectingItAgainClearsIt()
 	{
 		StartGame();
@@ -114,9 +114,9 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.True(Shown("LeftSide/trackNoSelectionDetailsWrapper"));
 	}
 
-	// ---------------------------------------------------------------- 50-53. Race room
+	// ---------------------------------------------------------------- Race room
 
-	[Fact] // Job 50 (the room takes only the player's own car as cList)
+	[Fact] // The room takes only the player's own car as cList.
 	public void JoiningTheRaceRoomSubscribesWithTheCarAndListsThePlayer()
 	{
 		StartGame();
@@ -133,7 +133,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("track_london", MUser.getInstance().CurrentSelectedRace.getTrack().getImage());
 	}
 
-	[Fact] // Job 50: the tutorial track goes to the tutorial race, not to the room.
+	[Fact] // The tutorial track goes to the tutorial race, not to the room.
 	public void TheTutorialTrackGoesToTheTutorialRace()
 	{
 		EngineLoop.RegisterScene("tutorialQuickRace", () => { });   // the race's own scene (RaceTests)
@@ -144,7 +144,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Null(MUser.getInstance().CurrentSelectedRace);
 	}
 
-	[Fact] // Job 51
+	[Fact]
 	public void TheRoomListsWhoJoinsAndLeavesWithTheCountdown()
 	{
 		StartGame();
@@ -164,7 +164,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("1", Text("RaceRoomWrapper/PlayerList/LoadingCont/currPlayerLabel"));
 	}
 
-	[Fact] // Job 51: a room lost before the start ends in the connection error, even when the game was held up past the timeout.
+	[Fact] // A room lost before the start ends in the connection error, even when the game was held up past the timeout.
 	public void ARoomLostBeforeTheStartEndsInAConnectionError()
 	{
 		StartGame();
@@ -185,7 +185,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => LevelSelectionManager.getInstance() != null && Shown("LevelsWrapper"), 5f));
 	}
 
-	[Fact] // Job 52
+	[Fact]
 	public void WhenTheRaceStartsTheGameGoesToItsRegulations()
 	{
 		StartGame();
@@ -199,7 +199,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal(0, u.CurrentRaceType);
 	}
 
-	[Fact] // Job 52: a race aborted at its start (too few players) is followed by the track's next one.
+	[Fact] // A race aborted at its start (too few players) is followed by the track's next one.
 	public void AnAbortedRaceIsFollowedByTheNextOne()
 	{
 		StartGame();
@@ -215,7 +215,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.NotEqual(first, MUser.getInstance().CurrentRaceId);
 	}
 
-	[Fact] // Job 52: a subscribe as the track's race starts is refused (1008); the game asks again and gets the next race.
+	[Fact] // A subscribe as the track's race starts is refused (1008); the game asks again and gets the next race.
 	public void ASubscribeRefusedAsTheRaceStartsIsSentAgain()
 	{
 		StartGame();
@@ -231,7 +231,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		}
 	}
 
-	[Fact] // Job 53
+	[Fact]
 	public void LeavingTheRoomUnsubscribesAndGoesBackToHQ()
 	{
 		StartGame();
@@ -251,9 +251,9 @@ public class RaceRoomTests : GameTest, IDisposable
 		}
 	}
 
-	// ---------------------------------------------------------------- 54-55. Duel
+	// ---------------------------------------------------------------- Duel
 
-	[Fact] // Job 54
+	[Fact]
 	public void TheRandomOpponentTabStartsADuelOnTheChosenTrack()
 	{
 		StartGame();
@@ -271,7 +271,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("", u.OpponentName);
 	}
 
-	[Fact] // Job 55
+	[Fact]
 	public void TheProfileFromTheDuelSelectionSignsInAndListsTheFriends()
 	{
 		StartGame();
@@ -286,7 +286,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("Friend One", Text("FriendsCamera/FriendsList/ROW0/UserName"));
 	}
 
-	[Fact] // Job 55: the quick race's profile button opens the profile (it has no opponent list).
+	[Fact] // The quick race's profile button opens the profile (it has no opponent list).
 	public void TheQuickRaceProfileButtonOpensTheProfile()
 	{
 		StartGame();
@@ -295,9 +295,9 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("userModal", Modal().id);
 	}
 
-	// ---------------------------------------------------------------- 56-59. Regulations
+	// ---------------------------------------------------------------- Regulations
 
-	[Fact] // Job 56
+	[Fact]
 	public void TheRegulationsShowTheTrackTheDriverAndTheCountdown()
 	{
 		ToRegulations(3);
@@ -315,7 +315,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal(Utils.formatCountDown(race.DeltaAssembly - 4), Text("LeftSide/TrackDetailsWrapper/TimingWrapper/TimerLabel"));
 	}
 
-	[Fact] // Job 57
+	[Fact]
 	public void TheRegulationSliderSetsTheCarsRegulationAndItsBarsAndTheConfirmationSendsIt()
 	{
 		EngineLoop.RegisterScene("gpofrome", () => { });
@@ -347,7 +347,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		lock (ServerStandIn.Game) Assert.Equal(MQRComponent.mapRegUIToValue(0.8f), ServerStandIn.Game.Users.Single(u => u.Id == MUser.getInstance().Id).Race.Entrants.Single(e => e.IsUser).EngineReg);
 	}
 
-	[Fact] // Job 58
+	[Fact]
 	public void PressingADrivingStyleSetsItOnTheCarAndShowsItsTexts()
 	{
 		ToRegulations(1);
@@ -363,7 +363,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal("behaviour2", Part("DriverBehCont/Current/Sprite").GetComponent<UISprite>().spriteName);
 	}
 
-	[Fact] // Job 59 (the track scene is the race's own, RaceTests: here only its load is seen)
+	[Fact] // The track scene is the race's own (RaceTests): here only its load is seen.
 	public void AtTheEndOfTheCountdownTheRegulationsAreConfirmedAndTheTrackLoads()
 	{
 		EngineLoop.RegisterScene("gpofrome", () => { });
@@ -376,7 +376,7 @@ public class RaceRoomTests : GameTest, IDisposable
 		Assert.Equal(3, race.Entrants.Single(e => e.IsUser).Behaviour);
 	}
 
-	[Fact] // Job 59: a race the server no longer holds (its room restarted) has expired: back to the selection.
+	[Fact] // A race the server no longer holds (its room restarted) has expired: back to the selection.
 	public void AnExpiredRaceSendsThePlayerBackToTheSelection()
 	{
 		ToRegulations(4);

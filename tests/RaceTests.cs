@@ -8,7 +8,7 @@ using viewer.model;
 using Xunit;
 
 /// <summary>
-/// The race (JOBS 60-72), its results (73-77) and the race data (113): a user signed in through the
+/// The race, its results and the race data: a user signed in through the
 /// splash takes the race the race room starts (the room's start delay shortened), confirms it and
 /// runs it with the game server stand-in; laps are made short through the track's timing. Then the
 /// rules the race rests on.
@@ -158,16 +158,6 @@ public class RaceTests : GameTest, IDisposable
 
 	// ---------------------------------------------------------------- the race
 
-	// Job 60
-	// Job 62
-	// Job 63
-	// Job 64
-	// Job 65
-	// Job 66
-	// Job 67
-	// Job 73
-	// Job 74
-	// Job 77
 	[Fact]
 	public void RaceRunsFromQualifyingToTheResults()
 	{
@@ -283,7 +273,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 61
 	[Fact]
 	public void WithoutARaceTheSceneRunsAnOfflineTestRace()
 	{
@@ -323,9 +312,6 @@ public class RaceTests : GameTest, IDisposable
 		}, 20f), "buttons not played: " + pressed);
 	}
 
-	// Job 68
-	// Job 75
-	// Job 77
 	[Fact]
 	public void TimingGameScoresAndFiveStarsGiveTheBonus()
 	{
@@ -389,7 +375,6 @@ public class RaceTests : GameTest, IDisposable
 		return cam;
 	}
 
-	// Job 69
 	[Fact]
 	public void CurveDrawnAlongTheBendTakesTimeOff()
 	{
@@ -419,7 +404,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 69
 	[Fact]
 	public void CurveDrawnOffTheGroundLosesTime()
 	{
@@ -438,7 +422,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 70
 	[Fact]
 	public void RegulationDialsSetFromMemoryGiveCarCondition()
 	{
@@ -468,7 +451,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 71
 	[Fact]
 	public void DrivingStyleChosenInTheBendReachesTheServer()
 	{
@@ -490,9 +472,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 76
-	// Job 77
-	// Job 97
 	[Fact]
 	public void DuelWonIsSharedAndPlayedAgain()
 	{
@@ -541,7 +520,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 113
 	[Fact]
 	public void RaceDataFromTheServerMakeTheRaceTimes()
 	{
@@ -575,7 +553,6 @@ public class RaceTests : GameTest, IDisposable
 		AssertNoProblems();
 	}
 
-	// Job 72
 	[Fact]
 	public void RaceTutorialIsPlayedThroughToHQ()
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 93-102, 106, 107: settings, Facebook (through the Prime31 stand-in), the tutorials, sound
+/// Settings, Facebook (through the Prime31 stand-in), the tutorials, sound
 /// and push notifications, from the program's start against the game server stand-in.
 /// </summary>
 public class SocialTests : GameTest, IDisposable
@@ -101,9 +101,9 @@ public class SocialTests : GameTest, IDisposable
 		return profile;
 	}
 
-	// ---------------------------------------------------------------- 93. Settings
+	// ---------------------------------------------------------------- Settings
 
-	[Fact] // Job 93
+	[Fact]
 	public void SettingsSwitchSoundAtOnceAndKeepTheQualityForTheNextStart()
 	{
 		StartGame();
@@ -136,7 +136,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(0f, SoundManager.getInstance().getMusicVol());
 	}
 
-	[Fact] // Job 93
+	[Fact]
 	public void PickingTheRunningQualityAgainAsksNothingAndLeavesNothingPending()
 	{
 		StartGame();
@@ -154,9 +154,9 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
-	// ---------------------------------------------------------------- 94-96. Facebook
+	// ---------------------------------------------------------------- Facebook
 
-	[Fact] // Job 94
+	[Fact]
 	public void LoggingInFillsTheProfileFromFacebookAndLoggingOutForgetsIt()
 	{
 		FacebookStandInUser.current.pictureUrl = ServerStandIn.Url + "picture";
@@ -180,7 +180,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.False(Part(profile, "UserImage").activeSelf);
 	}
 
-	[Fact] // Job 94
+	[Fact]
 	public void AFacebookAccountKnownOnAnotherPlayerSwitchesTheGameToThatPlayer()
 	{
 		StartGame();
@@ -197,7 +197,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal(first, MUser.getInstance().Id);
 	}
 
-	[Fact] // Job 94
+	[Fact]
 	public void AProfileWithoutGenderThatLikesThePageIsKeptWithTheDefaultGender()
 	{
 		FacebookStandInUser.current.gender = null;
@@ -208,7 +208,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.True(FromServer(u => u.HasLiked));
 	}
 
-	[Fact] // Job 94: a login the server refuses (no Facebook id) shows the error and leaves the profile closable.
+	[Fact] // A login the server refuses (no Facebook id) shows the error and leaves the profile closable.
 	public void ALoginTheServerRefusesShowsTheErrorAndLeavesTheProfileClosable()
 	{
 		FacebookStandInUser.current.id = string.Empty;
@@ -236,7 +236,7 @@ public class SocialTests : GameTest, IDisposable
 		return modal;
 	}
 
-	[Fact] // Job 95
+	[Fact]
 	public void InvitingFriendsSendsTheRequestAndCountsTheFriendsAsked()
 	{
 		StartGame();
@@ -247,7 +247,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Equal("2", AmazonInsights.recordedEvents[0].Value.Value);
 	}
 
-	[Fact] // Job 96
+	[Fact]
 	public void FriendsWhoPlayAreListedWithTheirPicturesAfterTheLoginTheListAsksFor()
 	{
 		StartGame();
@@ -261,7 +261,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Null(ModalManager.getInstance().getLast());
 	}
 
-	// ---------------------------------------------------------------- 98-101. Tutorials
+	// ---------------------------------------------------------------- Tutorials
 
 	/// <summary>The HQ tutorial on the main menu, with its step (no script makes either) and its first message.</summary>
 	static TutorialFSM<TutorialGuy> StartHqTutorial(out MainTutorialManager m)
@@ -287,7 +287,7 @@ public class SocialTests : GameTest, IDisposable
 		EngineLoop.Frame();
 	}
 
-	[Fact] // Job 98
+	[Fact]
 	public void TheHqTutorialTalksShowsTheRankingFliesToTheGateAndStartsTheTutorialRace()
 	{
 		MainTutorialManager m;
@@ -317,7 +317,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.True(RunUntil(() => MenuScenesManager.getInstance().getCurrentScene() == MenuScenesManager.Scene.tutorialQuickRace, 3));
 	}
 
-	[Fact] // Job 99
+	[Fact]
 	public void TheFirstGarageVisitShowsAngieWhoseBalloonGoesOnAtEachTapAndCloses()
 	{
 		StartGame();
@@ -336,7 +336,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Null(GameObject.Find("Angie tutorialClickOnGarage"));
 	}
 
-	[Fact] // Job 100
+	[Fact]
 	public void TheSkipButtonAsksBeforeLeavingTheTutorialForTheHq()
 	{
 		StartGame();
@@ -393,7 +393,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.False(flashes());
 	}
 
-	[Fact] // Job 101
+	[Fact]
 	public void TheTutorialDemosShowATapATracedCurveAndTheBehaviourWheelInLoops()
 	{
 		StartGame();
@@ -436,9 +436,9 @@ public class SocialTests : GameTest, IDisposable
 		Assert.True(button.result.activeSelf);
 	}
 
-	// ---------------------------------------------------------------- 102. Sound
+	// ---------------------------------------------------------------- Sound
 
-	[Fact] // Job 102
+	[Fact]
 	public void EffectsPlayOnTheirChannelAndMusicStopsInTheRace()
 	{
 		StartGame();
@@ -463,9 +463,9 @@ public class SocialTests : GameTest, IDisposable
 		Assert.Same(sound, SoundManager.getInstance());
 	}
 
-	// ---------------------------------------------------------------- 106, 107. Push notifications
+	// ---------------------------------------------------------------- Push notifications
 
-	[Fact] // Job 106
+	[Fact]
 	public void ANewDeviceRegistersForPushTheServerKeepsItsTokenAndTheNextStartOnlyStartsTheService()
 	{
 		StartGame();
@@ -479,7 +479,7 @@ public class SocialTests : GameTest, IDisposable
 		Assert.DoesNotContain(AndroidJavaClass.calls, c => c.EndsWith(".register"));
 	}
 
-	[Fact] // Job 107
+	[Fact]
 	public void AChallengePushCountsOnTheBadgeAndAMessagePushShowsAngie()
 	{
 		StartGame();

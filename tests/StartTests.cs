@@ -4,7 +4,7 @@ using common.model;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1-5 and 103-105: the start (splash, new user or login, liveries, main menu), local data and the clock.</summary>
+/// <summary>The start (splash, new user or login, liveries, main menu), local data and the clock.</summary>
 public class StartTests : GameTest
 {
 	static bool Boot(float seconds = 30f)
@@ -21,7 +21,7 @@ public class StartTests : GameTest
 		ClearSingletons();
 	}
 
-	[Fact] // job 1
+	[Fact]
 	public void FirstBootCreatesAUserAndOpensTheMainMenu()
 	{
 		Assert.True(Boot(), "main menu not reached");
@@ -32,7 +32,7 @@ public class StartTests : GameTest
 		lock (ServerStandIn.Game) Assert.Contains(ServerStandIn.Game.Users, u => u.Id == id);
 	}
 
-	[Fact] // job 1
+	[Fact]
 	public void SecondBootLogsTheSavedUserIn()
 	{
 		Assert.True(Boot());
@@ -45,7 +45,7 @@ public class StartTests : GameTest
 		lock (ServerStandIn.Game) Assert.Equal(users, ServerStandIn.Game.Users.Count());
 	}
 
-	[Fact] // job 1: the server refuses the saved hash, so the splash stays
+	[Fact] // The server refuses the saved hash, so the splash stays
 	public void BootWithARefusedHashStaysOnTheSplash()
 	{
 		Assert.True(Boot());
@@ -56,7 +56,7 @@ public class StartTests : GameTest
 		Assert.Equal("splash", Application.loadedLevelName);
 	}
 
-	[Fact] // job 2
+	[Fact]
 	public void NoStorageShowsTheAlertThatQuits()
 	{
 		GooglePlayOBBDownloader.storageAvailable = false;
@@ -72,7 +72,7 @@ public class StartTests : GameTest
 		}
 	}
 
-	[Fact] // job 2: the expansion file is fetched at the first start, so no alert follows
+	[Fact] // The expansion file is fetched at the first start, so no alert follows
 	public void FirstStartFetchesTheExpansionFile()
 	{
 		Assert.True(Boot());
@@ -80,7 +80,7 @@ public class StartTests : GameTest
 		Assert.False(EngineLoop.QuitRequested);
 	}
 
-	[Fact] // job 3
+	[Fact]
 	public void PendingPurchasesAreConsumedAndNothingIsPaidOtherwise()
 	{
 		GoogleIAB.ownedPurchases.Clear();
@@ -94,7 +94,7 @@ public class StartTests : GameTest
 		Assert.Equal(credits, MUser.getInstance().Credits);
 	}
 
-	[Fact] // job 4
+	[Fact]
 	public void AdditiveLoaderLoadsBothScenes()
 	{
 		int built = 0;
@@ -111,7 +111,7 @@ public class StartTests : GameTest
 		Assert.NotNull(GameObject.Find("B"));
 	}
 
-	[Fact] // job 5
+	[Fact]
 	public void ClientKeepsThePictureAndWipesThePrefs()
 	{
 		Texture2D t = new Texture2D(4, 3);
@@ -124,7 +124,7 @@ public class StartTests : GameTest
 		Assert.Equal(-1, PlayerPrefs.GetInt("userId", -1));
 	}
 
-	[Fact] // job 103
+	[Fact]
 	public void SecondTickerCallsListenersOncePerSecond()
 	{
 		Assert.True(Boot());
@@ -134,7 +134,7 @@ public class StartTests : GameTest
 		Assert.InRange(ticks, 2, 3);
 	}
 
-	[Fact] // jobs 104, 84: the driver's level up found by the resync pops up over the sync alert
+	[Fact] // The driver's level up found by the resync pops up over the sync alert
 	public void LongPauseLogsInAgainAndRefreshesTheMenu()
 	{
 		Assert.True(Boot());
@@ -160,7 +160,7 @@ public class StartTests : GameTest
 		Assert.Empty(ModalManager.getInstance().modalOrderId);
 	}
 
-	[Fact] // job 105: the quit is asked by the splash's no-storage alert, and the host ends the run
+	[Fact] // The quit is asked by the splash's no-storage alert, and the host ends the run
 	public void PendingQualityIsAppliedOnceAtStartAndAtQuit()
 	{
 		PlayerPrefs.SetInt(CurrentUserParameters.ppQualityToSet, 0);

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The talent scout room, the training room and the simulator with its three mini-games (JOBS 32-46),
-/// and the driver's rules (JOBS 112), run from the splash with the server stand-in.
+/// The talent scout room, the training room and the simulator with its three mini-games,
+/// and the driver's rules, run from the splash with the server stand-in.
 /// </summary>
 public class TrainingTests : GameTest
 {
@@ -75,7 +75,7 @@ public class TrainingTests : GameTest
 
 	// ---------------------------------------------------------------- talent scout
 
-	// Job 32: the room flies in from the main menu, shows Angie's tutorial the first time only,
+	// The room flies in from the main menu, shows Angie's tutorial the first time only,
 	// and its back button flies out to the main menu.
 	[Fact]
 	public void ScoutRoomFliesInShowsTheTutorialOnceAndGoesBack()
@@ -95,7 +95,7 @@ public class TrainingTests : GameTest
 		Assert.Null(GameObject.Find("Angie tutorialClickOnTalentScout"));
 	}
 
-	// Jobs 33, 37: the candidate of the driver's school is shown against the driver with the hire
+	// The candidate of the driver's school is shown against the driver with the hire
 	// price; a school the office does not reach shows the lock, whose alert asks for the office's
 	// next level.
 	[Fact]
@@ -129,7 +129,7 @@ public class TrainingTests : GameTest
 		Assert.Null(Modal("miniModal"));
 	}
 
-	// Jobs 34, 35, 36, 37: hiring pays the price and starts the timed search (the school shows its
+	// Hiring pays the price and starts the timed search (the school shows its
 	// searching icon, the loader counts down, other schools say to wait); skipping it pays credits
 	// and the candidate becomes the driver.
 	[Fact]
@@ -179,7 +179,7 @@ public class TrainingTests : GameTest
 		Assert.False(Ui("Schools/Tiger/searching_icon").activeSelf);
 	}
 
-	// Job 34: short of money the hire button opens the store: nothing is paid, no search starts.
+	// Short of money the hire button opens the store: nothing is paid, no search starts.
 	[Fact]
 	public void HiringShortOfMoneyOpensTheStore()
 	{
@@ -199,7 +199,7 @@ public class TrainingTests : GameTest
 
 	// ---------------------------------------------------------------- training room
 
-	// Job 38: the room shows the driver's panel and the first-visit tutorial; the floating HUD
+	// The room shows the driver's panel and the first-visit tutorial; the floating HUD
 	// enters from the same side each time the view comes back to the driver.
 	[Fact]
 	public void TrainingRoomShowsTheDriverPanel()
@@ -223,7 +223,7 @@ public class TrainingTests : GameTest
 		Assert.True(Vector3.Distance(first, hud.forward) < 0.01f, "HUD enters from " + hud.forward + ", first from " + first);
 	}
 
-	// Jobs 39, 46: the simulator view opens only for a driver below the top level, allowed by the
+	// The simulator view opens only for a driver below the top level, allowed by the
 	// gym, rested and not being replaced; a tired driver's alert offers the credits skip, which
 	// pays on the server and fills the energy.
 	[Fact]
@@ -263,7 +263,7 @@ public class TrainingTests : GameTest
 		Assert.True(TrainingRoomManager.getInstance().IsSimulatorSelected());
 	}
 
-	// Job 40: in the simulator view each TV shows its sessions left; a TV picks its session and
+	// In the simulator view each TV shows its sessions left; a TV picks its session and
 	// flies into the simulator.
 	[Fact]
 	public void ATvPicksItsSessionAndOpensTheSimulator()
@@ -312,7 +312,7 @@ public class TrainingTests : GameTest
 		Click(Gui("Intro/StartButton"));
 	}
 
-	// Job 42: the first time, the help pages open on page 1 of 2 with the session's title; forward
+	// The first time, the help pages open on page 1 of 2 with the session's title; forward
 	// and back page through, and closing gives way to the intro, whose help button opens them again.
 	[Fact]
 	public void HelpPagesPageThroughAndCloseToTheIntro()
@@ -346,7 +346,7 @@ public class TrainingTests : GameTest
 		Assert.True(Gui("Intro").activeSelf);
 	}
 
-	// Job 41: a start the server refuses (its driver too tired) ends in the hard-error alert,
+	// A start the server refuses (its driver too tired) ends in the hard-error alert,
 	// whose button goes back to the main menu; the game does not start.
 	[Fact]
 	public void SessionRefusedByTheServerGoesBackToTheMainMenu()
@@ -388,7 +388,7 @@ public class TrainingTests : GameTest
 		Input.SetAcceleration(new Vector3(tilt, 0f, 0f));
 	}
 
-	// Jobs 41, 43: a curves session from the intro: steering through every arrow passes it; the
+	// A curves session from the intro: steering through every arrow passes it; the
 	// server counts the session and the results show the sessions left; exit goes back to the
 	// training room.
 	[Fact]
@@ -414,7 +414,7 @@ public class TrainingTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevelName == "trainingRoom", 3f));
 	}
 
-	// Job 43: a hard left tilt leaves tyre marks and the road: the run is lost, nothing is sent.
+	// A hard left tilt leaves tyre marks and the road: the run is lost, nothing is sent.
 	[Fact]
 	public void CurvesLeavingTheRoadLoses()
 	{
@@ -443,7 +443,7 @@ public class TrainingTests : GameTest
 		return m.startingLights.All(l => l.color == Color.green);
 	}
 
-	// Job 44: start on the green and shift at the top of each band: the user's car beats the CPU,
+	// Start on the green and shift at the top of each band: the user's car beats the CPU,
 	// which shifts once per gear.
 	[Fact]
 	public void DragRaceStartedOnGreenAndShiftedAtTheTopIsWon()
@@ -468,7 +468,7 @@ public class TrainingTests : GameTest
 		return true;
 	}
 
-	// Job 41: a pass that the server refuses to count (it no longer holds the started session) ends
+	// A pass that the server refuses to count (it no longer holds the started session) ends
 	// in the hard-error alert, whose button goes back to the main menu.
 	[Fact]
 	public void APassTheServerRefusesEndsInTheHardErrorAlert()
@@ -486,7 +486,7 @@ public class TrainingTests : GameTest
 		Assert.True(RunUntil(() => Application.loadedLevelName == "mainmenu", 3f));
 	}
 
-	// Job 44: pressing start before the green is a jump start; shifting low in the band stalls:
+	// Pressing start before the green is a jump start; shifting low in the band stalls:
 	// both lose (and stop the CPU).
 	[Fact]
 	public void DragRaceJumpStartOrStallLoses()
@@ -517,7 +517,7 @@ public class TrainingTests : GameTest
 		go.SendMessage("OnPress", down);
 	}
 
-	// Job 45: lure the blocking CPU into the barrier car's lane, swerve out at the last moment so
+	// Lure the blocking CPU into the barrier car's lane, swerve out at the last moment so
 	// that it crashes, then pass it with the accelerator held: the finish line is reached and the
 	// session passed.
 	[Fact]
@@ -548,7 +548,7 @@ public class TrainingTests : GameTest
 		Assert.True(RunUntil(() => ServerUser().Driver.Sessions["overtackingAbility"][1] == before + 1, 5f));
 	}
 
-	// Job 45: driving into the CPU's back is a crash: the run is lost, with the crash shown.
+	// Driving into the CPU's back is a crash: the run is lost, with the crash shown.
 	[Fact]
 	public void OvertakingCrashIntoTheCpuLoses()
 	{
@@ -569,7 +569,7 @@ public class TrainingTests : GameTest
 
 	// ---------------------------------------------------------------- the driver's rules
 
-	// Job 112: skills follow the school's caps (a school's own skill reaches 100 at level 20);
+	// Skills follow the school's caps (a school's own skill reaches 100 at level 20);
 	// energy regenerates 100 points in MAX_TIME_REGEN seconds; the recovery price follows the time
 	// to full energy; sessions left and the level's training share.
 	[Fact]
@@ -602,7 +602,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(8f / 12f, d.getNextLevelTrainingPercentage(), 3);
 	}
 
-	// Job 112: copying a driver keeps its energy (regenerated once, not twice) and its sessions;
+	// Copying a driver keeps its energy (regenerated once, not twice) and its sessions;
 	// a copy from another driver (new id) does not animate a level-up, the same driver's new level does.
 	[Fact]
 	public void DriverCopyKeepsEnergyAndAnimatesOnlyItsOwnLevelUp()

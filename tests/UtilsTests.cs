@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Jobs 115, 116: the formatting helpers, the hash of the PlayerPrefs keys and the AES helper.</summary>
+/// <summary>The formatting helpers, the hash of the PlayerPrefs keys and the AES helper.</summary>
 public class UtilsTests
 {
 	[Fact]
