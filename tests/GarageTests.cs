@@ -607,12 +607,12 @@ public class GarageTests : GameTest
 
 		// Cached until resetSkills; a top engine reaches at most MAX_SPEED.
 		float speed = car.getMaxSpeed();
-		car.getEngine().setSkillLevel("power", 20);
+		car.getEngine().setSkillLevel("power", MSkill.MAX_LEVEL);
 		Assert.Equal(speed, car.getMaxSpeed());
 		car.resetSkills();
 		Assert.True(car.getMaxSpeed() > speed);
 		foreach (MQRComponent.CompType t in new[] { MQRComponent.CompType.Chassis, MQRComponent.CompType.Engine, MQRComponent.CompType.Tyres }) {
-			foreach (MSkill s in car.getComponentByType(t).getSkills().Values) s.setLevel(20);
+			foreach (MSkill s in car.getComponentByType(t).getSkills().Values) s.setLevel(MSkill.MAX_LEVEL);
 		}
 		car.resetSkills();
 		Assert.Equal(MQRCar.MAX_SPEED, car.getMaxSpeed());

@@ -720,7 +720,7 @@ public class MainMenuTests : GameTest
 		int[] caps = { 3, 6, 10, 14, 20 };
 		int[] schools = { 1, 2, 3, 3, 4 };
 		int lastCost = 0, lastTime = 0;
-		for (int level = 1; level <= 5; level++) {
+		for (int level = 1; level <= MBuilding.MAX_STRUCTURE_LEVEL; level++) {
 			garage.Level = gym.Level = office.Level = level;
 			Assert.Equal(GameServer.Rules.BuildingCost(level), garage.getUpgradeCost());
 			Assert.Equal(GameServer.Rules.BuildingTime(level), gym.getUpgradeTime());

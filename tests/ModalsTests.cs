@@ -198,7 +198,7 @@ public class ModalsTests : GameTest
 		Assert.Equal("150 pt", mine.pointsLabel.text);
 		Assert.Equal((league.FindIndex(u => u.Id == MUser.getInstance().Id) + 1) + ".", mine.rankLabel.text);
 		Assert.NotNull(GameObject.Find("Angie tutorialClickOnRanking"));
-		Assert.Equal(1, CurrentUserParameters.getInstance().getTutorialStatus(3));
+		Assert.Equal(TutorialStatus.Completed, CurrentUserParameters.getInstance().getTutorialStatus(3));
 		EngineLoop.RunFor(1.1f);
 		Assert.Equal(Utils.formatTimeSeconds(MLeagueManager.getInstance().getTimeToCompleteWorking()), m.getLabel("NextResetTimingLabel").text);
 

@@ -29,8 +29,8 @@ public class TrainingTests : GameTest
 	/// <summary>The tutorials already seen, so the rooms open straight on their content.</summary>
 	static void TutorialsSeen()
 	{
-		CurrentUserParameters.getInstance().setTutorialStatus(0, 1);
-		CurrentUserParameters.getInstance().setTutorialStatus(2, 1);
+		CurrentUserParameters.getInstance().setTutorialStatus(0, TutorialStatus.Completed);
+		CurrentUserParameters.getInstance().setTutorialStatus(2, TutorialStatus.Completed);
 	}
 
 	static void Click(GameObject go)
@@ -85,7 +85,7 @@ public class TrainingTests : GameTest
 		TalentScoutCameraManager cm = (TalentScoutCameraManager)MenuCameraManager.getInstance();
 		Assert.True(RunUntil(() => GameObject.Find("Angie tutorialClickOnTalentScout") != null, 5f));
 		Assert.True(Vector3.Distance(cm.transform.position, cm.StartTargetTransform.position) < 0.01f);
-		Assert.Equal(1, CurrentUserParameters.getInstance().getTutorialStatus(0));
+		Assert.Equal(TutorialStatus.Completed, CurrentUserParameters.getInstance().getTutorialStatus(0));
 		Assert.False(cm.bgSprite.gameObject.activeSelf);
 
 		Click(Ui("BackButton"));
