@@ -171,7 +171,7 @@ public class MainMenuTests : GameTest
 		Assert.Equal(Translate.l("building.garage.description") + " (" + Translate.l("building.level").ToLower() + " 1)", Part("BuildingLabel").GetComponent<UILabel>().text);
 		Assert.True(Part("1BuildingDetailsButton").activeSelf);
 		Assert.True(Part("2BuildingUpgradeButton").activeSelf);
-		Assert.Equal(Utils.formatCurrency((double)MasterBuilder.getInstance().Garage.getUpgradeCost()), Part("2BuildingUpgradeButton/Money/Amount").GetComponent<UILabel>().text);
+		Assert.Equal(Utils.formatCurrency(MasterBuilder.getInstance().Garage.getUpgradeCost()), Part("2BuildingUpgradeButton/Money/Amount").GetComponent<UILabel>().text);
 		Assert.False(Part("3BuildingSkipButton").activeSelf);
 
 		// Another building takes the selection; tapping it again clears it.
@@ -254,7 +254,7 @@ public class MainMenuTests : GameTest
 		EngineLoop.RunFor(2f);
 		Assert.True(g.isWorking());
 		Assert.Equal(1, g.Level);
-		Assert.Equal(Utils.formatCurrency((double)g.getUpgradeSkipCost()), Part("3BuildingSkipButton/Money").GetComponent<UILabel>().text);
+		Assert.Equal(Utils.formatCurrency(g.getUpgradeSkipCost()), Part("3BuildingSkipButton/Money").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -490,9 +490,9 @@ public class MainMenuTests : GameTest
 		EngineLoop.RunFor(0.5f);
 		string counting = text("TopLeftButtonWrapper/CoinsWrapper/Label");
 		Assert.NotEqual(Utils.formatCurrency(40000.0, 0), counting);
-		Assert.NotEqual(Utils.formatCurrency((double)user.Money, 0), counting);
+		Assert.NotEqual(Utils.formatCurrency(user.Money, 0), counting);
 		EngineLoop.RunFor(2f);
-		Assert.Equal(Utils.formatCurrency((double)user.Money, 0), text("TopLeftButtonWrapper/CoinsWrapper/Label"));
+		Assert.Equal(Utils.formatCurrency(user.Money, 0), text("TopLeftButtonWrapper/CoinsWrapper/Label"));
 	}
 
 	[Fact]

@@ -441,7 +441,7 @@ public class ModalsTests : GameTest
 		MBuilding garage = MasterBuilder.getInstance().Garage;
 		ModalManager.showUpgradeBuildingModal(garage);
 		UpgradeModalMain mo = Modal("upgradeBuilding").GetComponent<UpgradeModalMain>();
-		Assert.Equal(Utils.formatCurrency((double)garage.getUpgradeCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
+		Assert.Equal(Utils.formatCurrency(garage.getUpgradeCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
 		Assert.NotNull(mo.getGO("Button").GetComponent<StartUpgradeBuildingButton>());
 		TapClose(mo.GetComponent<ModalWindow>());
 		Assert.Null(ModalManager.getInstance().getLast());
@@ -451,7 +451,7 @@ public class ModalsTests : GameTest
 		ModalManager.showCarRepairModal(false);
 		mo = Modal("confirmRepair").GetComponent<UpgradeModalMain>();
 		Assert.Equal(Utils.formatTimeSeconds(car.getRepairTime()), mo.getLabel("TimingPriceCont/__timeLabel").text);
-		Assert.Equal(Utils.formatCurrency((double)car.getRepairCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
+		Assert.Equal(Utils.formatCurrency(car.getRepairCost(), 0), mo.getLabel("TimingPriceCont/__priceLabel").text);
 		Assert.True(mo.getGO("repairSpritesContent").activeSelf);
 		EngineLoop.Frame();
 		Assert.Null(mo.getGO("Button").GetComponent<StartUpgradeBuildingButton>());

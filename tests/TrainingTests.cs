@@ -112,7 +112,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(Driver.getSkill(MDriver.Skills.curveAbility).ToString("F0"),
 			Ui("CandidatePanel/SkillsContainer/_labelDriverBendsValue").GetComponent<UILabel>().text);
 		Assert.True(Ui("RightWrapper/UpgradeContent").activeSelf);
-		Assert.Equal(Utils.formatCurrency((double)CompDriverParameters.getDriverHiringPrice(tiger.Level), 0),
+		Assert.Equal(Utils.formatCurrency(CompDriverParameters.getDriverHiringPrice(tiger.Level), 0),
 			Ui("RightWrapper/UpgradeContent/StartUpgradeButton/Label").GetComponent<UILabel>().text);
 
 		GameObject dragon = Ui("Schools/Dragon");
@@ -167,7 +167,7 @@ public class TrainingTests : GameTest
 
 		int skip = CompDriverParameters.getDriverHiringSkipPrice();
 		int credits = MUser.getInstance().Credits;
-		Assert.Equal(Utils.formatCurrency((double)skip, 0), Ui("RightWrapper/UpgradingContent/SkipButton/LabelMoney").GetComponent<UILabel>().text);
+		Assert.Equal(Utils.formatCurrency(skip, 0), Ui("RightWrapper/UpgradingContent/SkipButton/LabelMoney").GetComponent<UILabel>().text);
 		Click(Ui("RightWrapper/UpgradingContent/SkipButton"));
 		Assert.True(RunUntil(() => !scout.isWorking(), 5f));
 		Assert.Equal(credits - skip, ServerUser().Credits);
