@@ -43,8 +43,6 @@ public class ClockManager : MonoBehaviour
     private List<EventHandler<ClockCallbackArgs>> secondAddQueue = new List<EventHandler<ClockCallbackArgs>>();
     private List<EventHandler<ClockCallbackArgs>> secondDelQueue = new List<EventHandler<ClockCallbackArgs>>();
 
-    private static Callback qo;
-
     /*********************************************************************************
 	 * SECOND CLOCK
 	 *********************************************************************************/

@@ -13,8 +13,6 @@ public class Init : FinderBaseClass {
 
 	bool newUser;
 	
-	private static Callback qr;
-	private static Callback qs;
     public bool proceedToMenu = false;
     private static Init instance = null;
     public static Init getInstance() {
