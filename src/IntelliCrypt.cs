@@ -30,11 +30,11 @@ public class IntelliCrypt
 		aes.GenerateIV();
 		aes.Key = key;
 		string plainTxt = Encoding.UTF8.GetString(System.Text.Encoding.ASCII.GetBytes(text));
-		byte[] value = EncryptStringToBytes_Aes(aes, plainTxt);
-		byte[] array = new byte[aes.IV.LongLength + value.LongLength];
-		Array.Copy(aes.IV, 0L, array, 0L, aes.IV.LongLength);
-		Array.Copy(value, 0L, array, aes.IV.LongLength, value.LongLength);
-		return Convert.ToBase64String(array);
+		byte[] cipherText = EncryptStringToBytes_Aes(aes, plainTxt);
+		byte[] ivAndCipherText = new byte[aes.IV.LongLength + cipherText.LongLength];
+		Array.Copy(aes.IV, 0L, ivAndCipherText, 0L, aes.IV.LongLength);
+		Array.Copy(cipherText, 0L, ivAndCipherText, aes.IV.LongLength, cipherText.LongLength);
+		return Convert.ToBase64String(ivAndCipherText);
 	}
 
 	public static string decrypt(string cripted)
@@ -52,15 +52,15 @@ public class IntelliCrypt
 		rijndaelManaged.KeySize = 256;
 		rijndaelManaged.GenerateIV();
 		rijndaelManaged.Key = key;
-		long longLength = rijndaelManaged.IV.LongLength;
-		byte[] array = Convert.FromBase64String(cripted);
-		byte[] array2 = new byte[longLength];
-		byte[] array3 = new byte[array.LongLength - longLength];
-		Array.Copy(array, 0L, array2, 0L, longLength);
-		Array.Copy(array, longLength, array3, 0L, array.LongLength - longLength);
-		rijndaelManaged.IV = array2;
-		string text = DecryptStringFromBytes_Aes(rijndaelManaged, array3);
-		return text.Trim(new char[1]);
+		long ivLength = rijndaelManaged.IV.LongLength;
+		byte[] ivAndCipherText = Convert.FromBase64String(cripted);
+		byte[] iv = new byte[ivLength];
+		byte[] cipherText = new byte[ivAndCipherText.LongLength - ivLength];
+		Array.Copy(ivAndCipherText, 0L, iv, 0L, ivLength);
+		Array.Copy(ivAndCipherText, ivLength, cipherText, 0L, ivAndCipherText.LongLength - ivLength);
+		rijndaelManaged.IV = iv;
+		string plainText = DecryptStringFromBytes_Aes(rijndaelManaged, cipherText);
+		return plainText.Trim('\0');
 	}
 
 	public static byte[] EncryptStringToBytes_Aes(RijndaelManaged aesAlg, string plainText)
