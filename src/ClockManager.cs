@@ -200,7 +200,7 @@ public class ClockManager : MonoBehaviour
                                 {
                                     synchronizing = false;
                                     GUIDataManager.getInstance().refreshUserData();
-                                    GUIDataManager.getInstance().refresUserTP();
+                                    GUIDataManager.getInstance().refreshUserTP();
                                     GUIDataManager.getInstance().refreshGarageData();
                                     GUIDataManager.getInstance().refreshDriverData();
                                     ChallengeHistoryButton.RefreshReceivedNotifications();

@@ -557,7 +557,7 @@ public class ComponentModalMain : ModalContentBase
 							CurrentUserParameters.getInstance().saveCurrentUser();
 							if (GUIDataManager.getInstance () != null) {
 								GUIDataManager.getInstance ().refreshUserData ();
-								GUIDataManager.getInstance ().refresUserTP ();
+								GUIDataManager.getInstance ().refreshUserTP ();
 							}
 							ChiefMechanic.getInstance().getMechanicByType(componentType).skipWorking();
 

@@ -306,7 +306,7 @@ public class GUIDataManager:FinderBaseClass {
     /// <summary>
     /// Looks the button up twice. The first lookup returns null when the button is absent.
     /// </summary>
-    public GUIDataManager refresUserTP() {
+    public GUIDataManager refreshUserTP() {
         if (getGO("BottomRightButtonWrapper/RankingsButton") != null) {
             getGO("BottomRightButtonWrapper/RankingsButton").GetComponent<RankingsButton>().refreshRanking();
         }

@@ -228,7 +228,7 @@ public class TalentScoutManager : MonoBehaviour {
 						MTalentScout.getInstance().skipWorking();
 
 						if (GUIDataManager.getInstance() != null) {
-							GUIDataManager.getInstance().refresUserTP();
+							GUIDataManager.getInstance().refreshUserTP();
 						}
 
 						//refresh labels on buttons

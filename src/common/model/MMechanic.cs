@@ -57,7 +57,7 @@ namespace common.model {
 						MUser.getInstance().copyFrom(obj,true);
 						CurrentUserParameters.getInstance().saveCurrentUser();
 						if(GUIDataManager.getInstance()!=null)
-							GUIDataManager.getInstance().refresUserTP();
+							GUIDataManager.getInstance().refreshUserTP();
 					}
 				},null);
 			}
