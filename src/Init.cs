@@ -22,7 +22,7 @@ public class Init : FinderBaseClass {
 	void Awake() {
         instance = this;
         // Registers JSON extensions in Awake, before Start makes any server calls.
-        JsonExtend.AddExtentds();
+        JsonExtend.AddExtensions();
 
         CurrentUserParameters.lastLevelSelected = MapSelectionButton.maps.europe;
     }

@@ -12,7 +12,7 @@ public static class JsonExtend
 	/// <summary>
 	/// Registers the importers and exporters; later calls do nothing.
 	/// </summary>
-	public static void AddExtentds()
+	public static void AddExtensions()
 	{
 		if( added )
 			return;

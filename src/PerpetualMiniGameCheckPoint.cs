@@ -118,7 +118,7 @@ public class PerpetualMiniGameCheckPoint : MonoBehaviour
 		addCheckPoint(gameName, this);
 		if (multPrefab == null) 
 			multPrefab = (GameObject)Resources.Load("MulTMP");
-		JsonExtend.AddExtentds ();
+		JsonExtend.AddExtensions ();
 	}
 	
 	void OnDestroy () {
