@@ -10,7 +10,7 @@ public class NotificationPlugin : MonoBehaviour
 	
 	private FinderBaseClass finder;
 	public GameObject not;
-	private static AndroidJavaClass pluginTutorialActivityJavaClass = null;
+	private static AndroidJavaClass notificationJavaClass = null;
 	private string type;
 	private string title;
 	private string message;
@@ -33,16 +33,16 @@ public class NotificationPlugin : MonoBehaviour
 	void Start () {
 		if (!ignoreClass) {
 			AndroidJNI.AttachCurrentThread();
-			pluginTutorialActivityJavaClass = new AndroidJavaClass ("com.fenlanix.mygpteam.turbo.Notification");
+			notificationJavaClass = new AndroidJavaClass ("com.fenlanix.mygpteam.turbo.Notification");
 			
 			// A device whose id is already in the user's list only needs the service started;
 			// otherwise it registers first.
 			if (!common.model.MUser.getInstance ().DevicesIds.Contains (SystemInfo.deviceUniqueIdentifier)) {
-				pluginTutorialActivityJavaClass.CallStatic ("register");
+				notificationJavaClass.CallStatic ("register");
 				if (Client.debug)
 					Debug.LogWarning ("Avvio Notification Plugin Register");
 			} else if (!serviceStarted) {
-				pluginTutorialActivityJavaClass.CallStatic ("startService");
+				notificationJavaClass.CallStatic ("startService");
 				// Static, so the service is started at most once per process even when this object
 				// is recreated on scene reloads.
 				serviceStarted = true;
@@ -111,8 +111,8 @@ public class NotificationPlugin : MonoBehaviour
 	/// null reference.
 	/// </summary>
 	public static void showMessageUnread(){
-		pluginTutorialActivityJavaClass.CallStatic ("getAndShowMessageUnread");
-		pluginTutorialActivityJavaClass.CallStatic ("destroyLastNotification");
+		notificationJavaClass.CallStatic ("getAndShowMessageUnread");
+		notificationJavaClass.CallStatic ("destroyLastNotification");
 	}
 	
 	public void showNotificationAngie () {
@@ -123,7 +123,7 @@ public class NotificationPlugin : MonoBehaviour
 		obj.transform.localPosition = new Vector3 (obj.transform.localPosition.x, obj.transform.localPosition.y, 0);
 		obj.transform.localScale = new Vector3 (0.8f, 0.8f, 0.8f);
 		obj.GetComponentInChildren<TutorialEvent> ().setTutorialLabel (message + "\n");
-		pluginTutorialActivityJavaClass.CallStatic ("destroyMessage");
+		notificationJavaClass.CallStatic ("destroyMessage");
 	}
 
 	public void addChallengeNotifications() {
