@@ -161,7 +161,7 @@ public class Client
 		}
 
 		//returns a UITexture with image loaded
-		public UITexture setUITextureFromFile (UITexture text, string fileName, int width, int height)
+		public UITexture setUITextureFromFile (UITexture uiTexture, string fileName, int width, int height)
 		{
 
 				// A missing file leaves the given UITexture unchanged and returns it as is.
@@ -172,10 +172,10 @@ public class Client
 						// texture to the stored image.
 						Texture2D texture = new Texture2D (width, height);
 						texture.LoadImage (readBinary);
-						text.mainTexture = texture;
+						uiTexture.mainTexture = texture;
 			
 				}
-				return text;
+				return uiTexture;
 		}
 
 		/***************************************************************************
