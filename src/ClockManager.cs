@@ -43,8 +43,6 @@ public class ClockManager : MonoBehaviour
     private List<EventHandler<ClockCallbackArgs>> secondAddQueue = new List<EventHandler<ClockCallbackArgs>>();
     private List<EventHandler<ClockCallbackArgs>> secondDelQueue = new List<EventHandler<ClockCallbackArgs>>();
 
-    private static Callback qo;
-
     /*********************************************************************************
 	 * SECOND CLOCK
 	 *********************************************************************************/
@@ -202,7 +200,7 @@ public class ClockManager : MonoBehaviour
                                 {
                                     synchronizing = false;
                                     GUIDataManager.getInstance().refreshUserData();
-                                    GUIDataManager.getInstance().refresUserTP();
+                                    GUIDataManager.getInstance().refreshUserTP();
                                     GUIDataManager.getInstance().refreshGarageData();
                                     GUIDataManager.getInstance().refreshDriverData();
                                     ChallengeHistoryButton.RefreshReceivedNotifications();

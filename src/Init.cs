@@ -13,8 +13,6 @@ public class Init : FinderBaseClass {
 
 	bool newUser;
 	
-	private static Callback qr;
-	private static Callback qs;
     public bool proceedToMenu = false;
     private static Init instance = null;
     public static Init getInstance() {
@@ -24,7 +22,7 @@ public class Init : FinderBaseClass {
 	void Awake() {
         instance = this;
         // Registers JSON extensions in Awake, before Start makes any server calls.
-        JsonExtend.AddExtentds();
+        JsonExtend.AddExtensions();
 
         CurrentUserParameters.lastLevelSelected = MapSelectionButton.maps.europe;
     }
