@@ -223,7 +223,7 @@ public class ComponentModalMain : ModalContentBase
 
 		refreshCarProgressBar ();
 
-		getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency ((double)selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
+		getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency (selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
 
 		refreshAreas ();
 
@@ -342,7 +342,7 @@ public class ComponentModalMain : ModalContentBase
 			// Each refresh returns this, so the chain redraws the skill bar, then the upgrade
 			// area, then the car totals, in that order.
 			refreshProgressBar (skillName, skillContainer).refreshUpgradeArea ().refreshCarProgressBar ();				
-			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency ((double)selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
+			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency (selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
 		}
 		
 
@@ -788,7 +788,7 @@ public class ComponentModalMain : ModalContentBase
 
 		// The skip cost is read from the field car, while the bar below uses the local lookup of
 		// the current car.
-		getLabel("StaminaCont/SkipButton/LabelMoney").text = Utils.formatCurrency((double)this.currentCar.getRepairSkipCost(), 0);
+		getLabel("StaminaCont/SkipButton/LabelMoney").text = Utils.formatCurrency(this.currentCar.getRepairSkipCost(), 0);
 		getProgress("StaminaCont/EnergyProgressBar").value = currentCar.getConditionPerc ();
 
 		return this;
@@ -807,7 +807,7 @@ public class ComponentModalMain : ModalContentBase
 		}
 
 		getLabel("StaminaCont/LabelRepair").text = Translate.l("component.repair");
-		getLabel("StaminaCont/Button/LabelMoney").text = Utils.formatCurrency((double)currentCar.getRepairCost(), 0);
+		getLabel("StaminaCont/Button/LabelMoney").text = Utils.formatCurrency(currentCar.getRepairCost(), 0);
 		getGO("StaminaCont/SkipButton").SetActive (false);
 		getGO("StaminaCont/EnergyProgressBar/timing").SetActive (false);
 
@@ -828,7 +828,7 @@ public class ComponentModalMain : ModalContentBase
 		getGO("UpgradingContent").SetActive(true);
 
 	    getLabel("UpgradingContent/Label").text = Utils.formatTimeSeconds(mechanic.getTimeToCompleteWorking());
-		getLabel("UpgradingContent/SkipButton/LabelMoney").text = Utils.formatCurrency((double)selectedPossibleComponent.getUpgradeSkipCost(), 0);		
+		getLabel("UpgradingContent/SkipButton/LabelMoney").text = Utils.formatCurrency(selectedPossibleComponent.getUpgradeSkipCost(), 0);		
 		// The mechanic reports 0–100, while the loader expects 0–1.
 		getRoundedLoader("UpgradingContent/AlreRoLoader").setProgress( mechanic.getWorkingPercentage () / 100f);
 
@@ -864,10 +864,10 @@ public class ComponentModalMain : ModalContentBase
 			if (sameComponent)
             			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency (0, 0);
 			else
-            			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency ((double)selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
+            			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency (selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
 		} else {
 			getGO ("UpgradeContent/Button").GetComponent<CustomButton>().disabled = false;
-			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency ((double)selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
+			getLabel ("UpgradeContent/Button/LabelMoney").text = Utils.formatCurrency (selectedPossibleComponent.getUpgradeCost(selectedComponent), 0);
 		}
 
 		getGO("UpgradeContent").SetActive(true);

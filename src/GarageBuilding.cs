@@ -61,13 +61,13 @@ public class GarageBuilding : Building
 
 	protected override void buildingButtonsWorkerWorking() {
 		MGarage w = MasterBuilder.getInstance().Garage;
-		skipButton.amount.text = Utils.formatCurrency((double)w.getUpgradeSkipCost());
+		skipButton.amount.text = Utils.formatCurrency(w.getUpgradeSkipCost());
 	}
 
 	protected override void buildingButtonsWorkerFinish() {
 		MGarage w = MasterBuilder.getInstance().Garage;
 		
-		upgradeButton.amount.text = Utils.formatCurrency((double)w.getUpgradeCost());
+		upgradeButton.amount.text = Utils.formatCurrency(w.getUpgradeCost());
 		
 		// Update BUTTONS
 		upgradeButton.gameObject.SetActive(w.Level < w.getMaxLevel());
@@ -97,7 +97,7 @@ public class GarageBuilding : Building
 		if(! (w.Level >= w.getMaxLevel())) {
 			upgradeButton.gameObject.SetActive(true);
 			upgradeButton.label.text = Translate.l("building.button.upgrade");
-			upgradeButton.amount.text = Utils.formatCurrency((double)w.getUpgradeCost());
+			upgradeButton.amount.text = Utils.formatCurrency(w.getUpgradeCost());
 			upgradeButton.image.spriteName = "upgrade_building";
 			upgradeButton.onClickCallback = delegate() {
 				openUpgradeModal();
@@ -109,7 +109,7 @@ public class GarageBuilding : Building
 		// Building Skip Button
 		skipButton.gameObject.SetActive(false);
 		skipButton.label.text = Translate.l("component.skip");
-		skipButton.amount.text = Utils.formatCurrency((double)w.getUpgradeSkipCost());
+		skipButton.amount.text = Utils.formatCurrency(w.getUpgradeSkipCost());
 		skipButton.onClickCallback = delegate(){	
 			skipWorking();
 		};

@@ -167,7 +167,7 @@ public class ProgressNotification : FinderBaseClass
 			//register to the first working, is always the first in the list;
 			for( int i = 0; i < workers.Count; i++ )
 			{
-				checkWorking = ( MWorker ) workers[i];
+				checkWorking = workers[i];
 				// A new worker becomes first only if no listed worker finishes sooner. With an
 				// empty list it is always first.
 				if( w.getTimeToCompleteWorking() > checkWorking.getTimeToCompleteWorking() )

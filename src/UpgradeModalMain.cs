@@ -60,7 +60,7 @@ public class UpgradeModalMain : FinderBaseClass
 	public void initContent()
 	{
 		this.getLabel("TimingPriceCont/__timeLabel").text = Utils.formatTimeSeconds(this.time);
-		this.getLabel("TimingPriceCont/__priceLabel").text = Utils.formatCurrency((double)this.TurboDollar, 0);
+		this.getLabel("TimingPriceCont/__priceLabel").text = Utils.formatCurrency(this.TurboDollar, 0);
 		string logoSprite = string.Empty;
 		string buttonText = Translate.l("component.upgrade");
 		Texture2D characterTexture = null;
