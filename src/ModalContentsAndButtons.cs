@@ -13,7 +13,6 @@ public class ConfirmUpgradeComponentButton : MonoBehaviour
     {
         SoundManager.playFX(soundFX.buttonStandard, false, false);
         CustomButton button = base.gameObject.GetComponent<CustomButton>();
-        bool flag = ChiefMechanic.getInstance().getHandyman().isRepairing();
         MQRComponent currentComponentByType = ChiefMechanic.getInstance().getComponentByType(this.type);
         MQRComponent possibleComponentByType = ChiefMechanic.getInstance().getPossibleComponentByType(this.type);
         // Upgrading is refused when the button is disabled or the possible component equals the
@@ -54,7 +53,7 @@ public class StartUpgradeModalButton : MonoBehaviour
       SoundManager.playFX(soundFX.buttonSpecial, false, false);
       // A null main is passed as false, so the start works from buttons outside the component
       // modal too.
-      ComponentModalMain.StartUpgradingComponent(this.type, (this.main!=null)?true:false);
+      ComponentModalMain.StartUpgradingComponent(this.type, this.main != null);
       if (this.modal != null)
       {
          this.modal.close();
@@ -72,9 +71,9 @@ public class ConfirmRepairComponentButton : MonoBehaviour
    {
       SoundManager.playFX(soundFX.buttonStandard, false, false);
         CustomButton button = base.gameObject.GetComponent<CustomButton>();
-      bool flag = ChiefMechanic.getInstance().getMechanicByType(this.type).isUpgrading();
+      bool isUpgrading = ChiefMechanic.getInstance().getMechanicByType(this.type).isUpgrading();
       // Repair is blocked only when both hold: an upgrade is running and the button is disabled.
-      if (flag && button.disabled)
+      if (isUpgrading && button.disabled)
       {
             Debug.Log("minimodal: non puoi riparare mentre \"upgradi\"! skippa l'upgrade!");
       }
@@ -108,7 +107,7 @@ public class StartRepairModalButton : MonoBehaviour
    {
       SoundManager.playFX(soundFX.buttonSpecial, false, false);
       // Same rule as the upgrade start: whether main is set decides the flag passed on.
-      ComponentModalMain.StartRepairCar((this.main != null) ? true : false);
+      ComponentModalMain.StartRepairCar(this.main != null);
       if (this.modal != null)
       {
          this.modal.close();
