@@ -240,11 +240,11 @@ public class InviteFriendsModal : ModalContentBase
         Utils.DestroyAllChild(challengeList.transform);
       for (int i = 0; i < fbids.Length; i++)
       {
-         GameObject gameObject = NGUITools.AddChild(this.challengeList.gameObject, this.userlinePrefab);
-         gameObject.name = "ROW" + i;
-         FinderBaseClass component = gameObject.GetComponent<FinderBaseClass>();
-         component.getLabel("UserName").text = names[i];
-         this.setFBTexture(component.getTexture("UserTexture"), string.Empty + fbids[i]);
+         GameObject row = NGUITools.AddChild(this.challengeList.gameObject, this.userlinePrefab);
+         row.name = "ROW" + i;
+         FinderBaseClass rowFinder = row.GetComponent<FinderBaseClass>();
+         rowFinder.getLabel("UserName").text = names[i];
+         this.setFBTexture(rowFinder.getTexture("UserTexture"), string.Empty + fbids[i]);
       }
       // With no friends there is nothing to lay out or collide with, so both steps are skipped.
       if (fbids.Length > 0)
@@ -333,39 +333,39 @@ public class MiniModal : FinderBaseClass
         this.getGO("Buttons/SimpleButton").SetActive(false);
         this.getGO("Buttons/CurrencyButton").SetActive(false);
 
-        UnityEngine.GameObject gameObject = null;
+        UnityEngine.GameObject button = null;
        switch (this.buttonType)
         {
        case MiniModal.MiniModalButtonType.simple:
          {
-             gameObject = this.getGO("Buttons/SimpleButton");
+             button = this.getGO("Buttons/SimpleButton");
              break;
          }
        case MiniModal.MiniModalButtonType.credits:
          {
-             gameObject = this.getGO("Buttons/CurrencyButton");
+             button = this.getGO("Buttons/CurrencyButton");
              break;
          }
        // Credits and tdollars share one button; they differ only in the currency sprite set
        // further down.
        case MiniModal.MiniModalButtonType.tdollars:
          {
-             gameObject = this.getGO("Buttons/CurrencyButton");
+             button = this.getGO("Buttons/CurrencyButton");
              break;
          }
         }
 
         // Removing any earlier click script keeps a re-run of init from stacking handlers on the
         // same button.
-        UnityEngine.Object.Destroy(gameObject.GetComponent<MiniModalButtonScript>());
+        UnityEngine.Object.Destroy(button.GetComponent<MiniModalButtonScript>());
 
         // Without a click callback the button stays hidden, since its script would have nothing to
         // invoke.
         if (this.click != null) {
-            gameObject.AddComponent<MiniModalButtonScript>().click = this.click;
-            gameObject.SetActive(true);
+            button.AddComponent<MiniModalButtonScript>().click = this.click;
+            button.SetActive(true);
         } else {
-            gameObject.SetActive(false);
+            button.SetActive(false);
         }
 
         switch (this.buttonType)

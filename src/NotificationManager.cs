@@ -52,12 +52,12 @@ public class NotificationManager : MonoBehaviour
 			// The tooltip is hidden only when a new counter is created, matching the single
 			// enableTooltip call in delCompleteNotification.
 			this.disableTooltip(g);
-			GameObject gameObject = NGUITools.AddChild(base.gameObject, this.CompleteNotificationPrefab);
-			UIFollowTarget component = gameObject.GetComponent<UIFollowTarget>();
+			GameObject badge = NGUITools.AddChild(base.gameObject, this.CompleteNotificationPrefab);
+			UIFollowTarget component = badge.GetComponent<UIFollowTarget>();
 			component.gameCamera = this.GameCamera;
 			component.uiCamera = this.uiCamera;
 			component.target = target;
-			completeNotification = gameObject.GetComponent<CompleteNotification>();
+			completeNotification = badge.GetComponent<CompleteNotification>();
 			this.completeNotifications.Add(id, completeNotification);
 			// addMessage already animates, so creation punches twice.
 			completeNotification.setId(id).setTarget(target).setTooltip(g).addMessage(w, message).animate();
@@ -107,13 +107,13 @@ public class NotificationManager : MonoBehaviour
 	{
 		if (!this.HUDTextHash.ContainsKey(id))
 		{
-			GameObject gameObject = NGUITools.AddChild(MyGPTHUDRoot.go, this.HUDprefab);
-			UIFollowTarget uifollowTarget = gameObject.AddComponent<UIFollowTarget>();
+			GameObject hudText = NGUITools.AddChild(MyGPTHUDRoot.go, this.HUDprefab);
+			UIFollowTarget uifollowTarget = hudText.AddComponent<UIFollowTarget>();
 			uifollowTarget.gameCamera = this.GameCamera;
 			uifollowTarget.uiCamera = this.uiCamera;
 			uifollowTarget.target = target;
-			this.HUDTextHash.Add(id, gameObject);
-			return gameObject;
+			this.HUDTextHash.Add(id, hudText);
+			return hudText;
 		}
 		return this.HUDTextHash[id];
 	}
@@ -125,12 +125,12 @@ public class NotificationManager : MonoBehaviour
 		if (!this.progressNotifications.ContainsKey(id))
 		{
 			this.disableTooltip(g);
-			GameObject gameObject = NGUITools.AddChild(base.gameObject, this.ProgressNotificationPrefab);
-			UIFollowTarget component = gameObject.GetComponent<UIFollowTarget>();
+			GameObject badge = NGUITools.AddChild(base.gameObject, this.ProgressNotificationPrefab);
+			UIFollowTarget component = badge.GetComponent<UIFollowTarget>();
 			component.gameCamera = this.GameCamera;
 			component.uiCamera = this.uiCamera;
 			component.target = target;
-			progressNotification = gameObject.GetComponent<ProgressNotification>();
+			progressNotification = badge.GetComponent<ProgressNotification>();
 			this.progressNotifications.Add(id, progressNotification);
 			progressNotification.setId(id).setTooltip(g).addWorker(w);
 		}
