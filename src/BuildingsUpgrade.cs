@@ -101,8 +101,8 @@ public class BuildingsUpgrade : FinderBaseClass
 			}
 			// Resource paths are the base string followed by the level, for example a base ending
 			// in "lv" at level 3 gives "...lv3".
-			GameObject gg = (GameObject)Resources.Load (modelBaseString + level);
-			model = (GameObject)Instantiate (gg, buildingTransform.position, buildingTransform.rotation);
+			GameObject prefab = (GameObject)Resources.Load (modelBaseString + level);
+			model = (GameObject)Instantiate (prefab, buildingTransform.position, buildingTransform.rotation);
 			model.transform.parent = transform;
 			model.renderer.lightmapIndex = lightMapCount + lightMapBuildingIndex;
 			basePlane.renderer.lightmapIndex = lightMapCount + lightMapPlaneIndex;
@@ -110,14 +110,14 @@ public class BuildingsUpgrade : FinderBaseClass
 
 			//beware: order is important, we need to change the lightmapindex first
 			LightmapData[] ld = LightmapSettings.lightmaps;
-			LightmapData ld1 = new LightmapData ();
-			LightmapData ld2 = new LightmapData ();
-			ld1.lightmapFar = (Texture2D)Resources.Load (lightMapPlaneBaseString + level);
-			ld2.lightmapFar = (Texture2D)Resources.Load (lightMapBuildingBaseString + level);
+			LightmapData planeLightmap = new LightmapData ();
+			LightmapData buildingLightmap = new LightmapData ();
+			planeLightmap.lightmapFar = (Texture2D)Resources.Load (lightMapPlaneBaseString + level);
+			buildingLightmap.lightmapFar = (Texture2D)Resources.Load (lightMapBuildingBaseString + level);
 			// lightMapBuildingIndex and lightMapPlaneIndex must lie within 0 to 5, or the write
 			// lands outside the appended slots or outside the array.
-			ld.SetValue (ld2, lightMapCount + lightMapBuildingIndex);
-			ld.SetValue (ld1, lightMapCount + lightMapPlaneIndex);
+			ld.SetValue (buildingLightmap, lightMapCount + lightMapBuildingIndex);
+			ld.SetValue (planeLightmap, lightMapCount + lightMapPlaneIndex);
 			// The array has to be assigned back, because changing the copy returned from
 			// LightmapSettings does not change the settings.
 			LightmapSettings.lightmaps = ld;
