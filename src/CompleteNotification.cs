@@ -41,12 +41,12 @@ public class CompleteNotification : FinderBaseClass
 		SoundManager.playFX(soundFX.completeNotificationClick, false, false);
 		// The click is assumed to happen only while a message is queued; index 0 on an empty list
 		// throws.
-		MWorker key = this.messages[0].Key;
-		string value = this.messages[0].Value;
-		NotificationManager.getInstance().addHUDTextStandard(this.id, this.target, value, 1f);
+		MWorker worker = this.messages[0].Key;
+		string message = this.messages[0].Value;
+		NotificationManager.getInstance().addHUDTextStandard(this.id, this.target, message, 1f);
 		// The worker alert is removed and saved so the message does not come back after reload.
-		key.Alerts.Remove(value);
-		key.saveData();
+		worker.Alerts.Remove(message);
+		worker.saveData();
 		this.messages.RemoveAt(0);
 		this.numOfMessages = this.messages.Count;
 		this.refreshCount();

@@ -71,8 +71,8 @@ public class GateBuilding : Building {
 		} else {
 			// The race mode modal is instantiated once and reused on later clicks.
 			if ( modalContent == null ) {
-				GameObject modal = (GameObject)Resources.Load("Modals/GameModeModal");
-				modalContent = NGUITools.AddChild(ModalManager.getInstance().transform.FindChild("ModalContentWrapper").gameObject,modal);
+				GameObject modalPrefab = (GameObject)Resources.Load("Modals/GameModeModal");
+				modalContent = NGUITools.AddChild(ModalManager.getInstance().transform.FindChild("ModalContentWrapper").gameObject,modalPrefab);
 			}
 			GameObject go = ModalManager.getInstance().openModal("gate", 
 			                                                     Translate.l("modal.race.title"),

@@ -223,8 +223,8 @@ public class LiveryManager : MonoBehaviour {
             if (Mathf.Abs(xPos) < 1.1f) {
                 outOfPlace = false;
 
-                int aux = int.Parse(liveryButtons[2].name);
-                PreviewLivery(aux);
+                int centredPos = int.Parse(liveryButtons[2].name);
+                PreviewLivery(centredPos);
                 ChangeRightPanel();
                 NGUITools.AddWidgetCollider(grid);
             }
