@@ -169,7 +169,7 @@ public class GarageComponentEle : Building {
 		detailsButton.gameObject.SetActive(true);
 		detailsButton.label.text = Translate.l("component.detail");
 		detailsButton.image.spriteName = "details-icon";
-		detailsButton.onClickCallback = () => {openDetailsModal();};;
+		detailsButton.onClickCallback = () => {openDetailsModal();};
 		if ( currentComp.getLevel() < currentComp.getMaxLevel() ) {
 			string upgradeImageName = "upgrade_building";
 			switch(currentComp.getType()){
@@ -189,16 +189,16 @@ public class GarageComponentEle : Building {
 			upgradeButton.label.text = Translate.l("component.upgrade");
 			upgradeButton.amount.text = Utils.formatCurrency(possibleComp.getUpgradeCost(currentComp),0);
 			upgradeButton.image.spriteName = upgradeImageName;
-			upgradeButton.onClickCallback = () => {openUpgradeModal();};;
+			upgradeButton.onClickCallback = () => {openUpgradeModal();};
 
 		} else {
 			upgradeButton.gameObject.SetActive(false);
 		}
 
 		skipButton.gameObject.SetActive(false);
-		skipButton.label.text = Translate.l("component.skip");;
+		skipButton.label.text = Translate.l("component.skip");
 		skipButton.amount.text = Utils.formatCurrency(currentComp.getUpgradeSkipCost(),0);
-		skipButton.onClickCallback = () => {skipWorking();};;
+		skipButton.onClickCallback = () => {skipWorking();};
 		if ( mech.isWorking() ) {
 			upgradeButton.gameObject.SetActive(false);
 			skipButton.gameObject.SetActive(true);

@@ -96,7 +96,7 @@ public class LiveryManager : MonoBehaviour {
     }
 
     private void ShowButtons() {
-        liveries = new MCarLivery[availableLiveries.Length]; ;
+        liveries = new MCarLivery[availableLiveries.Length];
  
         // Searches availableLiveries. liveries was just reallocated with the same length, so the
         // loop bound matches.
