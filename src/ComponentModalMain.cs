@@ -295,27 +295,27 @@ public class ComponentModalMain : ModalContentBase
 
 			// Stepping starts from the planned level, not the current one, so repeated clicks
 			// build on earlier plus or minus presses.
-			int tempCurrent = possibleSkill.Level;
+			int plannedLevel = possibleSkill.Level;
 
 			if (action.Equals ("plus")) {
-				tempCurrent++;
+				plannedLevel++;
 				// Clamped so the planned level never goes above the skill's maximum; a plus at the
 				// cap leaves the level unchanged.
-				if (tempCurrent >= possibleSkill.getMaxLevel ()) {
-					tempCurrent = possibleSkill.getMaxLevel ();
+				if (plannedLevel >= possibleSkill.getMaxLevel ()) {
+					plannedLevel = possibleSkill.getMaxLevel ();
 				}
 			} else if (action.Equals ("minus")) {
-				tempCurrent--;
+				plannedLevel--;
 				// Minus cannot go below the level the current car already has, so a plan can never
 				// be a downgrade. Example: current 3, planned 4, minus twice gives 3 both times.
-				if (tempCurrent <= currentSkill.Level) {
-					tempCurrent = currentSkill.Level;				
+				if (plannedLevel <= currentSkill.Level) {
+					plannedLevel = currentSkill.Level;				
 				}
 			} else
 				return this;
 
 
-			possibleSkill.setLevel (tempCurrent);
+			possibleSkill.setLevel (plannedLevel);
 			// Skills are recomputed after the level change so the planned component's level and
 			// cost below reflect it.
 			possibleCar.resetSkills ();
