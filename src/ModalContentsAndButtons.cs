@@ -13,7 +13,6 @@ public class ConfirmUpgradeComponentButton : MonoBehaviour
     {
         SoundManager.playFX(soundFX.buttonStandard, false, false);
         CustomButton button = base.gameObject.GetComponent<CustomButton>();
-        bool flag = ChiefMechanic.getInstance().getHandyman().isRepairing();
         MQRComponent currentComponentByType = ChiefMechanic.getInstance().getComponentByType(this.type);
         MQRComponent possibleComponentByType = ChiefMechanic.getInstance().getPossibleComponentByType(this.type);
         // Upgrading is refused when the button is disabled or the possible component equals the
@@ -54,7 +53,7 @@ public class StartUpgradeModalButton : MonoBehaviour
       SoundManager.playFX(soundFX.buttonSpecial, false, false);
       // A null main is passed as false, so the start works from buttons outside the component
       // modal too.
-      ComponentModalMain.StartUpgradingComponent(this.type, (this.main!=null)?true:false);
+      ComponentModalMain.StartUpgradingComponent(this.type, this.main != null);
       if (this.modal != null)
       {
          this.modal.close();
@@ -72,9 +71,9 @@ public class ConfirmRepairComponentButton : MonoBehaviour
    {
       SoundManager.playFX(soundFX.buttonStandard, false, false);
         CustomButton button = base.gameObject.GetComponent<CustomButton>();
-      bool flag = ChiefMechanic.getInstance().getMechanicByType(this.type).isUpgrading();
+      bool isUpgrading = ChiefMechanic.getInstance().getMechanicByType(this.type).isUpgrading();
       // Repair is blocked only when both hold: an upgrade is running and the button is disabled.
-      if (flag && button.disabled)
+      if (isUpgrading && button.disabled)
       {
             Debug.Log("minimodal: non puoi riparare mentre \"upgradi\"! skippa l'upgrade!");
       }
@@ -108,7 +107,7 @@ public class StartRepairModalButton : MonoBehaviour
    {
       SoundManager.playFX(soundFX.buttonSpecial, false, false);
       // Same rule as the upgrade start: whether main is set decides the flag passed on.
-      ComponentModalMain.StartRepairCar((this.main != null) ? true : false);
+      ComponentModalMain.StartRepairCar(this.main != null);
       if (this.modal != null)
       {
          this.modal.close();
@@ -241,11 +240,11 @@ public class InviteFriendsModal : ModalContentBase
         Utils.DestroyAllChild(challengeList.transform);
       for (int i = 0; i < fbids.Length; i++)
       {
-         GameObject gameObject = NGUITools.AddChild(this.challengeList.gameObject, this.userlinePrefab);
-         gameObject.name = "ROW" + i;
-         FinderBaseClass component = gameObject.GetComponent<FinderBaseClass>();
-         component.getLabel("UserName").text = names[i];
-         this.setFBTexture(component.getTexture("UserTexture"), string.Empty + fbids[i]);
+         GameObject row = NGUITools.AddChild(this.challengeList.gameObject, this.userlinePrefab);
+         row.name = "ROW" + i;
+         FinderBaseClass rowFinder = row.GetComponent<FinderBaseClass>();
+         rowFinder.getLabel("UserName").text = names[i];
+         this.setFBTexture(rowFinder.getTexture("UserTexture"), string.Empty + fbids[i]);
       }
       // With no friends there is nothing to lay out or collide with, so both steps are skipped.
       if (fbids.Length > 0)
@@ -334,39 +333,39 @@ public class MiniModal : FinderBaseClass
         this.getGO("Buttons/SimpleButton").SetActive(false);
         this.getGO("Buttons/CurrencyButton").SetActive(false);
 
-        UnityEngine.GameObject gameObject = null;
+        UnityEngine.GameObject button = null;
        switch (this.buttonType)
         {
        case MiniModal.MiniModalButtonType.simple:
          {
-             gameObject = this.getGO("Buttons/SimpleButton");
+             button = this.getGO("Buttons/SimpleButton");
              break;
          }
        case MiniModal.MiniModalButtonType.credits:
          {
-             gameObject = this.getGO("Buttons/CurrencyButton");
+             button = this.getGO("Buttons/CurrencyButton");
              break;
          }
        // Credits and tdollars share one button; they differ only in the currency sprite set
        // further down.
        case MiniModal.MiniModalButtonType.tdollars:
          {
-             gameObject = this.getGO("Buttons/CurrencyButton");
+             button = this.getGO("Buttons/CurrencyButton");
              break;
          }
         }
 
         // Removing any earlier click script keeps a re-run of init from stacking handlers on the
         // same button.
-        UnityEngine.Object.Destroy(gameObject.GetComponent<MiniModalButtonScript>());
+        UnityEngine.Object.Destroy(button.GetComponent<MiniModalButtonScript>());
 
         // Without a click callback the button stays hidden, since its script would have nothing to
         // invoke.
         if (this.click != null) {
-            gameObject.AddComponent<MiniModalButtonScript>().click = this.click;
-            gameObject.SetActive(true);
+            button.AddComponent<MiniModalButtonScript>().click = this.click;
+            button.SetActive(true);
         } else {
-            gameObject.SetActive(false);
+            button.SetActive(false);
         }
 
         switch (this.buttonType)
