@@ -83,7 +83,7 @@ public class UserModal : ModalContentBase
 		if (!this.settedFBProfileImg)
 		{
 			this.settedFBProfileImg = true;
-			Client.getInstance().setUITextureFromFile(this.getTexture("UserImage"), UserModal.FBProfileImgFileName, 200, 200);
+			Client.getInstance().setUITextureFromFile(this.getTexture("UserImage"), UserModal.FBProfileImgFileName, UserModal.FBProfileImgWidth, UserModal.FBProfileImgHeight);
 		}
 	}
 
@@ -224,9 +224,9 @@ public class UserModal : ModalContentBase
 			"id,name,email,gender,locale,likes.target_id(",
 			"YOUR_FACEBOOK_PAGE_ID",
 			"),picture.width(",
-			200,
+			UserModal.FBProfileImgWidth,
 			").height(",
-			200,
+			UserModal.FBProfileImgHeight,
 			").type(square)"
 		}));
 		this.startLoading();
