@@ -175,7 +175,7 @@ public class UserModal : ModalContentBase
 					MUser.getInstance().Nick = newNick;
 					this.getLabel("usernameLabel").text = MUser.getInstance().Nick + " (ID: " + MUser.getInstance().Id + ")";
 					this.getGO("LoadingCont").SetActive(true);
-					Action<string, ServerPacket<string>, string> callBack = delegate(string resp, ServerPacket<string> response, string json)
+					Action<string, ServerPacket<string>, string> onResponse = delegate(string resp, ServerPacket<string> response, string json)
 					{
 						if (!response.isResultOp())
 						{
@@ -185,15 +185,15 @@ public class UserModal : ModalContentBase
 						this.getGO("LoadingCont").SetActive(false);
 						GUIDataManager.getInstance().refreshUserData();
 					};
-					NetworkCallback<string> callback = new NetworkCallback<string>(callBack);
-					Action<WWW> callBack2 = delegate(WWW www)
+					NetworkCallback<string> callback = new NetworkCallback<string>(onResponse);
+					Action<WWW> onNetworkError = delegate(WWW www)
 					{
 						MUser.getInstance().Nick = this.lastUsername;
 						this.getLabel("usernameLabel").text = this.lastUsername + " (ID: " + MUser.getInstance().Id + ")";
 						this.getGO("LoadingCont").SetActive(false);
 						GUIDataManager.getInstance().refreshUserData();
 					};
-					ServerRequest.getInstance().changeUsername(callback, new NetworkErrorCallback(callBack2));
+					ServerRequest.getInstance().changeUsername(callback, new NetworkErrorCallback(onNetworkError));
 				}
 			}
 		
@@ -206,9 +206,9 @@ public class UserModal : ModalContentBase
 		this.getGO("usernameLabel").SetActive(!this.editorActive);
 		if (this.editorActive)
 		{
-			UIInput component = this.getGO("usernameTextEdit").GetComponent<UIInput>();
-			component.text = MUser.getInstance().Nick;
-			component.selected = true;
+			UIInput input = this.getGO("usernameTextEdit").GetComponent<UIInput>();
+			input.text = MUser.getInstance().Nick;
+			input.selected = true;
 		}
 	}
 
@@ -303,7 +303,7 @@ public class UserModal : ModalContentBase
 				}), null);
 			}
 			this.loginButton.LoggedIn = true;
-			Action<MUser, ServerPacket<MUser>, string> callBack = delegate(MUser obj, ServerPacket<MUser> response, string json)
+			Action<MUser, ServerPacket<MUser>, string> onResponse = delegate(MUser obj, ServerPacket<MUser> response, string json)
 			{
 				if (response.isResultOp())
 				{
@@ -329,13 +329,13 @@ public class UserModal : ModalContentBase
 					this.finishLoading();
 				}
 			};
-			NetworkCallback<MUser> callback = new NetworkCallback<MUser>(callBack);
-			Action<WWW> callBack2 = delegate(WWW www)
+			NetworkCallback<MUser> callback = new NetworkCallback<MUser>(onResponse);
+			Action<WWW> onNetworkError = delegate(WWW www)
 			{
 				this.showErrorMiniModalLogin();
 				this.finishLoading();
 			};
-			ServerRequest.getInstance().sendFacebookInfo(callback, new NetworkErrorCallback(callBack2));
+			ServerRequest.getInstance().sendFacebookInfo(callback, new NetworkErrorCallback(onNetworkError));
 		}
 		// Runs on both the error path and the success path, before the server reply.
 		GUIDataManager.getInstance().refreshUserData();
