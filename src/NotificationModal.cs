@@ -136,8 +136,8 @@ public class NotificationModal : FinderBaseClass {
 			this.getLabel("LabelText").text = Translate.l("notification.driverUp.text");
 			// Driver notifications pick the trainer texture from the driver's school name in lower
 			// case.
-			string diciphline = MTalentScout.getInstance().getDriver().School.ToString().ToLower();
-			this.getTexture("Character").mainTexture = (Texture2D)Resources.Load("Textures/PMGChars/trainer_"+diciphline+"_2");
+			string school = MTalentScout.getInstance().getDriver().School.ToString().ToLower();
+			this.getTexture("Character").mainTexture = (Texture2D)Resources.Load("Textures/PMGChars/trainer_"+school+"_2");
 			updateWindowLevelUp(true);
 			break;
 		case notificationType.duelWon:
@@ -204,7 +204,7 @@ public class NotificationModal : FinderBaseClass {
 		scoreWrapper = getGO ("WindowLeague/reward/scoreWrapper");
 
 		// retrieving their clipping range
-		float clipRangePosition = (float)getPanel ("WindowLeague/rank").clipRange.z;
+		float clipRangePosition = getPanel ("WindowLeague/rank").clipRange.z;
 		// The rank panel slides vertically by its clip width (z), the reward panel horizontally by
 		// its clip height (w).
 		float clipRangeScore = getPanel ("WindowLeague/reward").clipRange.w; // this clip is vertical
