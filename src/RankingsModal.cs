@@ -90,20 +90,20 @@ public class RankingsModal : FinderBaseClass {
 			null
 			);
 		} else {
-			StartCoroutine(DisplayNewLeague((int)leagueId));
+			StartCoroutine(DisplayNewLeague(leagueId));
 		}
 	}
 
 	public void startTutorial(){
 		// if tutorial has never started then start it
 		if (CurrentUserParameters.getInstance().getTutorialStatus (3) == 0) {
-			GameObject the_tutorialr = (GameObject)GameObject.Instantiate (Resources.Load("Tutorial/AngieTutorial"), Vector3.zero, Quaternion.identity);
-			the_tutorialr.name = "Angie tutorialClickOnRanking";
-			the_tutorialr.transform.parent = NGUITools.FindCameraForLayer(11).transform;
-			the_tutorialr.transform.localPosition = new Vector3(the_tutorialr.transform.localPosition.x, the_tutorialr.transform.localPosition.y,0);
-			the_tutorialr.transform.localScale = new Vector3(0.8F, 0.8F, 0.8F);
-			the_tutorialr.GetComponentInChildren<TutorialEvent> ().setTutorialEvent (new TutorialClickOnRanking(), "tutorialRanking");
-			CurrentUserParameters.getInstance ().setTutorialStatus(3, 1);
+			GameObject tutorial = (GameObject)GameObject.Instantiate (Resources.Load("Tutorial/AngieTutorial"), Vector3.zero, Quaternion.identity);
+			tutorial.name = "Angie tutorialClickOnRanking";
+			tutorial.transform.parent = NGUITools.FindCameraForLayer(11).transform;
+			tutorial.transform.localPosition = new Vector3(tutorial.transform.localPosition.x, tutorial.transform.localPosition.y,0);
+			tutorial.transform.localScale = new Vector3(0.8F, 0.8F, 0.8F);
+			tutorial.GetComponentInChildren<TutorialEvent> ().setTutorialEvent (new TutorialClickOnRanking(), "tutorialRanking");
+			CurrentUserParameters.getInstance ().setTutorialStatus(3, TutorialStatus.Completed);
 		}
 	}
 
@@ -186,7 +186,7 @@ public class RankingsModal : FinderBaseClass {
 				float max = MLeagueManager.getInstance().Leagues[user.League].max; // retrieving max of current user league
 				// Progress within the current league: with min 100, max 300 and 200 TP the bar is
 				// at 0.5. Equal min and max would divide by zero.
-				pointsProgressBar.value = ((float)user.TurboPoints - min)/(max - min); // counting progress bar ratio
+				pointsProgressBar.value = (user.TurboPoints - min)/(max - min); // counting progress bar ratio
 				progressBarLabel.gameObject.SetActive(true); // show the progress bar
 				lockIcon.gameObject.SetActive(false); // hide the lock
 				progressBarLabel.text = "TP "+user.TurboPoints; // filling text
