@@ -52,13 +52,13 @@ public class ModalManager : MonoBehaviour
 		this.disableNotificationPanel ();
 		var go = content;
 		
-		ModalWindow fa = go.GetComponent<ModalWindow> ();
-		fa.TitleText = title;
+		ModalWindow window = go.GetComponent<ModalWindow> ();
+		window.TitleText = title;
 		// Each new modal sits one step further back than the one below it, so with two modals open
 		// the third gets -3.
-		fa.baseZindex = -(modalWindows.Count + 1);
-		fa.id = id;
-		fa.showCreditsLabel = showCreditsLabel;
+		window.baseZindex = -(modalWindows.Count + 1);
+		window.id = id;
+		window.showCreditsLabel = showCreditsLabel;
 		// Only the topmost modal stays visible: the previous top is deactivated and hidden here,
 		// and unregisterModal reveals it again when the new one closes.
 		if (modalWindows.Count > 0) {
@@ -280,7 +280,6 @@ public class ModalManager : MonoBehaviour
 	private IEnumerator delayedViewChallengeModal (MRace race, MRaceUser p1, MRaceUser p2, Callback closeCallback = null, Callback goCallback = null)
 	{
 		yield return new WaitForEndOfFrame ();
-		string title = "1vs1";
 		ChallengeModal customModal = getInstance ().challengeModal.GetComponent<ChallengeModal> ();	
 		getInstance ().openNullModal (ChallengeModal.modalid, customModal.gameObject);
 		getInstance ().challengeModal.SetActive (true);
