@@ -23,7 +23,7 @@ public class RaceTutorialManager : TutorialGeneralManager {
 	private bool animationState;
 	private bool behaviourController;
 	private bool simulateClickController;
-	private Transform maninaOriginalTransform;
+	private Transform maninaOriginalParent;
 	private int result;
 	void Awake()
 	{
@@ -37,9 +37,9 @@ public class RaceTutorialManager : TutorialGeneralManager {
 		updateTutorialLabel();
 		animationState = false;
 		simulateClickController = false;
-		// Stores the hand's parent (a Transform, despite the field name) so restoreManinaParent
+		// Stores the hand's parent so restoreManinaParent
 		// can reattach it after steps reparent it.
-		maninaOriginalTransform = manina.gameObject.transform.parent;
+		maninaOriginalParent = manina.gameObject.transform.parent;
 		result = 0;
 		hud.SetActive(true);
 		// The overlay stays opaque for 1 second, fades over 1 more, then the presenter appears.
@@ -258,7 +258,7 @@ public class RaceTutorialManager : TutorialGeneralManager {
 	}
 	public void restoreManinaParent()
 	{
-		manina.gameObject.transform.parent = maninaOriginalTransform;
+		manina.gameObject.transform.parent = maninaOriginalParent;
 	}
 	public void exit()
 	{
