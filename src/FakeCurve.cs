@@ -15,7 +15,7 @@ public class FakeCurve : MonoBehaviour
 	public string colorHex
 	{
 		get {
-			return Utils.ColorToHex((Color32)color);
+			return Utils.ColorToHex(color);
 		}
 		set {
 			this.color = Utils.HexToColor(value);
@@ -133,9 +133,7 @@ public class FakeCurve : MonoBehaviour
 				Camera uiCam = NGUITools.FindCameraForLayer(11);
 				Vector3 LoC = uiCam.WorldToScreenPoint(gameObject.transform.position);
 				for (int i = 0; i<path.Length; i++) {
-					Vector3 p;
-					p = new Vector3 ();
-					p = gameObject.transform.position + path[i];
+					Vector3 p = gameObject.transform.position + path[i];
 					// The fixed z keeps the line at one depth whatever the object's depth.
 					p.z = 100;
 					lineRenderer.SetPosition(i, p);
