@@ -150,9 +150,9 @@ public class ModalManager : MonoBehaviour
 		// The top left is revealed; if the stack is empty, the background fade is undone and scene
 		// input restored.
 		if (modalOrderId.Count > 0) {
-			string l = (string)modalOrderId [modalOrderId.Count - 1];
-			if (modalWindows.ContainsKey (l)) {
-				modalWindows [l].GetComponent<ModalWindow> ().reveal ();
+			string lastModal = (string)modalOrderId [modalOrderId.Count - 1];
+			if (modalWindows.ContainsKey (lastModal)) {
+				modalWindows [lastModal].GetComponent<ModalWindow> ().reveal ();
 			}
 		} else {
 			if (MenuScenesManager.getInstance ().isRaceScene () && RaceCameraManager.getInstance () != null) {
