@@ -26,7 +26,7 @@ public class ChallengeHistoryButton : MonoBehaviour {
 			finder.getLabel("notification/Label").text = "" + common.model.MUser.getInstance().DeltaChallenges;
 			// The sprite is recoloured and toggled off and on a frame later so the badge redraws
 			// after being shown.
-			StartCoroutine("FuckNguiIHateU");
+			StartCoroutine("RedrawBadge");
 		} else {
 			finder.getGO("notification").SetActive(false);
 		}
@@ -38,7 +38,7 @@ public class ChallengeHistoryButton : MonoBehaviour {
 		}
 	}
 
-	private IEnumerator FuckNguiIHateU () {
+	private IEnumerator RedrawBadge () {
 		yield return new WaitForEndOfFrame ();
 		finder.getSprite("notification/sprite").color = Color.red; 
 		finder.getSprite("notification/sprite").gameObject.SetActive(false);

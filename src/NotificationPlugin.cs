@@ -127,14 +127,14 @@ public class NotificationPlugin : MonoBehaviour
 	}
 
 	public void addChallengeNotifications() {
-		StartCoroutine ("FuckNguiIHateU");
+		StartCoroutine ("AnimateChallengeBadge");
 	}
 	
 	/// <summary>
 	/// The one-frame wait after activating the badge lets NGUI build the widgets before their
 	/// colour and text are changed.
 	/// </summary>
-	IEnumerator  FuckNguiIHateU() {
+	IEnumerator  AnimateChallengeBadge() {
 		// A challenge sync flag consumes exactly one notification: it is cleared instead of
 		// bumping the counters.
 		if (!common.model.MUser.getInstance ().IsChallengesSync) {
