@@ -162,19 +162,19 @@ namespace common.model
 				default:
 					switch (type) {
 						case MQRComponent.CompType.Engine:
-							return 1500;
+							return MQREngine.WEIGHT_VALUE_ADAPTER;
 						case MQRComponent.CompType.Tyres:
-							return 1000;
+							return MQRTyre.WEIGHT_VALUE_ADAPTER;
 						case MQRComponent.CompType.Chassis:
 						default:
-							return 1300;
+							return MQRAerodynamic.WEIGHT_VALUE_ADAPTER;
 					}
 				case "canalizing":
-					return 2500;
+					return MQRAerodynamic.CANALIZING_VALUE_ADAPTER;
 				case "power":
-					return 3000;
+					return MQREngine.POWER_VALUE_ADAPTER;
 				case "grip":
-					return 2000;
+					return MQRTyre.GRIP_VALUE_ADAPTER;
 			}
 		}
 		
@@ -185,19 +185,19 @@ namespace common.model
 				default:
 					switch (type) {
 						case MQRComponent.CompType.Engine:
-							return 8;
+							return MQREngine.WEIGHT_TIME_ADAPTER;
 						case MQRComponent.CompType.Tyres:
-							return 5;
+							return MQRTyre.WEIGHT_TIME_ADAPTER;
 						case MQRComponent.CompType.Chassis:
 						default:
-							return 7;
+							return MQRAerodynamic.WEIGHT_TIME_ADAPTER;
 					}
 				case "canalizing":
-					return 9;
+					return MQRAerodynamic.CANALIZING_TIME_ADAPTER;
 				case "power":
-					return 12;
+					return MQREngine.POWER_TIME_ADAPTER;
 				case "grip":
-					return 7;
+					return MQRTyre.GRIP_TIME_ADAPTER;
 			}
 		}
 		
@@ -218,13 +218,13 @@ namespace common.model
 		{
 			switch (this.Name) {
 				case "weight":
-					return 10;
+					return MQRComponent.MIN_WEIGHT;
 				case "power":
-					return 100;
+					return MQREngine.MIN_POWER;
 				case "canalizing":
-					return 10;
+					return MQRAerodynamic.MIN_CANALIZING;
 				case "grip":
-					return 10;
+					return MQRTyre.MIN_GRIP;
 			}
 			return 10;
 		}
@@ -233,13 +233,13 @@ namespace common.model
 		{
 			switch (this.Name) {
 				case "weight":
-					return 100;
+					return MQRComponent.MAX_WEIGHT;
 				case "power":
-					return 1000;
+					return MQREngine.MAX_POWER;
 				case "canalizing":
-					return 100;
+					return MQRAerodynamic.MAX_CANALIZING;
 				case "grip":
-					return 100;
+					return MQRTyre.MAX_GRIP;
 			}
 			return 100;
 		}
