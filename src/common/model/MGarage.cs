@@ -18,7 +18,7 @@ namespace common.model
 		public override int getUpgradeTime()
 		{
 			// Time is floor(5^((L+1)/1.5)) times 230; at level 1, floor(8.55) is 8, giving 1840.
-			return Mathf.FloorToInt(Mathf.Pow(5, (Level + 1) / MBuilding.CUT_TIME) ) * TIME_ADAPTER ;
+			return Mathf.FloorToInt(Mathf.Pow(MBuilding.TIME_POW_BASE, (Level + 1) / MBuilding.CUT_TIME) ) * TIME_ADAPTER ;
 		}
 		
 		public override int getUpgradeSkipCost()

@@ -19,7 +19,7 @@ namespace common.model
 		public override int getUpgradeTime()
 		{
 			// Level 1 gives floor(5^(4/3)) times 230, which is 1840.
-			return Mathf.FloorToInt(Mathf.Pow(5, (Level + 1) / CUT_TIME) ) * TIME_ADAPTER ;
+			return Mathf.FloorToInt(Mathf.Pow(TIME_POW_BASE, (Level + 1) / CUT_TIME) ) * TIME_ADAPTER ;
 		}
 		
 		public override int getUpgradeSkipCost()

@@ -30,7 +30,7 @@ namespace common.model
 		public override int getUpgradeTime()
 		{
 			// 1840 at level 1, the same as the garage.
-			return Mathf.FloorToInt(Mathf.Pow(5, (Level + 1) / CUT_TIME) ) * TIME_ADAPTER ;
+			return Mathf.FloorToInt(Mathf.Pow(TIME_POW_BASE, (Level + 1) / CUT_TIME) ) * TIME_ADAPTER ;
 		}
 		
 		public override int getUpgradeSkipCost()
