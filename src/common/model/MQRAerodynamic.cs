@@ -46,17 +46,17 @@ namespace common.model
         {
             // Scales the canalizing value by the weighted maximum, with the weight given as a
             // percentage.
-            return getSkillByName("canalizing").getValue() * ( (maxSpeed * speedWeight) / 100 );
+            return getSkillByName("canalizing").getValue() * ( (maxSpeed * speedWeight) / MAX_CANALIZING );
         }
 
         public float getMaxAcceleration(float maxAcc, float accWeight)
         {
-            return getSkillByName("canalizing").getValue() * ( (maxAcc * accWeight) / 100 );
+            return getSkillByName("canalizing").getValue() * ( (maxAcc * accWeight) / MAX_CANALIZING );
         }
 
         public float getReliability(float maxRel, float relWeight)
         {
-            return getWeight() * ((maxRel * relWeight) / 100);
+            return getWeight() * ((maxRel * relWeight) / MAX_WEIGHT);
         }
 
         public float getSpeedFactor(float minRelCut, float cutRate, float switcher) {
