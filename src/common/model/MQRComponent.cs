@@ -259,8 +259,8 @@ namespace common.model
 		public MQRComponent setCondition( float condition )
 		{
 			// Only the upper bound is clamped; negative values are stored as given.
-			if( condition > 100 )
-				condition = 100;
+			if( condition > MAX_CONDITION )
+				condition = MAX_CONDITION;
 			this.condition = condition;
 			return this;
 		}
@@ -348,7 +348,7 @@ namespace common.model
 		}
 		
 		public MQRComponent setMaxCondition(){
-			condition = 100;
+			condition = MAX_CONDITION;
 			return this;
 		}
 		
