@@ -137,8 +137,8 @@ public class InifiniteScrollView : MonoBehaviour
             // to zero at the front, where z is -radius.
             angle = currentAngle + 90 + e.index * angleStep;
             pos.x = 0;
-            pos.y = radius * Mathf.Cos((float)(angle) * Mathf.Deg2Rad);
-            pos.z = -radius * Mathf.Sin((float)(angle) * Mathf.Deg2Rad);
+            pos.y = radius * Mathf.Cos(angle * Mathf.Deg2Rad);
+            pos.z = -radius * Mathf.Sin(angle * Mathf.Deg2Rad);
             // Rounding to whole units means the front element is found only when the wheel is
             // within about a unit of a slot; between slots no element is chosen.
             if (Mathf.RoundToInt(-radius) == Mathf.RoundToInt(pos.z))

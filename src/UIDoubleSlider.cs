@@ -28,7 +28,7 @@ public class UIDoubleSlider : UISlider {
 			float val = fvalue;
 
 			if (numberOfSteps > 1){
-				val = Mathf.Round(val * (numberOfSteps-1)) / (float)(numberOfSteps-1);
+				val = Mathf.Round(val * (numberOfSteps-1)) / (numberOfSteps-1);
 			}
 
 			return val;
@@ -48,7 +48,7 @@ public class UIDoubleSlider : UISlider {
 			float val = svalue;
 			
 			if (numberOfSteps > 1){
-				val = Mathf.Round(val * (numberOfSteps-1)) / (float)(numberOfSteps-1);
+				val = Mathf.Round(val * (numberOfSteps-1)) / (numberOfSteps-1);
 			}
 			
 			return val;

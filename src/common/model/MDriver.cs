@@ -118,7 +118,7 @@ namespace common.model
             d.setTrainingSessions(tmpTs);
             foreach (KeyValuePair<MTrainingSession.SessionType, MTrainingSession> entry in this.TrainingSessions) 
             {
-				d.addTrainingSession( (MTrainingSession)entry.Value.Clone() );
+				d.addTrainingSession( entry.Value.Clone() );
 			}
             return d;
         }

@@ -361,7 +361,7 @@ namespace common.model
 		
 		public static float mapRegValueToUi( int input )
 		{
-			float mapped = (float)(input + 50);
+			float mapped = input + 50;
 			return mapped/100f;
 		}
 	

@@ -57,7 +57,7 @@ namespace common.model {
 		public bool ForceNotification {get{return this.forceNotification;}set{forceNotification=value;}}
 		public bool DontAccept {get{return this.dontAccept;}set{dontAccept=value;}}
 
-		public virtual int getWorkingDuration(object topass=null) { return (int)0; }
+		public virtual int getWorkingDuration(object topass=null) { return 0; }
 		public virtual MWorker onStartWorking(object topass=null) { return this; }
 		public virtual MWorker onWorking(object topass=null) { return this; }
 		public virtual MWorker onFinishWorking(object topass=null) { return this; }
