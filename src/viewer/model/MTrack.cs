@@ -44,7 +44,7 @@ namespace viewer.model
 		/// Length is stored as a double although passed as a float.
 		/// </summary>
 		public MTrack(int _id, string _name, float _length, int _bends, int _laps,
-			string _image, float _f, MenuScenesManager.Scene sc = MenuScenesManager.Scene.gpofrome)
+			string _image, float _fakeTiming, MenuScenesManager.Scene sc = MenuScenesManager.Scene.gpofrome)
 		{
 			this.id = _id;
 			this.name = _name;
@@ -52,7 +52,7 @@ namespace viewer.model
 			this.bends = _bends;
 			this.laps = _laps;
 			this.image = _image;
-			this.fakeTiming = _f;
+			this.fakeTiming = _fakeTiming;
 			this.trackScene = sc;
 		}
 		
