@@ -12,11 +12,8 @@ public class GUIButton : FinderBaseClass {
 	/// </summary>
 	void  OnClick (){
 		
-		bool repair = false;
 		bool chiefMechanic = false;
 		
-	MQRComponent.CompType buildingComp = MQRComponent.CompType.none;
-	
 	switch(type){
 	case Type.driver:
 		MDriver driver = MTalentScout.getInstance().getDriver();    
