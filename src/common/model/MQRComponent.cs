@@ -259,8 +259,8 @@ namespace common.model
 		public MQRComponent setCondition( float condition )
 		{
 			// Only the upper bound is clamped; negative values are stored as given.
-			if( condition > 100 )
-				condition = 100;
+			if( condition > MAX_CONDITION )
+				condition = MAX_CONDITION;
 			this.condition = condition;
 			return this;
 		}
@@ -348,7 +348,7 @@ namespace common.model
 		}
 		
 		public MQRComponent setMaxCondition(){
-			condition = 100;
+			condition = MAX_CONDITION;
 			return this;
 		}
 		
@@ -361,7 +361,7 @@ namespace common.model
 		
 		public static float mapRegValueToUi( int input )
 		{
-			float mapped = (float)(input + 50);
+			float mapped = input + 50;
 			return mapped/100f;
 		}
 	
