@@ -132,10 +132,10 @@ public class AlreRoRaceManager : MonoBehaviour {
 		this.currentTimingFactor = fTiming / rTiming;
 	}
 
-	protected int whoIsOvertacking = -1;
-	public int WhoIsOvertacking{
-		get{return whoIsOvertacking;}
-		set{whoIsOvertacking = value;}
+	protected int whoIsOvertaking = -1;
+	public int WhoIsOvertaking{
+		get{return whoIsOvertaking;}
+		set{whoIsOvertaking = value;}
 	}
 
     [HideInInspector]
@@ -467,7 +467,7 @@ public class AlreRoRaceManager : MonoBehaviour {
 			 
 	            // In type 1 races, only every other tick goes to the server; the other ticks just
 	            // recompute the timing factor from the leader's lap time.
-	            if (this.currentRace.TypeInt == 1)
+	            if (this.currentRace.TypeInt == (int)MRace.RaceType.duel)
 	            {
 	                if (this.MiniGameSended)
 	                {
@@ -512,14 +512,14 @@ public class AlreRoRaceManager : MonoBehaviour {
 								{
 										foreach( MVehicleLap vl in lap.getVehiclesLap() ){
 											if ( vl.getBonusActived() || vl.BehChanged() ){
-												AlreRoVehicle gptv = this.getVehicleById(vl.getUserId()).GetComponent<AlreRoVehicle>();
+												AlreRoVehicle vehicle = this.getVehicleById(vl.getUserId()).GetComponent<AlreRoVehicle>();
 												
 												RaceNotificationManager.getInstance().
-													addNotification(gptv.userId, 
-					                                            gptv.carName,
+													addNotification(vehicle.userId, 
+					                                            vehicle.carName,
 					                                            (float) vl.getBonus(),
 					                                            vl.getBehaviour(),
-					                                            gptv.isCurrentUserCar());
+					                                            vehicle.isCurrentUserCar());
 											}
 								    	}
 								}
@@ -695,19 +695,19 @@ public class AlreRoRaceManager : MonoBehaviour {
 	public void setNextPosition(AlreRoVehicle v){
 		// Target position is 1 plus the cars on a higher lap, plus the cars on the same lap with a
 		// lower total time; ties share a position.
-		float nextdist = v.currentLapNum;
+		float lapNum = v.currentLapNum;
 		float s;
 		int p = 1;
 		AlreRoVehicle currentVehicle;
 		for (int i = 0; i<this.vehicles.Length; i++){
             currentVehicle = this.vehicles[i].GetComponent<AlreRoVehicle>();
-			if ( currentVehicle.currentLapNum == nextdist ){
+			if ( currentVehicle.currentLapNum == lapNum ){
 				s = currentVehicle.TotalLapTimeSeconds;
 				if (s < v.TotalLapTimeSeconds ){
 					p++;
 				}
 			}
-			else if ( currentVehicle.currentLapNum > nextdist ){
+			else if ( currentVehicle.currentLapNum > lapNum ){
 				p++;
 			}
 		}
@@ -904,7 +904,6 @@ public class AlreRoRaceManager : MonoBehaviour {
 		this.currentRace.setTotalLaps ( laps );
 		this.currentRace.setTrack ( new MTrack() );
 
-        MLap[] fakeLaps = new MLap[laps];
         for (int i = 1; i < laps + 1; i++)
         {
             this.currentRace.setLap(i, new MLap(i, getLaps()));
