@@ -57,7 +57,7 @@ public class LevelSelectionManager : FinderBaseClass
         // Clears any race from an earlier visit, so a later scene cannot use a stale race.
         MUser.getInstance().CurrentSelectedRace = null;
         MUser.getInstance().CurrentRaceId = "";
-        MUser.getInstance().CurrentRaceType = 0;
+        MUser.getInstance().CurrentRaceType = (int)MRace.RaceType.quick_race;
 
         levels.Add(MapSelectionButton.maps.europe, getGO("LevelsWrapper/Level1"));
         levels.Add(MapSelectionButton.maps.southAmerica, getGO("LevelsWrapper/Level2"));
@@ -382,7 +382,7 @@ public class LevelSelectionManager : FinderBaseClass
         {
             changeToAssembly = false;
             MUser.getInstance().CurrentRaceId = currentRaceId;
-            MUser.getInstance().CurrentRaceType = 0;
+            MUser.getInstance().CurrentRaceType = (int)MRace.RaceType.quick_race;
             MenuScenesManager.getInstance().changingSceneTo(MenuScenesManager.Scene.regulations);
             socket.getInstance().closingSocket();
         }

@@ -60,11 +60,11 @@ public class RaceResultHUDWrapper : FinderBaseClass
 		this.currentUser = common.model.MUser.getInstance().Clone();
 		this.currLevel = this.currentUser.Level;
 		base.getLabel("Title/GPTitle").text = Translate.l(AlreRoRaceManager.getInstance().currentRace.getTrack().getName());
-		if (common.model.MUser.getInstance().CurrentRaceType == 0)
+		if (common.model.MUser.getInstance().CurrentRaceType == (int)viewer.model.MRace.RaceType.quick_race)
 		{
 			base.getLabel("Title/ModeTitle").text = Translate.l("modal.race.quickRace");
 		}
-		else if (common.model.MUser.getInstance().CurrentRaceType == 1)
+		else if (common.model.MUser.getInstance().CurrentRaceType == RaceType.TYPE_AGONISTIC)
 		{
 			base.getLabel("Title/ModeTitle").text = Translate.l("modal.race.duel");
 		}

@@ -255,7 +255,7 @@ public class RegulationManager : FinderBaseClass
 			}
 			else if( Time.time - startSendingRegToServerTime > 10 )
 			{
-				if( MUser.getInstance().CurrentRaceType == 0 )
+				if( MUser.getInstance().CurrentRaceType == (int)MRace.RaceType.quick_race )
 				{
 					MenuScenesManager.getInstance().changingSceneTo( MenuScenesManager.Scene.quick_race );
 				}
@@ -317,7 +317,7 @@ public class RegulationManager : FinderBaseClass
 													   MiniModal.MiniModalButtonType.simple,
 													   ()=>{
 														ModalManager.getInstance().closeLast();
-														if( MUser.getInstance().CurrentRaceType == 0 )
+														if( MUser.getInstance().CurrentRaceType == (int)MRace.RaceType.quick_race )
 														{
 															MenuScenesManager.getInstance().changingSceneTo( MenuScenesManager.Scene.quick_race );
 														}
