@@ -35,13 +35,9 @@ public class RaceResultHUDWrapper : FinderBaseClass
 
 	private bool continueLoading;
 
-	private bool finishPreviewsAnimation;
+	private bool finishPreviousAnimation;
 
 	private bool problems;
-
-	public RaceResultHUDWrapper()
-	{
-	}
 
 	public static RaceResultHUDWrapper getInstance()
 	{
@@ -117,9 +113,9 @@ public class RaceResultHUDWrapper : FinderBaseClass
 				// Steps are sized for a count-up of secondsToGo at one step per 0.1 s, so 20 steps
 				// by default: a gain of 500 moves 25 per step. Math.Max keeps a step of at least
 				// 1, so a gain under 20 or zero still finishes.
-				this.creditsPerDec = Math.Max(1, (int)((float)this.creditsDiff / (this.secondsToGo * 10f)));
-				this.tdollarsPerDec = Math.Max(1, (int)((float)this.tdollarsDiff / (this.secondsToGo * 10f)));
-				this.expPerDec = Math.Max(1, (int)((float)this.expDiff / (this.secondsToGo * 10f)));
+				this.creditsPerDec = Math.Max(1, (int)(this.creditsDiff / (this.secondsToGo * 10f)));
+				this.tdollarsPerDec = Math.Max(1, (int)(this.tdollarsDiff / (this.secondsToGo * 10f)));
+				this.expPerDec = Math.Max(1, (int)(this.expDiff / (this.secondsToGo * 10f)));
 				base.getGO("RacePriceLabels").SetActive(true);
 				base.getLabel("RacePriceLabels/CreditsLabel").text = "+" + Utils.formatCurrency((double)this.creditsDiff, 0);
 				base.getLabel("RacePriceLabels/ExpLabel").text = string.Concat(new object[]
@@ -144,11 +140,11 @@ public class RaceResultHUDWrapper : FinderBaseClass
 					base.StartCoroutine("DelayedRefreshPrices");
 					this.problems = false;
 					common.model.MDriver driver = common.model.MTalentScout.getInstance().getDriver();
-					bool flag = driver.isPoorEnergy();
-					bool flag2 = common.model.ChiefMechanic.getInstance().getCurrentCar().isPoorCondition();
+					bool poorEnergy = driver.isPoorEnergy();
+					bool poorCondition = common.model.ChiefMechanic.getInstance().getCurrentCar().isPoorCondition();
 					// Replay is offered only when the driver's energy and the car's condition are
 					// both not poor.
-					base.getGO("PlayAgainButton").SetActive(!flag && !flag2);
+					base.getGO("PlayAgainButton").SetActive(!poorEnergy && !poorCondition);
 				}));
 			}
 			else
@@ -171,9 +167,9 @@ public class RaceResultHUDWrapper : FinderBaseClass
 		this.tdollarsDiff = resp.Money - common.model.MUser.getInstance().Money;
 		this.expDiff = resp.Score - common.model.MUser.getInstance().Score;
 		ResultsPanelManager.getInstance().setBonusLabel(this.tdollarsDiff, this.expDiff);
-		this.creditsPerDec = Math.Max(1, (int)((float)this.creditsDiff / (this.secondsToGo * 10f)));
-		this.tdollarsPerDec = Math.Max(1, (int)((float)this.tdollarsDiff / (this.secondsToGo * 10f)));
-		this.expPerDec = Math.Max(1, (int)((float)this.expDiff / (this.secondsToGo * 10f)));
+		this.creditsPerDec = Math.Max(1, (int)(this.creditsDiff / (this.secondsToGo * 10f)));
+		this.tdollarsPerDec = Math.Max(1, (int)(this.tdollarsDiff / (this.secondsToGo * 10f)));
+		this.expPerDec = Math.Max(1, (int)(this.expDiff / (this.secondsToGo * 10f)));
 		base.getGO("RacePriceLabels").SetActive(true);
 		base.getLabel("RacePriceLabels/CreditsLabel").text = "+" + Utils.formatCurrency((double)this.creditsDiff, 0);
 		base.getLabel("RacePriceLabels/ExpLabel").text = string.Concat(new object[]
@@ -272,15 +268,15 @@ public class RaceResultHUDWrapper : FinderBaseClass
 				CurrentUserParameters.getInstance().saveCurrentUser();
 				if (this.onlyFirstTime) common.model.MTalentScout.getInstance().getDriver().NumRaces++;
 				CurrentUserParameters.getInstance().saveCurrentTalentScout();
-				this.finishPreviewsAnimation = true;
+				this.finishPreviousAnimation = true;
 			}
 			// onlyFirstTime keeps the score grid from being built again after a later bonus
 			// count-up.
-			if (this.finishPreviewsAnimation && !this.continueLoading && this.onlyFirstTime)
+			if (this.finishPreviousAnimation && !this.continueLoading && this.onlyFirstTime)
 			{
 				ResultsPanelManager.getInstance().initScoreGrid();
 				this.refreshPrices = false;
-				this.finishPreviewsAnimation = false;
+				this.finishPreviousAnimation = false;
 				this.onlyFirstTime = false;
 			}
 			this.refreshUserData();
