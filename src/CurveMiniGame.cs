@@ -37,7 +37,7 @@ public class CurveMiniGame : IMiniGame {
 	private Ray ray;
 	private RaycastHit hit;
 	private Touch touch;
-	private Vector3 vaux;
+	private Vector3 terrainPoint;
 	private float delayCheck;
 	public string PathName=string.Empty;
 	public override void startGame(){
@@ -110,13 +110,11 @@ public class CurveMiniGame : IMiniGame {
 		}
 	}
 	void Start(){
-		int index=0;
 		// Only direct children are scanned; calcCameraOptions reads the first and last
 		// "cameraMarker", so at least one must exist before startGame.
 		foreach (Transform t in transform) {
 			if (t.name=="cameraMarker") {
 				this.controlPoints.Add(t.transform.position);
-				index++;
 			}else if (t.name=="target") {
 				this.targetPoint=t.transform;
 			}
@@ -153,20 +151,20 @@ public class CurveMiniGame : IMiniGame {
 				this.isDrawing=true;
 			}
 			this.touch=Input.GetTouch(0);
-			vaux=this.mapCameraPointToTerrain((Vector3)this.touch.position);
+			terrainPoint=this.mapCameraPointToTerrain(this.touch.position);
 			// Vector3.zero marks a miss, so a real terrain hit at the exact origin would also be
 			// dropped.
-			if (!vaux.Equals(Vector3.zero)) {
-				this.inputLinePoints.Add(vaux);
+			if (!terrainPoint.Equals(Vector3.zero)) {
+				this.inputLinePoints.Add(terrainPoint);
 			}	 
 		}else if (Input.GetMouseButton (0)&&Input.touchCount==0) { 
 			this.delayCheck=0;
 			if (!this.isDrawing) {
 				this.isDrawing=true;
 			}
-			vaux=this.mapCameraPointToTerrain(Input.mousePosition);
-			if (!vaux.Equals(Vector3.zero)) {
-				this.inputLinePoints.Add(vaux);
+			terrainPoint=this.mapCameraPointToTerrain(Input.mousePosition);
+			if (!terrainPoint.Equals(Vector3.zero)) {
+				this.inputLinePoints.Add(terrainPoint);
 			}
 		}else if (this.isDrawing) {
 			if (delayCheck==0) {
@@ -220,7 +218,7 @@ public class CurveMiniGame : IMiniGame {
 		List<Vector3> sourcePath=new List<Vector3>(this.pathPoints);
 		List<Vector3> points=new List<Vector3>();
 		Vector3 lastInputPoint=Vector3.zero;
-		float aux=0;
+		float scoreSum=0;
 		float dist=0;
 		foreach (Vector3 ip in this.inputLinePoints) {
 			// Points closer than 0.1 to the last accepted point are skipped, so lingering in one
@@ -233,16 +231,16 @@ public class CurveMiniGame : IMiniGame {
 				// Each accepted point earns zeroBonusL minus its distance, with no credit past
 				// zeroBonusL; with zeroBonusL 1, a distance of 0.3 earns 0.7 of a possible 1.
 				if (dist>this.zeroBonusL) {
-					aux+=0;
+					scoreSum+=0;
 				}else {
-					aux+=(this.zeroBonusL-dist);
+					scoreSum+=(this.zeroBonusL-dist);
 				}
 				lastInputPoint=ip;
 				lci++;
 				this.maxScore+=this.zeroBonusL;
 			}
 		}
-		this.score=aux;
+		this.score=scoreSum;
 		// Maps accuracy 0..1 to +1000..-1000 ms times maxBonus; accuracy 0.75 gives -500, a time
 		// reduction, so a negative value counts as success.
 		this.timeBonus=(0.5f-(this.maxScore>0?this.score/this.maxScore:0))*2*this.maxBonus*1000;
@@ -336,18 +334,18 @@ public class CurveMiniGame : IMiniGame {
 		float dist=0;
 		Vector3 target=new Vector3();
 		for (int i=0; i<path.Count-1; i++) {
-			aux1=path[i];
-			aux2=path[i+1];
-			aux3=getNormalPoint(input,aux1,aux2);
+			segmentStart=path[i];
+			segmentEnd=path[i+1];
+			projection=getNormalPoint(input,segmentStart,segmentEnd);
 			// A projection outside the segment's x range snaps to the segment's end point; only x
 			// is tested, so segments with a constant x never snap.
-			if (aux3.x<Mathf.Min(aux1.x,aux2.x)||aux3.x>Mathf.Max(aux1.x,aux2.x)) {
-				aux3=new Vector3(aux2.x,aux2.y,aux2.z);
+			if (projection.x<Mathf.Min(segmentStart.x,segmentEnd.x)||projection.x>Mathf.Max(segmentStart.x,segmentEnd.x)) {
+				projection=new Vector3(segmentEnd.x,segmentEnd.y,segmentEnd.z);
 			}
-			dist=Vector3.Distance(input,aux3);
+			dist=Vector3.Distance(input,projection);
 			if (dist<recordDist) {
 				recordDist=dist;
-				target=aux3;
+				target=projection;
 			}
 		}
 		return target;
@@ -356,7 +354,7 @@ public class CurveMiniGame : IMiniGame {
 	/// <summary>
 	/// Static scratch fields that getNormalPointFromPath shares across calls.
 	/// </summary>
-	private static Vector3 aux1, aux2, aux3;
+	private static Vector3 segmentStart, segmentEnd, projection;
 	
 	//Get the projection of a point onto a line
 	public static Vector3 getNormalPoint(Vector3 p, Vector3 a, Vector3 b) {
