@@ -39,9 +39,9 @@ public class CurvesManager : SimMinigameManager{
 		arrows = new GameObject[initDifficulty*10];
 		for (int i=0; i<initDifficulty*10; i++){
 			Vector3 p1 = curvesArray[i];	
-			GameObject o = (GameObject) Object.Instantiate(curveCheckpointPrefab, p1 + new Vector3(0,0.02f,0), Quaternion.identity);
-			o.name = i.ToString();
-			o.transform.parent = curvesContainer.transform;
+			GameObject arrow = (GameObject) Object.Instantiate(curveCheckpointPrefab, p1 + new Vector3(0,0.02f,0), Quaternion.identity);
+			arrow.name = i.ToString();
+			arrow.transform.parent = curvesContainer.transform;
 			Vector3 vec;
 			// The first arrow has no previous point, so it takes the car's heading instead.
 			if (i>0){
@@ -51,8 +51,8 @@ public class CurvesManager : SimMinigameManager{
 			}
 			// The arrow model points along its local -X, so its right axis is set opposite to the
 			// travel direction.
-			o.transform.right = -vec;
-			arrows[i] = o;
+			arrow.transform.right = -vec;
+			arrows[i] = arrow;
 			if (i+1==initDifficulty*10){	
 				if (Client.debug) Debug.Log ("break from loop " + i);
 				break;
@@ -138,7 +138,7 @@ public class CurvesManager : SimMinigameManager{
 	}
 
 	void StartRunning(){
-		userCar.GetComponent<CurvesVehicle>().StartRunning(this, (int) difficulty);
+		userCar.GetComponent<CurvesVehicle>().StartRunning(this, difficulty);
 	}
 	public override void Reset(){
 		base.Reset();
