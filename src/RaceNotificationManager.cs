@@ -12,10 +12,6 @@ public class RaceNotificationManager : FinderBaseClass
 		return instance ;
 	}
 	
-	public RaceNotificationManager()
-	{
-	}
-	
 	void Awake()
 	{
 		instance = this ;
@@ -25,24 +21,24 @@ public class RaceNotificationManager : FinderBaseClass
 	
 	public GameObject addNotification(int id, string driverName, float bonus, int behId, bool currentUserDriver)
 	{
-		Transform t = (Transform)(gameObject.transform.FindChild("veh" + id));
+		Transform t = gameObject.transform.FindChild("veh" + id);
 		
-		int n = 0 ;
+		int slot = 0 ;
 		// Incremented even when replacing; only subNotificationNum decrements it.
 		notificationNum++;
 		if(t != null)
 		{
 			// The value goAway returns becomes the new popup's slot.
-			n = t.gameObject.GetComponent<RaceNotification>().goAway();
+			slot = t.gameObject.GetComponent<RaceNotification>().goAway();
 		}
 		else
 		{
-			n = notificationNum ;
+			slot = notificationNum ;
 		}
 		GameObject go = NGUITools.AddChild(gameObject, raceNotificationPrefab);
 		// Must match the "veh" + id lookup above, or this vehicle's next popup won't replace it.
 		go.name = "veh" + id;
-		go.GetComponent<RaceNotification>().init (driverName, bonus, behId, currentUserDriver).setPosition (n);
+		go.GetComponent<RaceNotification>().init (driverName, bonus, behId, currentUserDriver).setPosition (slot);
 		return go ;
 	}
 	
