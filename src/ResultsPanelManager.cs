@@ -83,8 +83,6 @@ public class ResultsPanelManager : FinderBaseClass {
     int helpfactor;
     int userScore;
     MUser userResp;
-	public ResultsPanelManager () {
-	}
 
     public static ResultsPanelManager getInstance()
     {
@@ -225,7 +223,7 @@ public class ResultsPanelManager : FinderBaseClass {
     /// </summary>
     private void calculateValues()
     {
-        eneIntMinigame = Mathf.RoundToInt((float)AlreRoRaceManager.getInstance().minigameEnergia);
+        eneIntMinigame = Mathf.RoundToInt(AlreRoRaceManager.getInstance().minigameEnergia);
         // Total change is the value now minus the value stored before the race. Negative means
         // energy was lost.
         eneIntTot = Mathf.RoundToInt(Mathf.RoundToInt(d.getEnergy() - AlreRoRaceManager.getInstance().tmpPilotaEnergia));
@@ -237,7 +235,7 @@ public class ResultsPanelManager : FinderBaseClass {
             eneIntEnergia = -Mathf.Abs(Mathf.Abs(eneIntTot) - Mathf.Abs(eneIntMinigame));
         }
 
-        usuIntMinigame = Mathf.RoundToInt((float)AlreRoRaceManager.getInstance().minigameUsura);
+        usuIntMinigame = Mathf.RoundToInt(AlreRoRaceManager.getInstance().minigameUsura);
         // Same split as for energy, using car condition and the pre-race wear value.
         usuIntTot = Mathf.RoundToInt(Mathf.RoundToInt(c.getCondition() - AlreRoRaceManager.getInstance().tmpCarUsura));
         if (usuIntTot == 0)
@@ -297,11 +295,11 @@ public class ResultsPanelManager : FinderBaseClass {
 
     /// <summary>
     /// Hides every panel, writes the final values with calculateAll, snaps panels to their end
-    /// positions and fades them back in. val is the pause between these stages.
+    /// positions and fades them back in. pause is the wait between these stages.
     /// </summary>
-    IEnumerator jumpAnimation(float val)
+    IEnumerator jumpAnimation(float pause)
     {
-        yield return new WaitForSeconds(val);
+        yield return new WaitForSeconds(pause);
         gridPanel.GetComponent<UIPanel>().alpha = 0f;
         arrowsPanel.GetComponent<UIPanel>().alpha = 0f;
         statsPanel.GetComponent<UIPanel>().alpha = 0f;
@@ -319,7 +317,7 @@ public class ResultsPanelManager : FinderBaseClass {
         usuTot.GetComponent<UILabel>().text = 0 + "%";
 
         calculateAll();
-        yield return new WaitForSeconds(val);
+        yield return new WaitForSeconds(pause);
         gridPanel.transform.localPosition = new Vector3(-75f, -15f, 0f);
         scorePanel.transform.localPosition = new Vector3(-75f, 0f, 0f);
         minigamePanel.transform.localPosition = new Vector3(0f, 30f, 0f);
@@ -335,7 +333,7 @@ public class ResultsPanelManager : FinderBaseClass {
             fiveStarsAnimationEvent = true;
             resultPan.GetComponent<UIPanel>().alpha = 1f;
         }
-        yield return new WaitForSeconds(val);
+        yield return new WaitForSeconds(pause);
         arrowsPanel.collider.enabled = true;
     }
 
@@ -590,8 +588,8 @@ public class ResultsPanelManager : FinderBaseClass {
 		
 		// Ascending comparison, so the lowest time sorts first. Equal times return 0.
 		Array.Sort( vehicles, delegate(GameObject cc1, GameObject cc2 ) {
-			float t1 = (float)cc1.GetComponent<AlreRoVehicle>().TotalLapTimeSeconds;
-			float t2 = (float)cc2.GetComponent<AlreRoVehicle>().TotalLapTimeSeconds;
+			float t1 = cc1.GetComponent<AlreRoVehicle>().TotalLapTimeSeconds;
+			float t2 = cc2.GetComponent<AlreRoVehicle>().TotalLapTimeSeconds;
 			return t1 > t2 ? 1 : t1 < t2 ? -1 : 0;
 		});
 		
@@ -723,19 +721,19 @@ public class ResultsPanelManager : FinderBaseClass {
     /// </summary>
     public void animateEneDriverSlider()
     {
-        float tmp = AlreRoRaceManager.getInstance().tmpPilotaEnergia / 100;
+        float preRaceEnergy = AlreRoRaceManager.getInstance().tmpPilotaEnergia / 100;
 
         animationController = 4;
-        iTween.ValueTo(gameObject, iTween.Hash("from", tmp, "to", d.getEnergyPerc(), "time", 0.5f, "onupdate", "updateFromToValueEnergia"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", preRaceEnergy, "to", d.getEnergyPerc(), "time", 0.5f, "onupdate", "updateFromToValueEnergia"));
         energiaSlider.GetComponentInChildren<UILabel>().text = Mathf.FloorToInt(d.getEnergyPerc() * 100) + "%";
     }
 
     public void animateUsuDriverSlider()
     {
-        float tmp = AlreRoRaceManager.getInstance().tmpCarUsura / 100;
+        float preRaceCondition = AlreRoRaceManager.getInstance().tmpCarUsura / 100;
 
         animationController = 4;
-        iTween.ValueTo(gameObject, iTween.Hash("from", tmp, "to", c.getConditionPerc(), "time", 0.5f, "onupdate", "updateFromToValueUsura"));
+        iTween.ValueTo(gameObject, iTween.Hash("from", preRaceCondition, "to", c.getConditionPerc(), "time", 0.5f, "onupdate", "updateFromToValueUsura"));
         usuraSlider.GetComponentInChildren<UILabel>().text = Mathf.FloorToInt(c.getConditionPerc() * 100) + "%";
     }
 
