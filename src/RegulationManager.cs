@@ -127,11 +127,9 @@ public class RegulationManager : FinderBaseClass
 	{
 		getLabel( "CommonContents/_regulationLabel" ).text = Translate.l( "modal.regulation.driver" );
 		getLabel( "CommonContents/_regulationLabel" ).gameObject.SetActive( false );
-		GameObject pDriverBehCont = DriverBehCont;
-		GameObject pCompRegCont = CompRegCont;
 		{
-			pDriverBehCont.SetActive( true );
-			pCompRegCont.SetActive( false );
+			DriverBehCont.SetActive( true );
+			CompRegCont.SetActive( false );
 
 			// Driver details are filled in only once per screen, since the driver cannot change
 			// here.
