@@ -112,12 +112,12 @@ public class RegulationMiniGame : IMiniGame  {
 		// The prefab's local position is restored after addPrefab so the button keeps its designed
 		// place.
 		Vector3 prevPosition = startButtonPrefab.transform.localPosition;
-		GameObject sbgui = NGUIManager.getInstance().addPrefab(
+		GameObject startButton = NGUIManager.getInstance().addPrefab(
 			startButtonPrefabKey,
 			startButtonPrefab
 		);
-		sbgui.transform.localPosition = prevPosition;
-		sbgui.GetComponent<StartMiniGameButton>().miniGameObject = this;
+		startButton.transform.localPosition = prevPosition;
+		startButton.GetComponent<StartMiniGameButton>().miniGameObject = this;
 	}
 		
 	// generate random values
