@@ -94,7 +94,7 @@ public class CameraMover : MonoBehaviour
 		transform.position = target.position;
 		// Places the camera "distance" units back along the damped heading, not the target's exact
 		// heading.
-		transform.position -= currentRotation * Vector3.forward * distance / 1f;
+		transform.position -= currentRotation * Vector3.forward * distance;
 
 		transform.position = new Vector3 (transform.position.x, currentHeight, transform.position.z );
 
