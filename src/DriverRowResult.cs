@@ -1,8 +1,6 @@
 using UnityEngine;
 
 public class DriverRowResult : FinderBaseClass {
-    public DriverRowResult() {}
-
     /// <summary>
     /// Fills one result row; current marks the local player's row.
     /// </summary>

@@ -4,10 +4,6 @@ public class RaceSceneLoadManager : MonoBehaviour
 {
 	private bool skipFirstFrame = true;
 
-	public RaceSceneLoadManager()
-	{
-	}
-
 	private void LateUpdate()
 	{
 		// Skips the first LateUpdate so the title animation and camera changes run one frame after

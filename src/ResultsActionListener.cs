@@ -7,10 +7,6 @@ public class ResultsActionListener : MonoBehaviour
 	/// </summary>
 	public static bool mIsPressing;
 
-	public ResultsActionListener()
-	{
-	}
-
 	private void OnPress(bool isDown)
 	{
 		if (isDown && !ResultsActionListener.mIsPressing)
