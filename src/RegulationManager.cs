@@ -127,11 +127,9 @@ public class RegulationManager : FinderBaseClass
 	{
 		getLabel( "CommonContents/_regulationLabel" ).text = Translate.l( "modal.regulation.driver" );
 		getLabel( "CommonContents/_regulationLabel" ).gameObject.SetActive( false );
-		GameObject pDriverBehCont = DriverBehCont;
-		GameObject pCompRegCont = CompRegCont;
 		{
-			pDriverBehCont.SetActive( true );
-			pCompRegCont.SetActive( false );
+			DriverBehCont.SetActive( true );
+			CompRegCont.SetActive( false );
 
 			// Driver details are filled in only once per screen, since the driver cannot change
 			// here.
@@ -255,7 +253,7 @@ public class RegulationManager : FinderBaseClass
 			}
 			else if( Time.time - startSendingRegToServerTime > 10 )
 			{
-				if( MUser.getInstance().CurrentRaceType == 0 )
+				if( MUser.getInstance().CurrentRaceType == (int)MRace.RaceType.quick_race )
 				{
 					MenuScenesManager.getInstance().changingSceneTo( MenuScenesManager.Scene.quick_race );
 				}
@@ -317,7 +315,7 @@ public class RegulationManager : FinderBaseClass
 													   MiniModal.MiniModalButtonType.simple,
 													   ()=>{
 														ModalManager.getInstance().closeLast();
-														if( MUser.getInstance().CurrentRaceType == 0 )
+														if( MUser.getInstance().CurrentRaceType == (int)MRace.RaceType.quick_race )
 														{
 															MenuScenesManager.getInstance().changingSceneTo( MenuScenesManager.Scene.quick_race );
 														}
