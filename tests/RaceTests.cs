@@ -262,9 +262,10 @@ public class RaceTests : GameTest, IDisposable
 			Assert.Equal(byTime[i].isCurrentUserCar(), row.transform.FindChild("CurrentUserSprite").gameObject.activeSelf);
 		}
 		GameServer.User su = ServerStandIn.Game.Users.First(u => u.Id == MUser.getInstance().Id);
-		Assert.True(RunUntil(() => MUser.getInstance().Money == su.Money, 10f), "rewards not counted");
+		// The race is counted once the server's reply has been counted up (before it, the money agrees too).
+		Assert.True(RunUntil(() => driver.NumRaces == 1, 10f), "rewards not counted");
+		Assert.Equal(su.Money, MUser.getInstance().Money);
 		Assert.Equal(su.Score, MUser.getInstance().Score);
-		Assert.Equal(1, driver.NumRaces);
 		Assert.Equal(Utils.formatCurrency(su.Money, 0), panel.transform.parent.GetComponent<RaceResultHUDWrapper>().getLabel("LeftWrapper/CoinsWrapper/Label").text);
 
 		// Back to HQ.
