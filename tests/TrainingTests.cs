@@ -351,9 +351,7 @@ public class TrainingTests : GameTest
 	[Fact]
 	public void SessionRefusedByTheServerGoesBackToTheMainMenu()
 	{
-		EnterSimulator(MTrainingSession.SessionType.straightAbility);
-		Click(Gui("Help/CloseButton"));
-		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		DragRaceManager m = EnterDragRace();
 		ServerUser().Driver.SetCondition(15, GameServer.Clock.Now());
 		StartFromIntro();
 		Assert.True(RunUntil(() => Modal("miniModal") != null, 5f));
@@ -438,6 +436,14 @@ public class TrainingTests : GameTest
 
 	// ---- drag race
 
+	/// <summary>The drag race's simulator, its help pages closed (the intro shows).</summary>
+	DragRaceManager EnterDragRace()
+	{
+		EnterSimulator(MTrainingSession.SessionType.straightAbility);
+		Click(Gui("Help/CloseButton"));
+		return UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+	}
+
 	static bool LightsGreen(DragRaceManager m)
 	{
 		return m.startingLights.All(l => l.color == Color.green);
@@ -448,9 +454,7 @@ public class TrainingTests : GameTest
 	[Fact]
 	public void DragRaceStartedOnGreenAndShiftedAtTheTopIsWon()
 	{
-		EnterSimulator(MTrainingSession.SessionType.straightAbility);
-		Click(Gui("Help/CloseButton"));
-		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		DragRaceManager m = EnterDragRace();
 		int before = ServerUser().Driver.Sessions["straightAbility"][1];
 		StartFromIntro();
 		Assert.True(RunUntil(() => LightsGreen(m), 10f));
@@ -473,9 +477,7 @@ public class TrainingTests : GameTest
 	[Fact]
 	public void APassTheServerRefusesEndsInTheHardErrorAlert()
 	{
-		EnterSimulator(MTrainingSession.SessionType.straightAbility);
-		Click(Gui("Help/CloseButton"));
-		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		DragRaceManager m = EnterDragRace();
 		StartFromIntro();
 		Assert.True(RunUntil(() => LightsGreen(m), 10f));
 		ServerUser().Training = false;
@@ -491,9 +493,7 @@ public class TrainingTests : GameTest
 	[Fact]
 	public void DragRaceJumpStartOrStallLoses()
 	{
-		EnterSimulator(MTrainingSession.SessionType.straightAbility);
-		Click(Gui("Help/CloseButton"));
-		DragRaceManager m = UnityEngine.Object.FindObjectOfType<DragRaceManager>();
+		DragRaceManager m = EnterDragRace();
 		StartFromIntro();
 		Assert.True(RunUntil(() => m.startButton.isEnabled, 5f));
 		Click(m.startButton.gameObject);
