@@ -652,7 +652,13 @@ public class Utils
         cm.getMechanicByType(MQRComponent.CompType.Chassis).resumeWorking(sh.getMQRAerodynamic().DeltaTime, sh.getMQRAerodynamic().Duration);
         cm.getMechanicByType(MQRComponent.CompType.Engine).resumeWorking(sh.getMQREngine().DeltaTime, sh.getMQREngine().Duration);
         cm.getMechanicByType(MQRComponent.CompType.Tyres).resumeWorking(sh.getMQRTyres().DeltaTime, sh.getMQRTyres().Duration);
-        // The handyman's timer comes from the aerodynamic (chassis) record's Reg fields.
+        // The handyman's timer comes from the aerodynamic (chassis) record's Reg fields. A repair
+        // this device did not start gets the start condition that the server's progress implies.
+        if (!cm.Handyman.isWorking() && sh.getMQRAerodynamic().DurationReg > 0)
+        {
+            float done = 1f - (float)sh.getMQRAerodynamic().DeltaTimeReg / sh.getMQRAerodynamic().DurationReg;
+            cm.Handyman.StartWorkPerc = (cm.getCurrentCar().getConditionPerc() - done) / (1f - done);
+        }
         cm.Handyman.resumeWorking(sh.getMQRAerodynamic().DeltaTimeReg, sh.getMQRAerodynamic().DurationReg);
 
         // New drivers are proposed before the scout's timer resumes, and the scout state is saved

@@ -456,6 +456,8 @@ public class MainMenuTests : GameTest
 			u.RepairEnd = now + 600;
 		});
 		Resync();
+		// A second on, the repair the server runs keeps the car's condition (it goes on from 80).
+		EngineLoop.RunFor(1.1f);
 		Click(Go("Gate"));
 		Assert.Equal("alert.racecheck.waitRepair", Modal("miniModal").GetComponent<MiniModal>().text);
 		Assert.Null(Modal("gate"));
